@@ -1,0 +1,777 @@
+using System;
+using System.Collections.Generic;
+using MiniJSON;
+using UnityEngine;
+using UnityEngine.Networking;
+
+public class Api : MonoBehaviour
+{
+    /// <summary>
+    /// 認証APIのリクエスト
+    /// </summary>
+    public static void CallAuthLoginUserApi(Action successCB = null)
+    {
+        var container = createConnectContainer("auth/login");
+
+        // A missing or empty stored UUID means a first launch, so a fresh random one is generated
+        // and sent in its place.
+        var uuid = UserAuth.Instance.Uuid;
+        //UUIDが保存されていなかった
+        var isFarst = false;
+        if (string.IsNullOrEmpty(uuid)) {
+            uuid = ConnectContainer.CreateToken();
+            isFarst = true;
+        }
+        container.argParams.Add("uuid", uuid);
+
+        //接続通信処理
+        GameManager.Instance.AccessRequest(
+            container, (act, args) => {
+                //認証情報レスポンスを格納
+                var convertToDictionary = act as Dictionary<string, object>;
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("auth_token")) {
+                    GameManager.Instance.AuthToken = (string)convertToDictionary["auth_token"];
+                }
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("user_data")) {
+                    var format = Json.Serialize(convertToDictionary["user_data"] as Dictionary<string, object>);
+                    GameManager.Instance.UserData = JsonUtility.FromJson<UserData>(format);
+                }
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("user_stage")) {
+                    var format = Json.Serialize(convertToDictionary["user_stage"] as Dictionary<string, object>);
+                    GameManager.Instance.UserStage = JsonUtility.FromJson<UserStage>(format);
+                }
+
+                if (convertToDictionary.ContainsKey("user_reward"))
+                {
+                    var format = Json.Serialize(convertToDictionary["user_reward"] as Dictionary<string, object>);
+                    GameManager.Instance.UserReward = JsonUtility.FromJson<UserReward>(format);
+                }
+
+                if (convertToDictionary.ContainsKey("user_novel"))
+                {
+                    var format = Json.Serialize(convertToDictionary["user_novel"] as Dictionary<string, object>);
+                    GameManager.Instance.UserNovel = JsonUtility.FromJson<UserNovel>(format);
+                }
+
+                if (convertToDictionary.ContainsKey("user_dictionary"))
+                {
+                    var format = Json.Serialize(convertToDictionary["user_dictionary"] as Dictionary<string, object>);
+                    GameManager.Instance.UserEnemyDictionary = JsonUtility.FromJson<UserEnemyDictionary>(format);
+                }
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("resource_version")) {
+                    // The version is saved before CallMasterApi runs, because setDefaultParamater
+                    // sends the stored versions with every request.
+                    var format = Json.Serialize(convertToDictionary["resource_version"]);
+                    Master.ResourceVersion.LoadFromJSON(format);
+                    Master.ResourceVersion.Instance.Save();
+                }
+
+                //リソースが更新されている
+                if (convertToDictionary.ContainsKey("is_resource_update") && Convert.ToBoolean(convertToDictionary["is_resource_update"])) {
+                    // Cached text resources are removed so they are fetched again; a missing
+                    // folder is not an error because deleteFolder just returns false.
+                    deleteFolder("Text");
+                }
+
+                //UUIDを保存
+                if(isFarst) {
+                    // The UUID is hex from CreateToken, so plain concatenation cannot break the
+                    // JSON quoting.
+                    var addUuidFormat = "{ \"uuid\": \"" + uuid + "\"}";
+                    UserAuth.LoadFromJSON(addUuidFormat);
+                    UserAuth.Instance.Save();
+                }
+
+                //マスター情報更新アップデートのAPIを叩いてくれる
+                if (Convert.ToBoolean(convertToDictionary["is_master_update"])) {
+                    // Master tables are refreshed before successCB runs, so the caller sees
+                    // updated master data; the resource_version saved above is already current
+                    // when this request is built.
+                    CallMasterApi(
+                        "all", () => {
+                            if (successCB != null) {
+                                successCB();
+                            }
+                        });
+                } else {
+                    //認証情報の後処理
+                    if (successCB != null) {
+                        //遷移処理or任意で後処理を登録してもらう
+                        successCB();
+                    }
+                }
+            }, (action, args) => {
+                // Returning false from the error callback hands failure handling back to
+                // AccessRequest; successCB is never called on failure.
+                Debug.LogError("失敗しました。");
+                return false;
+            });
+    }
+
+    /// <summary>
+    /// マスター情報の取得APIをコール
+    /// </summary>
+    /// <param name="tableName"></param>
+    /// <param name="successCB"></param>
+    public static void CallMasterApi(string tableName = "all", Action successCB = null)
+    {
+        // tableName "all" asks for every master table; each table below is loaded and saved only
+        // if its key is present, so a partial response leaves the other tables unchanged.
+        var container = createConnectContainer("master");
+        container.argParams.Add("master_name", tableName);
+
+        GameManager.Instance.AccessRequest(
+            container, (act, arg) => {
+                var convertToDictionary = act as Dictionary<string, object>;
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("Achievement"))
+                {
+                    var format = Json.Serialize(convertToDictionary["Achievement"]);
+                    Master.Achievement.LoadFromJSON(format);
+                    Master.Achievement.Instance.Save();
+                }
+
+                if (convertToDictionary.ContainsKey("Bow"))
+                {
+                    var format = Json.Serialize(convertToDictionary["Bow"]);
+                    Master.Bow.LoadFromJSON(format);
+                    Master.Bow.Instance.Save();
+                }
+
+                if (convertToDictionary.ContainsKey("Wave"))
+                {
+                    var format = Json.Serialize(convertToDictionary["Wave"]);
+                    Master.Wave.LoadFromJSON(format);
+                    Master.Wave.Instance.Save();
+                }
+
+                if (convertToDictionary.ContainsKey("Enemy"))
+                {
+                    var format = Json.Serialize(convertToDictionary["Enemy"]);
+                    Master.Enemy.LoadFromJSON(format);
+                    Master.Enemy.Instance.Save();
+                }
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("Stage")) {
+                    var format = Json.Serialize(convertToDictionary["Stage"]);
+                    Master.Stage.LoadFromJSON(format);
+                    Master.Stage.Instance.Save();
+                }
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("Shikigami")) {
+                    var format = Json.Serialize(convertToDictionary["Shikigami"]);
+                    Master.Shikigami.LoadFromJSON(format);
+                    Master.Shikigami.Instance.Save();
+                }
+
+                if (convertToDictionary.ContainsKey("Wave_Enemy"))
+                {
+                    var format = Json.Serialize(convertToDictionary["Wave_Enemy"]);
+                    Master.WaveEnemy.LoadFromJSON(format);
+                    Master.WaveEnemy.Instance.Save();
+                }
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("Player_Lv")) {
+                    var format = Json.Serialize(convertToDictionary["Player_Lv"]);
+                    Master.PlayerLv.LoadFromJSON(format);
+                    Master.PlayerLv.Instance.Save();
+                }
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("Boss"))
+                {
+                    var format = Json.Serialize(convertToDictionary["Boss"]);
+                    Master.Boss.LoadFromJSON(format);
+                    Master.Boss.Instance.Save();
+                }
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("Endless_Stage")) {
+                    var format = Json.Serialize(convertToDictionary["Endless_Stage"]);
+                    Master.EndlessStage.LoadFromJSON(format);
+                    Master.EndlessStage.Instance.Save();
+                }
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("Wave_Difficulty")) {
+                    var format = Json.Serialize(convertToDictionary["Wave_Difficulty"]);
+                    Master.WaveDifficulty.LoadFromJSON(format);
+                    Master.WaveDifficulty.Instance.Save();
+                }
+
+                if (convertToDictionary.ContainsKey("Novel"))
+                {
+                    var format = Json.Serialize(convertToDictionary["Novel"]);
+                    Master.Novel.LoadFromJSON(format);
+                    Master.Novel.Instance.Save();
+                }
+
+                if (convertToDictionary.ContainsKey("Tutorial"))
+                {
+                    var format = Json.Serialize(convertToDictionary["Tutorial"]);
+                    Master.Tutorial.LoadFromJSON(format);
+                    Master.Tutorial.Instance.Save();
+                }
+
+                if (convertToDictionary.ContainsKey("Story"))
+                {
+                    var format = Json.Serialize(convertToDictionary["Story"]);
+                    Master.Story.LoadFromJSON(format);
+                    Master.Story.Instance.Save();
+                }
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("master_version")) {
+                    var format = Json.Serialize(convertToDictionary["master_version"]);
+                    Master.MasterVersion.LoadFromJSON(format);
+                    Master.MasterVersion.Instance.Save();
+                }
+
+                //マスターAPIの後処理
+                if (successCB != null) {
+                    //遷移処理
+                    successCB();
+                }
+            }, null);
+    }
+
+    /// <summary>
+    /// ゲーム開始時のAPIをリクエスト
+    /// </summary>
+    public static void CallGameStartApi(Action successCB = null)
+    {
+        var container = createConnectContainer("game/start");
+
+        //接続通信処理
+        GameManager.Instance.AccessRequest(
+            container, (act, args) => {
+                //認証情報レスポンスを格納
+                var convertToDictionary = act as Dictionary<string, object>;
+
+                // The game token is sent back by CallGameEndApi to tie the result to this start;
+                // without it the end request carries a stale or empty token.
+                if (convertToDictionary.ContainsKey("game_token")) {
+                    GameManager.Instance.GameToken = (string)convertToDictionary["game_token"];
+                } else {
+                    Debug.LogError("game_token not found");
+                }
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("user_data")) {
+                    var format = Json.Serialize(convertToDictionary["user_data"] as Dictionary<string, object>);
+                    GameManager.Instance.UserData = JsonUtility.FromJson<UserData>(format);
+                } else {
+                    Debug.LogError("user_data not found");
+                }
+
+                //アップデートがあった場合
+                if (checkUpdateExist(convertToDictionary)) {
+                    createTitleTransitionModal();
+                }
+                else {
+                    //認証情報の後処理
+                    if (successCB != null) {
+                        //遷移処理or任意で後処理を登録してもらう
+                        successCB();
+                    }
+                }
+
+            }, (action, args) => {
+                Debug.LogError("失敗しました。");
+                return false;
+            });
+    }
+
+    /// <summary>
+    /// マイデータ画面、スコア画面開く時の
+    /// 陰陽師/式神/弓のデータ取得API
+    /// </summary>
+    public static void CallCustomGetApi(System.Action successCB = null)
+    {
+        var container = createConnectContainer("custom/get");
+
+        //接続通信処理
+        GameManager.Instance.AccessRequest(
+            container, (act, args) => {
+                var convertToDictionary = act as Dictionary<string, object>;
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("user_achievement")) {
+                    var format = Json.Serialize(convertToDictionary["user_achievement"] as Dictionary<string, object>);
+                    GameManager.Instance.UserAchievement = JsonUtility.FromJson<UserAchievement>(format);
+                } else {
+                    // The logged key name differs from the key checked; the missing key here is
+                    // user_achievement.
+                    Debug.LogError("user_data not found");
+                }
+
+                if (convertToDictionary.ContainsKey("user_bow")) {
+                    var format = Json.Serialize(convertToDictionary["user_bow"] as Dictionary<string, object>);
+                    GameManager.Instance.UserBow = JsonUtility.FromJson<UserBow>(format);
+                }
+                else {
+                    Debug.LogError("user_bow not found");
+                }
+
+                if (convertToDictionary.ContainsKey("user_shikigami")) {
+                    var format = Json.Serialize(convertToDictionary["user_shikigami"] as Dictionary<string, object>);
+                    GameManager.Instance.UserShikigami = JsonUtility.FromJson<UserShikigami>(format);
+                } else {
+                    Debug.LogError("user_shikigami not found");
+                }
+
+                //リソースアップデートチェック
+                if (checkUpdateExist(convertToDictionary)) {
+                    createTitleTransitionModal();
+                }
+                else {
+                    //認証情報の後処理
+                    if (successCB != null) {
+                        //遷移処理or任意で後処理を登録してもらう
+                        successCB();
+                    }
+                }
+            }, (action, args) => {
+                Debug.LogError("失敗しました。");
+                return false;
+            });
+    }
+
+    /// <summary>
+    /// マイデータ系の変更をする
+    /// </summary>
+    /// <param name="successCB"></param>
+    public static void CallCustomSaveApi(Action successCB = null , Action<string> faildCB = null)
+    {
+        var container = createConnectContainer("custom/save");
+        // The values sent are whatever the caller has already placed in UserData; the server reply
+        // below then overwrites UserData.
+        container.argParams.Add("user_name", GameManager.Instance.UserData.name);
+        container.argParams.Add("user_achievement", GameManager.Instance.UserData.achievement_id);
+        container.argParams.Add("user_shikigami", GameManager.Instance.UserData.shikigami_id);
+        container.argParams.Add("user_bow", GameManager.Instance.UserData.bow_id);
+        container.argParams.Add("user_dress_type", GameManager.Instance.UserData.dress_type);
+
+        //接続通信処理
+        GameManager.Instance.AccessRequest(
+            container, (act, args) => {
+                var convertToDictionary = act as Dictionary<string, object>;
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("user_data")) {
+                    var format = Json.Serialize(convertToDictionary["user_data"] as Dictionary<string, object>);
+                    GameManager.Instance.UserData = JsonUtility.FromJson<UserData>(format);
+                } else {
+                    Debug.LogError("user_data not found");
+                }
+
+                if (convertToDictionary.ContainsKey("user_reward")) {
+                    var format = Json.Serialize(convertToDictionary["user_reward"] as Dictionary<string, object>);
+                    GameManager.Instance.UserReward = JsonUtility.FromJson<UserReward>(format);
+                }
+
+                // ng_message is checked after user_data and user_reward have been stored, so a
+                // rejected save still replaces local data with the server's copy before faildCB
+                // runs, and no update check or successCB follows.
+                if (convertToDictionary.ContainsKey("ng_message")) {
+                    var message = convertToDictionary["ng_message"] as string;
+                    Debug.LogError(message);
+                    if(faildCB != null) {
+                        faildCB(message);
+                    }
+
+                    return;
+                }
+
+                //リソースアップデートチェック
+                if (checkUpdateExist(convertToDictionary)) {
+                    createTitleTransitionModal();
+                }
+                else {
+                    //認証情報の後処理
+                    if (successCB != null) {
+                        //遷移処理or任意で後処理を登録してもらう
+                        successCB();
+                    }
+                }
+
+            }, (action, args) => {
+                Debug.LogError("失敗しました。");
+                return false;
+            });
+    }
+
+    /// <summary>
+    /// 図鑑から各種パラメーターが見られる
+    /// </summary>
+    /// <param name="successCB"></param>
+    public static void CallEnemyDictionaryGetApi(Action successCB = null) {
+        var container = createConnectContainer("dictionary/get");
+
+        //接続通信処理
+        GameManager.Instance.AccessRequest(
+            container, (act, args) => {
+                var convertToDictionary = act as Dictionary<string, object>;
+
+                if (convertToDictionary.ContainsKey("user_dictionary")) {
+                    var format = Json.Serialize(convertToDictionary["user_dictionary"] as Dictionary<string, object>);
+                    // Json.Serialize yields the text "null" when user_dictionary is not an object,
+                    // which happens before the player has any enemies; the previous dictionary is
+                    // then kept.
+                    if (format == "null") {
+                        Debug.LogError("まだエネミーを持っていない");
+                    } else {
+                        GameManager.Instance.UserEnemyDictionary = JsonUtility.FromJson<UserEnemyDictionary>(format);
+                    }
+                } else {
+                    Debug.LogError("user_dictionary not found");
+                }
+
+                //リソースアップデートチェック
+                if (checkUpdateExist(convertToDictionary)) {
+                    createTitleTransitionModal();
+                }
+                else {
+                    //認証情報の後処理
+                    if (successCB != null) {
+                        //遷移処理or任意で後処理を登録してもらう
+                        successCB();
+                    }
+                }
+            }, (action, args) => {
+                Debug.LogError("失敗しました。");
+                return false;
+            });
+    }
+
+    /// <summary>
+    /// ゲーム終了時のAPIをリクエスト
+    /// </summary>
+    public static void CallGameEndApi(bool isClear, GameScore gameScore, System.Action successCB = null)
+    {
+        var container = createConnectContainer("game/end");
+
+        // The token from CallGameStartApi links this result to the started match.
+        container.argParams.Add("game_token", GameManager.Instance.GameToken);
+        container.argParams.Add("bow_attack_times", gameScore.ArrowAttackCount);
+        container.argParams.Add("bow_hit_times", gameScore.ArrowHitCount);
+        container.argParams.Add("fan_attack_times", gameScore.OgiUseCount);
+        container.argParams.Add("shikigami_attack_times", gameScore.ShikigamiUseCount);
+        container.argParams.Add("stage_id", gameScore.StageId);
+        container.argParams.Add("enemy_ids", gameScore.EnemyDethCount);
+        container.argParams.Add("is_success", isClear);
+        // Miko.Instance and GameController.Instance must exist when this is called, so it only
+        // works from inside a match scene.
+        container.argParams.Add("user_life", Miko.Instance.hp);
+        container.argParams.Add("is_continue", GameController.Instance.ShowAds);
+
+        //接続通信処理
+        GameManager.Instance.AccessRequest(
+            container, (act, args) => {
+                var convertToDictionary = act as Dictionary<string, object>;
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("user_data")) {
+                    var format = Json.Serialize(convertToDictionary["user_data"] as Dictionary<string, object>);
+                    GameManager.Instance.UserData = JsonUtility.FromJson<UserData>(format);
+                } else {
+                    Debug.LogError("user_data not found");
+                }
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("user_reward")) {
+                    var format = Json.Serialize(convertToDictionary["user_reward"] as Dictionary<string, object>);
+                    GameManager.Instance.UserReward = JsonUtility.FromJson<UserReward>(format);
+                }
+
+                if (convertToDictionary.ContainsKey("result_data")) {
+                    var format = Json.Serialize(convertToDictionary["result_data"]);
+                    // result_data is not cast to a dictionary, so whatever JSON the server sends
+                    // is parsed straight into GameScore for the result screen.
+                    GameController.Instance.gameUIController.ResultData = JsonUtility.FromJson<GameScore>(format);
+                }
+
+                if (convertToDictionary.ContainsKey("user_stage"))
+                {
+                    var format = Json.Serialize(convertToDictionary["user_stage"] as Dictionary<string, object>);
+                    GameManager.Instance.UserStage = JsonUtility.FromJson<UserStage>(format);
+                }
+
+                // This method has no update check, so successCB always runs after a successful
+                // reply and the result screen is shown even if data changed on the server.
+                if (successCB != null) {
+                    successCB();
+                }
+            }, (action, args) => {
+                Debug.LogError("失敗しました。");
+                return false;
+            });
+    }
+
+    /// <summary>
+    /// ランキング取得APIを呼び出す
+    /// </summary>
+    public static void CallRankingGetApi(int rankingBottom, int rankingTop ,System.Action successCB = null)
+    {
+        var container = createConnectContainer("ranking/get");
+
+        // The two bounds are passed in reverse order to their parameter order; the server keys
+        // decide which is which.
+        container.argParams.Add("ranking_top", rankingTop);
+        container.argParams.Add("ranking_bottom", rankingBottom);
+
+        //接続通信処理
+        GameManager.Instance.AccessRequest(
+            container, (act, args) => {
+                //認証情報レスポンスを格納
+                var convertToDictionary = act as Dictionary<string, object>;
+
+                //取得したAPIをインスタンスに格納する処理
+                if (convertToDictionary.ContainsKey("ranking_data")) {
+                    var format = Json.Serialize(convertToDictionary["ranking_data"] as Dictionary<string, object>);
+                    GameManager.Instance.RankingData = JsonUtility.FromJson<Ranking.Ranking>(format);
+                } else {
+                    Debug.LogError("rankingData not found");
+                }
+
+                //リソースアップデートチェック
+                if (checkUpdateExist(convertToDictionary)) {
+                    createTitleTransitionModal();
+                }
+                else {
+                    //認証情報の後処理
+                    if (successCB != null) {
+                        //遷移処理or任意で後処理を登録してもらう
+                        successCB();
+                    }
+                }
+            }, (action, args) => {
+                Debug.LogError("失敗しました。");
+                return false;
+            });
+    }
+
+    /// <summary>
+    /// 通常報酬を受け取るAPIをリクエスト
+    /// </summary>
+    public static void CallRewardReceiveApi(System.Action successCB = null)
+    {
+        var container = createConnectContainer("reward/receive");
+
+        //接続通信処理
+        GameManager.Instance.AccessRequest(container
+                                           , (act, args) => {
+                                               //認証情報レスポンスを格納
+                                               var convertToDictionary = act as Dictionary<string, object>;
+
+
+                                               //リソースアップデートチェック
+                                               if (checkUpdateExist(convertToDictionary)) {
+                                                   createTitleTransitionModal();
+                                               }
+                                               else {
+                                                   //認証情報の後処理
+                                                   if (successCB != null) {
+                                                       //遷移処理or任意で後処理を登録してもらう
+                                                       successCB();
+                                                   }
+                                               }
+                                           }
+                                           , (action, args) => {
+                                               Debug.LogError("失敗しました。");
+                                               return false;
+                                           });
+    }
+
+    /// <summary>
+    /// リワード広告視聴後に報酬が加算される
+    /// </summary>
+    public static void CallAdApi(System.Action successCB = null)
+    {
+        var container = createConnectContainer("ad");
+
+        //接続通信処理
+        GameManager.Instance.AccessRequest(container, (act, args) => {
+            var convertToDictionary = act as Dictionary<string, object>;
+
+            // The extra null and empty checks cover a user_reward that is present but empty, which
+            // would otherwise overwrite the stored reward with an empty one.
+            if (convertToDictionary.ContainsKey("user_reward") && convertToDictionary["user_reward"] != null && !string.IsNullOrEmpty(convertToDictionary["user_reward"].ToString())) {
+                var format = Json.Serialize(convertToDictionary["user_reward"] as Dictionary<string, object>);
+                GameManager.Instance.UserReward = JsonUtility.FromJson<UserReward>(format);
+            }
+
+            //リソースアップデートチェック
+            if (checkUpdateExist(convertToDictionary)) {
+                createTitleTransitionModal();
+            } else
+            {
+                //認証情報の後処理
+                if (successCB != null) {
+                    //遷移処理or任意で後処理を登録してもらう
+                    successCB();
+                }
+            }
+        }, (action, args) => {
+            Debug.LogError("失敗しました。");
+            return false;
+        });
+    }
+
+    /// <summary>
+    /// Convenience overload that sends the enum's integer value as novel_id.
+    /// </summary>
+    public static void CallNovelReadEndApi(Master.Novel.NovelID novelType, Action scb = null)
+    {
+        CallNovelReadEndApi((int)novelType, scb);
+    }
+
+    public static void CallNovelReadEndApi(int novelId, Action successCB = null)
+    {
+        var container = createConnectContainer("novel/read/end");
+
+        container.argParams.Add("novel_id", novelId);
+        //接続通信処理
+        GameManager.Instance.AccessRequest(
+            container, (act, args) => {
+                //認証情報レスポンスを格納
+                var convertToDictionary = act as Dictionary<string, object>;
+
+                if (convertToDictionary.ContainsKey("user_novel")) {
+                    var format = Json.Serialize(convertToDictionary["user_novel"] as Dictionary<string, object>);
+                    GameManager.Instance.UserNovel = JsonUtility.FromJson<UserNovel>(format);
+                }
+
+                //リソースアップデートチェック
+                if (checkUpdateExist(convertToDictionary)) {
+                    createTitleTransitionModal();
+                }
+                else {
+                    //認証情報の後処理
+                    if (successCB != null) {
+                        //遷移処理or任意で後処理を登録してもらう
+                        successCB();
+                    }
+                }
+
+
+            }, (action, args) => {
+                Debug.LogError("失敗しました。");
+                return false;
+            });
+    }
+
+    public static void CallAddExperience(Action<int, int> scb = null)
+    {
+        var container = createConnectContainer("menu/exp");
+
+        //接続通信処理
+        GameManager.Instance.AccessRequest(
+            container, (act, args) => {
+                //認証情報レスポンスを格納
+                var convertToDictionary = act as Dictionary<string, object>;
+
+                // Experience and level are captured before UserData is replaced, so the callback
+                // gets the gain and the old level; e.g. total_exp 120 before and 150 after gives
+                // scb(30, oldLv).
+                var beforeExp = GameManager.Instance.UserData.total_exp;
+                var currentLv = GameManager.Instance.UserData.lv;
+
+                if (convertToDictionary.ContainsKey("user_data")) {
+                    var format = Json.Serialize(convertToDictionary["user_data"] as Dictionary<string, object>);
+                    GameManager.Instance.UserData = JsonUtility.FromJson<UserData>(format);
+                }
+
+                //認証情報の後処理
+                if (scb != null) {
+                    // If user_data is missing, UserData is unchanged and the gain passed is 0.
+                    scb(GameManager.Instance.UserData.total_exp - beforeExp ,currentLv);
+                }
+
+            }, (action, args) => {
+                Debug.LogError("失敗しました");
+                return false;
+            });
+    }
+
+    // 指定フォルダ削除
+    public static bool deleteFolder(string folderName = "Master") {
+        // The default folder "Master" is used when no name is given; deletion is recursive and
+        // removes everything under it.
+        var path = string.Format("{0}/{1}", Application.persistentDataPath, folderName);
+
+        if (!System.IO.Directory.Exists(path)) {
+            return false;
+        }
+
+        System.IO.Directory.Delete(path, true);
+        return true;
+    }
+
+    public static ConnectContainer createConnectContainer(string url)
+    {
+        var container = new ConnectContainer(url);
+        container = setDefaultParamater(container);
+
+        return container;
+    }
+
+    public static ConnectContainer setDefaultParamater(ConnectContainer container)
+    {
+        // Every request carries the stored master and resource versions so the server can report
+        // is_master_update or is_resource_update.
+        container.argParams.Add("master_version", Master.MasterVersion.Instance.AllVersion);
+        container.argParams.Add("resource_version", Master.ResourceVersion.Instance.AllVersion);
+
+        // AuthToken is dereferenced with ToString, so it must be non-null here; before login it
+        // has to hold an empty string for the first auth request to be built.
+        if (!string.IsNullOrEmpty(GameManager.Instance.AuthToken.ToString())) {
+            container.argParams.Add("auth_token", GameManager.Instance.AuthToken);
+        }
+
+        return container;
+    }
+
+    /// <summary>
+    /// リソースアップデートの存在チェック
+    /// </summary>
+    /// <param name="action"></param>
+    /// <returns></returns>
+    public static bool checkUpdateExist(Dictionary<string, object> action) {
+        // Either flag alone is enough; a missing key counts as no update.
+        var result = false;
+        //マスターが更新されている
+        if (action.ContainsKey("is_master_update") && Convert.ToBoolean(action["is_master_update"])) {
+            //マスターが更新されています。
+            result = true;
+        }
+        //リソースが更新されている
+        if (action.ContainsKey("is_resource_update") && Convert.ToBoolean(action["is_resource_update"])) {
+            //リソースが更新されています。
+            result = true;
+        }
+
+        return result;
+    }
+
+    public static void createTitleTransitionModal() {
+        var prefab = Instantiate(Resources.Load("Prefabs/ModalNetworkError")) as GameObject;
+        var cs = prefab.GetComponent<ModalNetworkError>();
+
+        // Code "410" and the message make the network error modal act as the return-to-title
+        // prompt.
+        cs.InitModal("410", "リソース更新があります。\nタイトルへ戻ります。");
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// ダメージ表記のプール
+/// </summary>
+public class DamagePool : ComponentPool<DamageDisplay>
+{
+}

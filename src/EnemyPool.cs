@@ -1,0 +1,6 @@
+/// <summary>
+/// Pools reusable Enemy components.
+/// </summary>
+public class EnemyPool : ComponentPool<Enemy>
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Pool of reusable boss items.
+/// </summary>
+public class ItemPool : ComponentPool<ItemBase>
+{
+}

@@ -1,0 +1,12 @@
+using TALLENEX.Prefs;
+using UnityEngine;
+
+public class ModalTitleMenu : ModalBase
+{
+    public void OnPushAgreement()
+    {
+        // The agreement modal is created as a child of this menu.
+        GameObject obj = Instantiate(Resources.Load("Prefabs/ModalAgreement"), gameObject.transform) as GameObject;
+        obj.GetComponent<ModalBase>().InitModal();
+    }
+}

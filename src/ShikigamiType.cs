@@ -1,0 +1,10 @@
+/// <summary>
+/// NONE comes first, so a default value means no shikigami is chosen.
+/// </summary>
+public enum ShikigamiType
+{
+    NONE,
+    FOX,
+    CARP,
+    TIGER
+}

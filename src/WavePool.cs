@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Pool of wave controllers with no extra behaviour.
+/// </summary>
+public class WavePool : ComponentPool<WaveController>{
+}
