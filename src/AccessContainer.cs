@@ -22,7 +22,7 @@ public class AccessContainer
     public int accessOrder;
 
     // サーバー接続プロトコル
-    private string server_api_url = "https://game-api.example/";
+    private string server_api_url = System.Environment.GetEnvironmentVariable("GAME_API_URL") ?? "https://game-api.example/";
 
     public string errorTitle = string.Empty;
 

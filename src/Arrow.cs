@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using AC.Player;
-using AC.Tween;
 
 /// <summary>
 /// スキルで使用される矢に関するスクリプト

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TALLENEX.Navigation;
 
 /// <summary>
 /// 矢印の保存、生成

@@ -187,7 +187,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
 	public void PlayBGM(string bgmName)
 	{
 		//もし同じ曲の再生だった場合中断
-		AudioClip bgm = new AudioClip();
+		AudioClip bgm = null;
 
 		//まずシーン内の楽曲が含まれているか検索
 		if (dicSceneClipBGM.ContainsKey(bgmName))
@@ -254,7 +254,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
 	/// </summary>
 	public void PlaySE(string seName, float delay = 0f)
 	{
-		AudioClip se = new AudioClip();
+		AudioClip se = null;
 		playSEName = seName;
 
 		//まずシーン内の楽曲が含まれているか検索
@@ -317,7 +317,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
 	/// </summary>
 	public void PlayLoopSE(string seName)
 	{
-		AudioClip se = new AudioClip();
+		AudioClip se = null;
 		playSEName = seName;
 
 		//まずシーン内の楽曲が含まれているか検索
@@ -352,7 +352,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
 	/// </summary>
 	public void PlayVoice(string voiceName, float delay = 0f)
 	{
-		AudioClip voice = new AudioClip();
+		AudioClip voice = null;
 		playVoiceName = voiceName;
 		
 		//まずシーン内の楽曲が含まれているか検索

@@ -32,6 +32,7 @@ public class Boss : MonoBehaviour
         FUN = 30,
         RUSH = 62,
     }
+    public enum BossType { BOSS_APPEARANCE = 1 }  // Wave_Enemy の is_boss
     public const string BOSS_DEADEFFECT_PATH = "Prefabs/Smoke_Boss";
     /// <summary>
     /// Pinch mode applies when Hp is below 30% of MaxHp, e.g. MaxHp 1000 switches under Hp 300.

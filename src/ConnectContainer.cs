@@ -33,6 +33,7 @@ public class ConnectContainer {
 
     public enum Category {
         API,    // API
+        LOW_PROFILE,    // 低負荷
     }
 
     public enum Protocol {

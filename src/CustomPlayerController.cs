@@ -4,7 +4,7 @@ using TALLENEX.Prefs;
 using TALLENEX.Miko;
 using DG.Tweening;
 using TALLENEX.Novel;
-using Master.Novel;
+using static Master.Novel;
 
 /// <summary>
 /// Drives the customisation screen: the centre page holds the equipped items, and three detail

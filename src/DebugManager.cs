@@ -35,10 +35,3 @@ public class DebugManager : SingletonMonoBehaviour<DebugManager>
     }
 
 }
-
-/// <summary> デバッグメニューのステータスを管理する </summary>
-public enum DebugMenuStatus
-{
-    OPEN,
-    CLOSE
-}

@@ -260,7 +260,7 @@ public class Demon : Boss
 	/// </summary>
 	private void StartRush()
 	{
-		this.FlinchCollision.SetActive(false);
+		FlinchCollision.SetActive(false);
 		this._animator.SetTrigger("Skill");
 		this._animator.SetTrigger("Rush");
 		this._currentTime = 0f;
@@ -292,7 +292,7 @@ public class Demon : Boss
 
 	private void ReceiveAnimationExitPreRush()
 	{
-		this.FlinchCollision.SetActive(true);
+		FlinchCollision.SetActive(true);
 		this._isRush = true;
 	}
 
@@ -330,12 +330,12 @@ public class Demon : Boss
 	private void StartDead()
 	{
 		this._animator.SetTrigger("Dead");
-		this.FlinchCollision.SetActive(false);
+		FlinchCollision.SetActive(false);
 		SingletonMonoBehaviour<AudioManager>.Instance.PlayVoice("Voice_kishinn_death", 0f);
 		SingletonMonoBehaviour<GameController>.Instance.gameState.SetState(GameState.BOSS_SUBJURED);
 		SingletonMonoBehaviour<GameController>.Instance.AddScore(this._status.Exp);
 		SingletonMonoBehaviour<GameController>.Instance.gameScore.AddEnemyDethCount(this._bossInfo.EnemyID);
-		this.FlinchCollision.DeleteArrow();
+		FlinchCollision.DeleteArrow();
 		this._weakPoint.DeleteArrow();
 		if (this._lightning != null)
 		{
@@ -387,7 +387,7 @@ public class Demon : Boss
 		// waited one more turn.
 		this._currentIdleCount = this._createCloudTurnNumber;
 		this._isRush = false;
-		this.FlinchCollision.SetActive(true);
+		FlinchCollision.SetActive(true);
 	}
 
 	public override void TakeDamage(int damage, bool isweak = false)

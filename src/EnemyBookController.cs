@@ -3,10 +3,9 @@ using System;
 using TALLENEX.Novel;
 using DG.Tweening;
 using Master;
-using Master.Novel;
+using static Master.Novel;
 using UnityEngine;
 using UnityEngine.UI;
-using EnumInfo;
 
 /// <summary>
 /// 敵図鑑画面の制御クラス
@@ -77,11 +76,11 @@ public class EnemyBookController : MonoBehaviour
             if (SingletonMonoBehaviour<GameManager>.Instance.UserEnemyDictionary.UserEnemyDictionaryList.Count == 0)
             {
                 // 図鑑の解放率を設定
-                compRateText.SetRate(Enemy.Instance.GetEnemyList.Count, 0);
+                compRateText.SetRate(Master.Enemy.Instance.GetEnemyList.Count, 0);
                 return;
             }
             // 図鑑の解放率を設定
-            compRateText.SetRate(Enemy.Instance.GetEnemyList.Count, SingletonMonoBehaviour<GameManager>.Instance.UserEnemyDictionary.UserEnemyDictionaryList.Count);
+            compRateText.SetRate(Master.Enemy.Instance.GetEnemyList.Count, SingletonMonoBehaviour<GameManager>.Instance.UserEnemyDictionary.UserEnemyDictionaryList.Count);
             foreach (UserEnemyDictionaryInfo userEnemy in SingletonMonoBehaviour<GameManager>.Instance.UserEnemyDictionary.UserEnemyDictionaryList)
             {
                 // EnemyID starts at 1 and the button array at 0, so ID 1 maps to button[0]. The
@@ -89,13 +88,13 @@ public class EnemyBookController : MonoBehaviour
                 int index = userEnemy.EnemyID - 1;
 
                 button[index].SetButton(index);
-                button[index].SetButtonName(Enemy.Instance.GetEnemy(userEnemy.EnemyID).Name);
+                button[index].SetButtonName(Master.Enemy.Instance.GetEnemy(userEnemy.EnemyID).Name);
                 button[index].SetCallback(OnPushModalEnemyBook);
             }
         }
         else
         {
-            compRateText.SetRate(Enemy.Instance.GetEnemyList.Count, 0);
+            compRateText.SetRate(Master.Enemy.Instance.GetEnemyList.Count, 0);
         }
     }
 
@@ -178,7 +177,7 @@ public class EnemyBookController : MonoBehaviour
         comp.SetCanvas(mainCamera);
         comp.SetName(button[id].GetButtonName());
         // id is the button index, so adding 1 gives back the EnemyID.
-        comp.SetFraverText(Enemy.Instance.GetEnemy(id + 1).Profile);
+        comp.SetFraverText(Master.Enemy.Instance.GetEnemy(id + 1).Profile);
         comp.SetKillNumText(SingletonMonoBehaviour<GameManager>.Instance.UserEnemyDictionary.GetUserEnemyDictionaryInfo(id + 1).PopTimes);
         comp.SetImage(button[id].GetSprite());
         comp.CheckRarity(button[id].Rarity);

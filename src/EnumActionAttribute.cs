@@ -1,6 +1,6 @@
 using UnityEngine;
 
-[System.AttributeUsage(System.AttributeTargets.Field)]
+[System.AttributeUsage(System.AttributeTargets.Field | System.AttributeTargets.Method)]
 public class EnumActionAttribute : PropertyAttribute
 {
 	public System.Type enumType;

@@ -1,11 +1,7 @@
 using DG.Tweening;
 using Master;
 using AC.Player;
-using AC.PlayerAnime;
-using AC.Stage;
 using TALLENEX.Prefs;
-using AC.Effect;
-using AC.Tween;
 using TALLENEX.Novel;
 using UnityEngine;
 using UnityEngine.UI;

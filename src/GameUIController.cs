@@ -5,7 +5,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using TALLENEX.Miko;
-using Wani;
 using Master;
 
 public class GameUIController : MonoBehaviour

@@ -1,13 +1,12 @@
 using System.Text;
 using System.Collections.Generic;
 using UnityEngine;
-using AC.Button;
 using TALLENEX.Color;
 using TALLENEX.Kanji;
 using TALLENEX.Novel;
 using TALLENEX.Prefs;
 using Master;
-using Master.Novel;
+using static Master.Novel;
 using UnityEngine.UI;
 using DG.Tweening;
 

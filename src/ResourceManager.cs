@@ -3,23 +3,23 @@ using UnityEngine.UI;
 
 public class ResourceManager
 {
-	public const string RESOURCE_URL = "http://cdn.example/g2-pj18-b-resource/";
+	public static readonly string RESOURCE_URL = System.Environment.GetEnvironmentVariable("GAME_RESOURCE_URL") ?? "http://cdn.example/g2-pj18-b-resource/";
 	public const string RESOURCE_NAME = "Assets/";
 	public const string IOS_PATH = "iOS/";
 	public const string ANDROID_PATH = "Android/";
-	public const string BASE_URL = RESOURCE_URL + RESOURCE_NAME + ANDROID_PATH;
+	public static readonly string BASE_URL = RESOURCE_URL + RESOURCE_NAME + ANDROID_PATH;
 
 	//サウンドアセットバンドル情報
 	#region Sound
 	public class Sound
 	{
 		public const string END_NAME = "Sounds/";
-		public const string SOUND_BACE_URL = BASE_URL + END_NAME;
+		public static readonly string SOUND_BACE_URL = BASE_URL + END_NAME;
 		#region PlayScene
 		public class GameMain
 		{
 			public const string END_NAME = "GameMain/";
-			public const string SOUND_GAMESCENE_URL = SOUND_BACE_URL + END_NAME;
+			public static readonly string SOUND_GAMESCENE_URL = SOUND_BACE_URL + END_NAME;
 
 			public const string MANIFEST_NAME = "mainifest_";
 			public const string BUNDLE_BGM_NAME = "bundle_";
@@ -32,7 +32,7 @@ public class ResourceManager
 		public class Menu
 		{
 			public const string END_NAME = "Menu/";
-			public const string SOUND_GAMESCENE_URL = SOUND_BACE_URL + END_NAME;
+			public static readonly string SOUND_GAMESCENE_URL = SOUND_BACE_URL + END_NAME;
 
 			public const string MANIFEST_NAME = "mainifest_";
 			public const string BUNDLE_BGM_NAME = "bundle_";

@@ -4,7 +4,7 @@
 public enum ShikigamiType
 {
     NONE,
-    FOX,
-    CARP,
-    TIGER
+    SHIKIGAMI_FOX,
+    SHIKIGAMI_CARP,
+    SHIKIGAMI_TIGER
 }

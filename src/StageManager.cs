@@ -9,6 +9,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
     /// check.
     /// </summary>
     public const int BOSS_STAGE_NUMBER = 500;
+    public static class StageType { public const int ENDLESS = 20; }  // エンドレスモードのステージID
     /// <summary>
     /// 接敵時に与えるダメージ数
     /// </summary>

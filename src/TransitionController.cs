@@ -9,7 +9,6 @@ using DG.Tweening;
 using UnityEngine.SceneManagement;
 
 using TALLENEX;
-using AC.Utility;
 
 public class TransitionController : MonoBehaviour
 {

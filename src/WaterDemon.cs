@@ -129,7 +129,7 @@ public class WaterDemon : Boss
 	{
 		this._psCharge.Stop();
 		this._psCharge.Clear();
-		this.FlinchCollision.SetActive(false);
+		FlinchCollision.SetActive(false);
 		this._transitionChargeTime = Time.timeSinceLevelLoad + this._bossInfo.TransitionChageTime;
 		this._isCharge = false;
 		this._currentTime = 0f;
@@ -146,7 +146,7 @@ public class WaterDemon : Boss
 		}
 		this._psCharge.Play();
 		this._isCharge = true;
-		this.FlinchCollision.SetActive(true);
+		FlinchCollision.SetActive(true);
 	}
 
 	private void StartAttack()
@@ -199,13 +199,13 @@ public class WaterDemon : Boss
 
 	private void StartFlinch()
 	{
-		this.FlinchCollision.SetActive(true);
+		FlinchCollision.SetActive(true);
 		this._animator.SetTrigger("Flinch");
 	}
 
 	private void ExitFlinch()
 	{
-		this.FlinchCollision.SetActive(false);
+		FlinchCollision.SetActive(false);
 		this._animator.SetBool("Difence", false);
 		this._currentWeakCount = 0;
 	}
@@ -225,7 +225,7 @@ public class WaterDemon : Boss
 		}
 		SingletonMonoBehaviour<GameController>.Instance.AddScore(this._status.Exp);
 		SingletonMonoBehaviour<GameController>.Instance.gameScore.AddEnemyDethCount(this._bossInfo.EnemyID);
-		this.FlinchCollision.DeleteArrow();
+		FlinchCollision.DeleteArrow();
 		this._weakPoint.DeleteArrow();
 		this._status.HpIndeicate.SetColor(TALLENEX.Color.ACColor.transparent);
 	}

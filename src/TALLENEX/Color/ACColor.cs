@@ -29,7 +29,7 @@ namespace TALLENEX.Color
 		/// <summary>
 		/// 同じRGBで透明色取得
 		/// </summary>
-		public static Color GetTransparent( Color color )
+		public static Color GetTransparent( this Color color )
 		{
 			return new Color( color.r, color.g, color.b, 0f );
 		}
@@ -45,7 +45,7 @@ namespace TALLENEX.Color
 		/// <summary>
 		/// 同じRGBで半透明色取得
 		/// </summary>
-		public static Color GetHalfTransparent( Color color )
+		public static Color GetHalfTransparent( this Color color )
 		{
 			return new Color( color.r, color.g, color.b, 0.5f );
 		}
@@ -53,7 +53,7 @@ namespace TALLENEX.Color
 		/// <summary>
 		/// 同じRGBで好きな不透明度を指定した色取得
 		/// </summary>
-		public static Color GetSelfColor( Color color, float alpha )
+		public static Color GetSelfColor( this Color color, float alpha )
 		{
 			return new Color( color.r, color.g, color.b, alpha );
 		}

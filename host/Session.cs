@@ -1,0 +1,138 @@
+// One run of the game: the frame loop paced by the wall clock and the standard-input commands
+// (wait, call, click, type, touch, screen, #).
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public class Session
+    {
+        const float FrameTime = 1f / 60f;
+        readonly TextWriter output;
+        readonly Stopwatch clock = new Stopwatch();
+        double frameDue;
+
+        public Session(TextWriter output)
+        {
+            this.output = output;
+        }
+
+        /// <summary>Builds the splash scene with the persistent objects.</summary>
+        public void Boot()
+        {
+            Engine.Reset();
+            Engine.Log = message => output.WriteLine(message);
+            Scenes.Register();
+            Engine.StartScene(Scenes.Splash);
+            clock.Start();
+        }
+
+        /// <summary>Runs frames for the given seconds of wall clock, 60 a second.</summary>
+        public void Wait(double seconds)
+        {
+            double end = clock.Elapsed.TotalSeconds + seconds;
+            while (clock.Elapsed.TotalSeconds < end)
+            {
+                double now = clock.Elapsed.TotalSeconds;
+                if (now < frameDue)
+                {
+                    Thread.Sleep(TimeSpan.FromSeconds(Math.Min(frameDue - now, end - now)));
+                    continue;
+                }
+                frameDue = Math.Max(frameDue + FrameTime, now);
+                Engine.Frame(FrameTime);
+            }
+        }
+
+        public void Quit()
+        {
+            Engine.Quit();
+            output.Flush();
+        }
+
+        public void Execute(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return;
+            var parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            try
+            {
+                switch (parts[0])
+                {
+                    case "wait":
+                        Wait(double.Parse(parts[1], CultureInfo.InvariantCulture));
+                        break;
+                    case "call":
+                        var dot = parts[1].LastIndexOf('.');
+                        Engine.CallOnActive(parts[1].Substring(0, dot), parts[1].Substring(dot + 1), parts.Skip(2).ToArray());
+                        break;
+                    case "click":
+                        Find<Button>(parts[1]).Press();
+                        break;
+                    case "type":
+                        Find<InputField>(parts[1]).text = line.Substring(line.IndexOf(parts[1], 4) + parts[1].Length).Trim();
+                        break;
+                    case "touch":
+                        var phase = parts[1] == "began" ? TouchPhase.Began : parts[1] == "moved" ? TouchPhase.Moved : TouchPhase.Ended;
+                        Input.FeedTouch(phase, float.Parse(parts[2], CultureInfo.InvariantCulture), float.Parse(parts[3], CultureInfo.InvariantCulture));
+                        break;
+                    case "screen":
+                        output.Write(Screenshot());
+                        break;
+                    default:
+                        output.WriteLine("unknown command: " + line);
+                        break;
+                }
+            }
+            catch (Exception e)
+            {
+                output.WriteLine("command failed: " + line + ": " + (e.InnerException ?? e).Message);
+            }
+        }
+
+        static T Find<T>(string name) where T : Component
+        {
+            var found = UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.name == name && c.gameObject.activeInHierarchy);
+            if (found == null) throw new InvalidOperationException("no active " + typeof(T).Name + " named " + name);
+            return found;
+        }
+
+        /// <summary>The text view of the screen: the active objects, each Text's content and each Image's sprite.</summary>
+        public static string Screenshot()
+        {
+            var text = new StringBuilder();
+            text.AppendLine("== screen: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            foreach (var root in Engine.Roots)
+            {
+                Describe(root.transform, 0, text);
+            }
+            text.AppendLine("== end of screen");
+            return text.ToString();
+        }
+
+        static void Describe(Transform transform, int depth, StringBuilder text)
+        {
+            var go = transform.gameObject;
+            if (!go.activeSelf || (go.hideFlags & HideFlags.HideInHierarchy) != 0) return;
+            text.Append(new string(' ', depth * 2)).Append(go.name);
+            var names = go.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name).ToArray();
+            if (names.Length > 0) text.Append(" [").Append(string.Join(", ", names)).Append(']');
+            var label = go.GetComponent<Text>();
+            if (label != null && !string.IsNullOrEmpty(label.text)) text.Append(" text=\"").Append(label.text.Replace("\n", "\\n")).Append('"');
+            var image = go.GetComponent<Image>();
+            if (image != null && image.sprite != null) text.Append(" sprite=").Append(image.sprite.name);
+            text.AppendLine();
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                Describe(transform.GetChild(i), depth + 1, text);
+            }
+        }
+    }
+}

@@ -1,0 +1,79 @@
+// Stand-in for UnityEngine's AudioClip and AudioSource. No sound is made: a source plays its clip for
+// the clip's length (or forever with loop), one-shots for theirs, and isPlaying tells whether any of
+// them is still going.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>Sound data is not here: a clip is a name and a length (1 s for placeholders).</summary>
+    public sealed class AudioClip : Object
+    {
+        internal AudioClip(float length) { this.length = length; }
+        private AudioClip() : this(1f) { }
+
+        public float length { get; }
+        public int channels => 1;
+        public int frequency => 44100;
+        public int samples => (int)(length * frequency);
+    }
+
+    public sealed class AudioSource : Behaviour, IEngineTick, IStandInClone
+    {
+        float m_Volume = 1f, m_Pitch = 1f, m_Time;
+        bool m_Playing, m_Paused;
+        List<float> m_OneShots = new List<float>();
+
+        public AudioClip clip { get; set; }
+        public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
+        public float pitch { get => m_Pitch; set => m_Pitch = value; }
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public float time { get => m_Time; set => m_Time = value; }
+
+        public bool isPlaying => !m_Paused && (m_Playing || m_OneShots.Count > 0);
+
+        /// <summary>Starts the clip from the beginning (resumes it when paused); nothing without a clip.</summary>
+        public void Play()
+        {
+            if (clip == null) return;
+            if (!(m_Paused && m_Playing)) m_Time = 0;
+            m_Playing = true;
+            m_Paused = false;
+        }
+
+        public void Stop()
+        {
+            m_Playing = m_Paused = false;
+            m_Time = 0;
+            m_OneShots.Clear();
+        }
+
+        public void Pause() { if (isPlaying) m_Paused = true; }
+        public void UnPause() => m_Paused = false;
+
+        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
+
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+            if (clip == null) return;
+            m_OneShots.Add(clip.length);
+            m_Paused = false;
+        }
+
+        void IEngineTick.EngineTick(float deltaTime)
+        {
+            if (m_Paused) return;
+            float step = deltaTime * Mathf.Abs(m_Pitch);
+            for (int i = m_OneShots.Count - 1; i >= 0; i--)
+                if ((m_OneShots[i] -= step) <= 0) m_OneShots.RemoveAt(i);
+            if (!m_Playing) return;
+            m_Time += step;
+            float length = clip != null ? clip.length : 0f;
+            if (m_Time < length) return;
+            if (loop && length > 0) m_Time %= length;
+            else { m_Playing = false; m_Time = 0; }
+        }
+
+        void IStandInClone.OnCloned() => m_OneShots = new List<float>();
+    }
+}

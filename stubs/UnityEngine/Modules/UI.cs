@@ -1,0 +1,350 @@
+// Stand-in for uGUI (UnityEngine.UI) and its Canvas and CanvasGroup: the components keep the state the
+// scripts set and read (colours, sprites, text, values, interactable); Graphic and Text build their
+// meshes as uGUI does (StandInPopulateMesh runs that on demand, since nothing is drawn); Button.Press is
+// the host's click.
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public sealed class Canvas : Behaviour
+    {
+        public Camera worldCamera { get; set; }
+        public int sortingOrder { get; set; }
+        public bool overrideSorting { get; set; }
+        public float scaleFactor { get; set; } = 1f;
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        float m_Alpha = 1f;
+        public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class VertexHelper : System.IDisposable
+    {
+        readonly List<UIVertex> m_Verts = new List<UIVertex>();
+        readonly List<int> m_Indices = new List<int>();
+
+        public int currentVertCount => m_Verts.Count;
+        public int currentIndexCount => m_Indices.Count;
+
+        public void Clear() { m_Verts.Clear(); m_Indices.Clear(); }
+        public void AddVert(UIVertex v) => m_Verts.Add(v);
+        public void AddVert(Vector3 position, Color color, Vector2 uv0) =>
+            m_Verts.Add(new UIVertex { position = position, normal = new Vector3(0, 0, -1), color = color, uv0 = uv0 });
+        public void AddTriangle(int idx0, int idx1, int idx2) { m_Indices.Add(idx0); m_Indices.Add(idx1); m_Indices.Add(idx2); }
+
+        public void AddUIVertexQuad(UIVertex[] verts)
+        {
+            int start = m_Verts.Count;
+            for (int i = 0; i < 4; i++) m_Verts.Add(verts[i]);
+            AddTriangle(start, start + 1, start + 2);
+            AddTriangle(start + 2, start + 3, start);
+        }
+
+        public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = m_Verts[i];
+        public void Dispose() => Clear();
+    }
+
+    public abstract class Graphic : UIBehaviour
+    {
+        Color m_Color = Color.white;
+        bool m_RaycastTarget = true;
+
+        public virtual Color color { get => m_Color; set => m_Color = value; }
+        public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
+        public RectTransform rectTransform => transform as RectTransform;
+
+        public Canvas canvas
+        {
+            get
+            {
+                for (var t = transform; t != null; t = t.parent)
+                {
+                    var c = t.GetComponent<Canvas>();
+                    if (c != null) return c;
+                }
+                return null;
+            }
+        }
+
+        public virtual void SetNativeSize() { }
+
+        /// <summary>No pixel-perfect canvas here: the point is returned as it is.</summary>
+        public Vector2 PixelAdjustPoint(Vector2 point) => point;
+
+        /// <summary>A quad over the rect in the graphic's colour.</summary>
+        protected virtual void OnPopulateMesh(VertexHelper vh)
+        {
+            var r = rectTransform != null ? rectTransform.rect : new Rect(0, 0, 0, 0);
+            vh.Clear();
+            vh.AddVert(new Vector3(r.xMin, r.yMin), color, new Vector2(0, 0));
+            vh.AddVert(new Vector3(r.xMin, r.yMax), color, new Vector2(0, 1));
+            vh.AddVert(new Vector3(r.xMax, r.yMax), color, new Vector2(1, 1));
+            vh.AddVert(new Vector3(r.xMax, r.yMin), color, new Vector2(1, 0));
+            vh.AddTriangle(0, 1, 2);
+            vh.AddTriangle(2, 3, 0);
+        }
+
+        /// <summary>Stand-in: builds the mesh as a canvas rebuild would (nothing draws it).</summary>
+        public void StandInPopulateMesh(VertexHelper vh) => OnPopulateMesh(vh);
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+        public bool maskable { get; set; } = true;
+    }
+
+    public class Image : MaskableGraphic
+    {
+        Sprite m_Sprite;
+        float m_FillAmount = 1f;
+
+        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
+        public bool preserveAspect { get; set; }
+
+        /// <summary>The sprite's size in pixels (at the canvas's 100 reference pixels per unit).</summary>
+        public override void SetNativeSize()
+        {
+            if (m_Sprite == null || rectTransform == null) return;
+            float k = 100f / m_Sprite.pixelsPerUnit;
+            rectTransform.sizeDelta = new Vector2(m_Sprite.rect.width * k, m_Sprite.rect.height * k);
+        }
+    }
+
+    public class Text : MaskableGraphic, IStandInClone
+    {
+        static Font s_DefaultFont;
+
+        protected string m_Text = "";
+        protected bool m_DisableFontTextureRebuiltCallback;
+        Font m_Font = DefaultFont();
+        int m_FontSize = 14;
+        float m_LineSpacing = 1f;
+        bool m_RichText = true;
+        FontStyle m_FontStyle;
+        TextAnchor m_Alignment = TextAnchor.UpperLeft;
+        HorizontalWrapMode m_HorizontalOverflow = HorizontalWrapMode.Wrap;
+        VerticalWrapMode m_VerticalOverflow = VerticalWrapMode.Truncate;
+        TextGenerator m_TextCache;
+
+        static Font DefaultFont() => s_DefaultFont ??= new Font("Arial");
+
+        public virtual string text
+        {
+            get => m_Text;
+            set => m_Text = value ?? "";
+        }
+
+        public Font font { get => m_Font; set => m_Font = value; }
+        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
+        public float lineSpacing { get => m_LineSpacing; set => m_LineSpacing = value; }
+        public bool supportRichText { get => m_RichText; set => m_RichText = value; }
+        public FontStyle fontStyle { get => m_FontStyle; set => m_FontStyle = value; }
+        public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
+        public HorizontalWrapMode horizontalOverflow { get => m_HorizontalOverflow; set => m_HorizontalOverflow = value; }
+        public VerticalWrapMode verticalOverflow { get => m_VerticalOverflow; set => m_VerticalOverflow = value; }
+
+        public TextGenerator cachedTextGenerator => m_TextCache ??= new TextGenerator();
+
+        /// <summary>Pixels per unit of the canvas (its scale factor; 1 without a canvas).</summary>
+        public float pixelsPerUnit
+        {
+            get
+            {
+                var c = canvas;
+                return c != null && c.scaleFactor > 0 ? c.scaleFactor : 1f;
+            }
+        }
+
+        public TextGenerationSettings GetGenerationSettings(Vector2 extents) => new TextGenerationSettings
+        {
+            font = m_Font,
+            color = color,
+            fontSize = m_FontSize,
+            lineSpacing = m_LineSpacing,
+            richText = m_RichText,
+            scaleFactor = pixelsPerUnit,
+            fontStyle = m_FontStyle,
+            textAnchor = m_Alignment,
+            verticalOverflow = m_VerticalOverflow,
+            horizontalOverflow = m_HorizontalOverflow,
+            generationExtents = extents,
+            pivot = rectTransform != null ? rectTransform.pivot : new Vector2(0.5f, 0.5f),
+        };
+
+        public static Vector2 GetTextAnchorPivot(TextAnchor anchor) => TextGenerator.AnchorPivot(anchor);
+
+        /// <summary>One quad per character from the generator, in units, as uGUI's Text does.</summary>
+        protected override void OnPopulateMesh(VertexHelper toFill)
+        {
+            if (font == null) return;
+            m_DisableFontTextureRebuiltCallback = true;
+            Rect inputRect = rectTransform.rect;
+            cachedTextGenerator.Populate(text, GetGenerationSettings(inputRect.size));
+            Vector2 pivot = GetTextAnchorPivot(alignment);
+            var refPoint = new Vector2(pivot.x == 1 ? inputRect.xMax : inputRect.xMin, pivot.y == 0 ? inputRect.yMin : inputRect.yMax);
+            Vector2 offset = PixelAdjustPoint(refPoint) - refPoint;
+            IList<UIVertex> verts = cachedTextGenerator.verts;
+            float unitsPerPixel = 1 / pixelsPerUnit;
+            int vertCount = verts.Count - 4;
+            var quad = new UIVertex[4];
+            toFill.Clear();
+            for (int i = 0; i < vertCount; ++i)
+            {
+                int q = i & 3;
+                quad[q] = verts[i];
+                quad[q].position *= unitsPerPixel;
+                quad[q].position.x += offset.x;
+                quad[q].position.y += offset.y;
+                if (q == 3) toFill.AddUIVertexQuad(quad);
+            }
+            m_DisableFontTextureRebuiltCallback = false;
+        }
+
+        void IStandInClone.OnCloned() => m_TextCache = null;
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        bool m_Interactable = true;
+
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+
+        /// <summary>interactable, and no CanvasGroup above (up to one that ignores its parents) turns interaction off.</summary>
+        public virtual bool IsInteractable()
+        {
+            if (!m_Interactable) return false;
+            for (var t = transform; t != null; t = t.parent)
+            {
+                bool stop = false;
+                foreach (var g in t.GetComponents<CanvasGroup>())
+                {
+                    if (!g.enabled) continue;
+                    if (!g.interactable) return false;
+                    stop |= g.ignoreParentGroups;
+                }
+                if (stop) break;
+            }
+            return true;
+        }
+    }
+
+    public class Button : Selectable, IStandInClone
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+
+        ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+
+        /// <summary>Stand-in for a tap on the button (the host's click): runs the onClick listeners if the
+        /// button is active, enabled and interactable; returns whether it did.</summary>
+        public bool Press()
+        {
+            if (!IsActive() || !IsInteractable()) return false;
+            m_OnClick.Invoke();
+            return true;
+        }
+
+        // Listeners added by code are not copied by Instantiate, as in Unity.
+        void IStandInClone.OnCloned() => m_OnClick = new ButtonClickedEvent();
+    }
+
+    public class Slider : Selectable, IStandInClone
+    {
+        public class SliderEvent : UnityEvent<float> { }
+
+        float m_MinValue, m_MaxValue = 1f, m_Value;
+        bool m_WholeNumbers;
+        SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, false); } }
+        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, false); } }
+        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, false); } }
+
+        /// <summary>Clamped to min..max (rounded with wholeNumbers); a change calls onValueChanged.</summary>
+        public float value { get => m_Value; set => Set(value, true); }
+
+        public float normalizedValue
+        {
+            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0 : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value);
+            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
+        }
+
+        void Set(float input, bool sendCallback)
+        {
+            float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
+            if (m_WholeNumbers) v = Mathf.Round(v);
+            if (m_Value == v) return;
+            m_Value = v;
+            if (sendCallback) m_OnValueChanged.Invoke(v);
+        }
+
+        void IStandInClone.OnCloned() => m_OnValueChanged = new SliderEvent();
+    }
+
+    public class Scrollbar : Selectable
+    {
+        float m_Value, m_Size = 0.2f;
+
+        public float value { get => m_Value; set => m_Value = Mathf.Clamp01(value); }
+        public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
+    }
+
+    public class Dropdown : Selectable, IStandInClone
+    {
+        public class OptionData
+        {
+            public OptionData() { }
+            public OptionData(string text) { this.text = text; }
+            public string text { get; set; }
+            public Sprite image { get; set; }
+        }
+
+        List<OptionData> m_Options = new List<OptionData>();
+        int m_Value;
+
+        public List<OptionData> options { get => m_Options; set => m_Options = value ?? new List<OptionData>(); }
+
+        /// <summary>The selected option's index, kept within the options (unchanged while there are none).</summary>
+        public int value
+        {
+            get => m_Value;
+            set
+            {
+                if (m_Options.Count == 0) return;
+                m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
+            }
+        }
+
+        public void AddOptions(List<string> options) { foreach (var s in options) m_Options.Add(new OptionData(s)); }
+        public void AddOptions(List<OptionData> options) => m_Options.AddRange(options);
+        public void ClearOptions() { m_Options.Clear(); m_Value = 0; }
+
+        void IStandInClone.OnCloned() => m_Options = new List<OptionData>(m_Options);
+    }
+
+    public class InputField : Selectable
+    {
+        string m_Text = "";
+        public string text { get => m_Text; set => m_Text = value ?? ""; }
+        public int characterLimit { get; set; }
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public float matchWidthOrHeight { get; set; }
+        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
+    }
+}
