@@ -1,5 +1,5 @@
 // One run of the game: the frame loop paced by the wall clock and the standard-input commands
-// (wait, call, click, type, touch, screen, #).
+// (wait, call, click, type, slide, touch, screen, #).
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -29,6 +29,7 @@ namespace Host
         {
             Engine.Reset();
             Engine.Log = message => output.WriteLine(message);
+            Screen.SetResolution(1920, 1080, true);
             Scenes.Register();
             Engine.StartScene(Scenes.Splash);
             clock.Start();
@@ -78,6 +79,9 @@ namespace Host
                         break;
                     case "type":
                         Find<InputField>(parts[1]).text = line.Substring(line.IndexOf(parts[1], 4) + parts[1].Length).Trim();
+                        break;
+                    case "slide":
+                        Find<Slider>(parts[1]).value = float.Parse(parts[2], CultureInfo.InvariantCulture);
                         break;
                     case "touch":
                         var phase = parts[1] == "began" ? TouchPhase.Began : parts[1] == "moved" ? TouchPhase.Moved : TouchPhase.Ended;

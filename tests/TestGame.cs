@@ -1,6 +1,10 @@
-// Runs the game in-process as the host does, on a fresh data folder, and keeps what it printed.
+// Runs the game in-process as the host does, on a fresh data folder, with the server stand-in
+// started once for the whole test run, and keeps what the game printed.
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using Host;
 using Xunit;
 
@@ -10,15 +14,28 @@ namespace Tests
 {
     public sealed class TestGame : IDisposable
     {
+        public static readonly int Port = FreePort();
+        public static readonly string ApiUrl = "http://127.0.0.1:" + Port + "/";
+        static IDisposable server;
+
         public readonly StringWriter Output = new StringWriter();
         public readonly Session Session;
         public readonly string DataPath;
 
+        static TestGame()
+        {
+            Environment.SetEnvironmentVariable("GAME_API_URL", ApiUrl);
+            Environment.SetEnvironmentVariable("GAME_RESOURCE_URL", ApiUrl + "cdn/");
+            server = ServerHost.Start(Port, Path.Combine(AppContext.BaseDirectory, "data"));
+        }
+
+        /// <summary>A new game; given a data folder of an earlier game, it starts again on that data.</summary>
         public TestGame(string dataPath = null)
         {
             DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataPath);
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
+            ForgetSavedData();
             Session = new Session(Output);
             Session.Boot();
         }
@@ -31,9 +48,39 @@ namespace Tests
             return Output.ToString().Substring(start);
         }
 
+        /// <summary>From the splash to the menu as a new user: the terms, then the login.</summary>
+        public string ToMenu()
+        {
+            return Run("wait 5", "call TitleController.TapStart", "wait 1", "call ModalContract.Callback", "wait 3");
+        }
+
         public void Dispose()
         {
             Session.Quit();
+        }
+
+        /// <summary>Each run of the program reads its saved data afresh: drop what an earlier game in this process loaded.</summary>
+        static void ForgetSavedData()
+        {
+            foreach (var type in typeof(UserAuth).Assembly.GetTypes())
+            {
+                for (var t = type.BaseType; t != null; t = t.BaseType)
+                {
+                    if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(SavableSingletonBase<>) && !type.IsAbstract)
+                    {
+                        t.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                    }
+                }
+            }
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
     }
 }
