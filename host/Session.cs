@@ -44,7 +44,7 @@ namespace Host
                 double now = clock.Elapsed.TotalSeconds;
                 if (now < frameDue)
                 {
-                    Thread.Sleep(TimeSpan.FromSeconds(Math.Min(frameDue - now, end - now)));
+                    Thread.Sleep(TimeSpan.FromSeconds(Math.Max(0, Math.Min(frameDue - now, end - now))));
                     continue;
                 }
                 frameDue = Math.Max(frameDue + FrameTime, now);

@@ -120,7 +120,7 @@ public class MenuController : SingletonMonoBehaviour<MenuController>
             // the starting slot count, so at least one slot is always left unfilled.
             for (int i = 0; i < enemyNum; i++)
             {
-                int enemyTexNumber = userEnemyDictionaryList[Random.Range(1, userEnemyDictionaryList.Count)].EnemyID;
+                int enemyTexNumber = userEnemyDictionaryList[Random.Range(0, userEnemyDictionaryList.Count)].EnemyID;
                 int enemyPosNum = Random.Range(0, enemyList.Count);
                 // EnemyID is 1-based against enemyImage, so ID 1 maps to enemyImage[0].
                 Sprite sprite = enemyImage[enemyTexNumber - 1];

@@ -288,7 +288,22 @@ namespace UnityEngine.UI
             if (m_WholeNumbers) v = Mathf.Round(v);
             if (m_Value == v) return;
             m_Value = v;
-            if (sendCallback) m_OnValueChanged.Invoke(v);
+            if (!sendCallback) return;
+            m_OnValueChanged.Invoke(v);
+            if (m_PersistentTarget == null) return;
+            try { m_PersistentTarget.GetType().GetMethod(m_PersistentMethod, new[] { typeof(float) }).Invoke(m_PersistentTarget, new object[] { v }); }
+            catch (System.Exception e) { Debug.LogException(e.InnerException ?? e); }
+        }
+
+        // Stand-in for a listener wired in the inspector: target's method(float) gets each change; the
+        // target is an Object field, so Instantiate points it at the copy.
+        MonoBehaviour m_PersistentTarget;
+        string m_PersistentMethod;
+
+        public void AddPersistentListener(MonoBehaviour target, string method)
+        {
+            m_PersistentTarget = target;
+            m_PersistentMethod = method;
         }
 
         void IStandInClone.OnCloned() => m_OnValueChanged = new SliderEvent();
