@@ -395,6 +395,7 @@ public class Enemy : MonoBehaviour
     void MoveStart()
     {
         SetSpriteColor(Color.white); // 灰色にしていたらもどす
+        _charachterCollider.enabled = true;
         if (!this.gameObject.CompareTag("Enemy")) this.gameObject.tag = "Enemy";
         if (_animator.enabled) return;
         ReStartAnimation();

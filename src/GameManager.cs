@@ -29,6 +29,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     /// シーン遷移中か（遷移の二重呼び出し防止）
     /// </summary>
     private bool isFade = false;
+    private string fadeScene;
 
     private int stageId;
     private int difficultyId;
@@ -168,14 +169,16 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     /// </summary>
     public void LoadScene(SceneName name)
     {
-        if (isFade)
+        // 遷移先のシーンに着いていれば次の遷移を受け付ける（遷移の完了より先に新しいシーンの Start から呼ばれる場合）
+        if (isFade && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != fadeScene)
         {
             return;
         }
         isFade = true;
-        TransitionController.Transition(sceneNames[name], () =>
+        var scene = fadeScene = sceneNames[name];
+        TransitionController.Transition(scene, () =>
         {
-            isFade = false;
+            if (fadeScene == scene) isFade = false;
         });
     }
 
