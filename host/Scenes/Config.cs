@@ -9,9 +9,6 @@ namespace Host
     {
         static partial void RegisterConfig()
         {
-            Engine.ResourceLists["Sounds/Common/BGM"] = new[] { "BGM_scene_Title", "BGM_scene_Menu_Config" };
-            Engine.ResourceLists["Sounds/Common/SE"] = new[] { "SE_ui_tap", "SE_title_tap", "SE_decision_button", "SE_cancel_button" };
-            Engine.ResourceLists["Sounds/Common/Voice"] = new[] { "Voice_miko_start", "Voice_miko_result" };
             prefabSetups["Prefabs/ModalAudioConfig"] = p =>
             {
                 var modal = p.GetComponent<ModalAudioConfig>();
