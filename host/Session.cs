@@ -1,5 +1,5 @@
 // One run of the game: the frame loop paced by the wall clock and the standard-input commands
-// (wait, call, click, type, slide, touch, screen, #).
+// (wait, call, click, type, slide, touch, pause, screen, #).
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -86,6 +86,9 @@ namespace Host
                     case "touch":
                         var phase = parts[1] == "began" ? TouchPhase.Began : parts[1] == "moved" ? TouchPhase.Moved : TouchPhase.Ended;
                         Input.FeedTouch(phase, float.Parse(parts[2], CultureInfo.InvariantCulture), float.Parse(parts[3], CultureInfo.InvariantCulture));
+                        break;
+                    case "pause":
+                        Engine.ApplicationPause(parts[1] == "on");
                         break;
                     case "screen":
                         output.Write(Screenshot());

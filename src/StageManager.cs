@@ -111,7 +111,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
         if (_endlessData != null)
         {
             //ウィーブ数を数え、一定数以上なら強さを上げる
-            if (_endlessData._currentWaveCount > _endlessData._master.UpInterval)
+            if (_endlessData._currentWaveCount >= _endlessData._master.UpInterval)
             {
                 //直近出たウィーブから多少の強さまで範囲を広げる
                 _endlessData._currentRange += _endlessData._master.RangeValue;

@@ -15,6 +15,14 @@ namespace Tests
             game.Run("wait 0.5");
         }
 
+        /// <summary>Runs frames until the screen shows what the server's answer leads to (at most 5 s), and returns it.</summary>
+        static string ScreenWhen(TestGame game, System.Func<string, bool> answered)
+        {
+            var screen = game.Run("wait 0.1", "screen");
+            for (int i = 0; i < 50 && !answered(screen); i++) screen = game.Run("wait 0.1", "screen");
+            return screen;
+        }
+
         static string Open(TestGame game)
         {
             return game.Run("call MenuController.OnPushCustomPlayer", "wait 2", "screen");
@@ -70,17 +78,19 @@ namespace Tests
             using var game = new TestGame();
             game.ToMenu();
             Open(game);
-            var renamed = game.Run("call CustomPlayerController.OnPushChangeUserName", "wait 0.5", "type inputField みこ",
-                "call ModalUserName.SaveText", "wait 1", "screen");
-            Assert.Contains("userName [Text] text=\"みこ\"", renamed);
+            const string newName = "userName [Text] text=\"みこ\"", tooShort = "errorMessage [Text] text=\"名前は1〜10文字で入力してください。\"",
+                ngWord = "errorMessage [Text] text=\"使用できない言葉が含まれています。\"";
+            game.Run("call CustomPlayerController.OnPushChangeUserName", "wait 0.5", "type inputField みこ", "call ModalUserName.SaveText");
+            var renamed = ScreenWhen(game, s => s.Contains(newName) && !s.Contains("ModalUserName"));
+            Assert.Contains(newName, renamed);
             Assert.DoesNotContain("ModalUserName", renamed);
 
-            var empty = game.Run("call CustomPlayerController.OnPushChangeUserName", "wait 0.5", "type inputField  ",
-                "call ModalUserName.SaveText", "wait 0.5", "screen");
-            Assert.Contains("errorMessage [Text] text=\"名前は1〜10文字で入力してください。\"", empty);
-            var refused = game.Run("call ModalUserName.OnValueChanged", "type inputField admin", "call ModalUserName.SaveText", "wait 0.5", "screen");
-            Assert.Contains("errorMessage [Text] text=\"使用できない言葉が含まれています。\"", refused);
-            Assert.Contains("userName [Text] text=\"みこ\"", refused);
+            game.Run("call CustomPlayerController.OnPushChangeUserName", "wait 0.5", "type inputField  ", "call ModalUserName.SaveText");
+            Assert.Contains(tooShort, ScreenWhen(game, s => s.Contains(tooShort)));
+            game.Run("call ModalUserName.OnValueChanged", "type inputField admin", "call ModalUserName.SaveText");
+            var refused = ScreenWhen(game, s => s.Contains(ngWord));
+            Assert.Contains(ngWord, refused);
+            Assert.Contains(newName, refused);
             Assert.Equal("みこ", GameManager.Instance.UserData.name);
         }
 

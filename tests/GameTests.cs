@@ -9,24 +9,24 @@ namespace Tests
 {
     public class GameTests
     {
-        /// <summary>In the menu with the first story and the training, operation and result tutorials read: the stage modal of map 1, difficulty 1.</summary>
-        static string OpenStage(TestGame game)
+        /// <summary>In the menu with the first story and the training, operation and result tutorials read: the stage modal of map 1 (or the given map button), difficulty 1.</summary>
+        internal static string OpenStage(TestGame game, int map = 0)
         {
             game.ToMenu();
             Api.CallNovelReadEndApi(200);
             Api.CallNovelReadEndApi(1);
             Api.CallNovelReadEndApi(2);
             Api.CallNovelReadEndApi(3);
-            return game.Run("wait 0.5", "call MenuController.OnPushStage 0", "wait 0.5", "screen");
+            return game.Run("wait 0.5", "call MenuController.OnPushStage " + map, "wait 0.5", "screen");
         }
 
-        static string StartStage(TestGame game) =>
-            game.Run("call ModalStage.SetStageDifficulty 0", "call ModalStage.OnPushStageStart", "wait 3", "screen");
+        internal static string StartStage(TestGame game, int difficulty = 0) =>
+            game.Run("call ModalStage.SetStageDifficulty " + difficulty, "call ModalStage.OnPushStageStart", "wait 3", "screen");
 
-        static GameState State => GameController.Instance.gameState.GetCurrentState();
+        internal static GameState State => GameController.Instance.gameState.GetCurrentState();
 
         /// <summary>A drag from the right of Miko back along the aim (gravity allowed for) toward target, held hold seconds.</summary>
-        static void Shoot(TestGame game, Vector2 target, float hold = 0.3f)
+        internal static void Shoot(TestGame game, Vector2 target, float hold = 0.3f)
         {
             Vector2 from = Miko.Instance.transform.position + new Vector3(1.5f, 1f);
             float dx = target.x - from.x, dy = target.y - from.y, angle = Mathf.Atan2(dy, dx);
@@ -85,7 +85,7 @@ namespace Tests
             using var game = new TestGame();
             OpenStage(game);
             StartStage(game);
-            game.Run("wait 4");
+            for (int i = 0; i < 50 && State != GameState.GAME_PLAYING; i++) game.Run("wait 0.1");
             Shoot(game, new Vector2(10, 0), 1.3f);
             Assert.Equal(1, GameController.Instance.gameScore.ArrowAttackCount);
             for (int k = 0; k < 90 && State == GameState.GAME_PLAYING; k++)
@@ -102,7 +102,8 @@ namespace Tests
             Assert.Equal(kills.Select((n, i) => n * (int)(Master.Enemy.Instance.GetEnemy(i + 1).Exp * 4.5f)).Sum(), GameController.Instance.totalScore);
             Assert.Contains("clearImage", game.Run("wait 1", "screen"));
 
-            var result = game.Run("call GameUIController.OnPushResult", "wait 8", "screen");
+            var result = game.Run("call GameUIController.OnPushResult", "wait 4", "screen");
+            for (int i = 0; i < 40 && !result.Contains("buttonObj"); i++) result = game.Run("wait 0.2", "screen");
             Assert.Equal(GameController.Instance.totalScore, GameController.Instance.gameUIController.ResultData.BaseScore);
             Assert.Contains("ModalResult", result);
             Assert.Contains("comment [Text] text=\"", result);

@@ -1,6 +1,7 @@
 // scene_LoadGame and scene_Game, and the stage modal that leads there. scene_Game: the controllers, the
 // UI, Miko with her arm and bow, the pools (arrows, enemies, damage numbers), the waves, the ground;
-// host-made prefab assets under "Game/" (an arrow, an enemy) that the pools clone; Miko's animator graph.
+// host-made prefab assets under "Game/" (an arrow, an enemy) that the pools clone; the blast of a bursting
+// enemy; Miko's animator graph.
 using System.Collections.Generic;
 using System.Linq;
 using TALLENEX.Miko;
@@ -44,6 +45,8 @@ namespace Host
             Engine.PrefabTypes["Game/DamageDisplay"] = "DamageDisplay";
             Engine.PrefabTypes["Prefabs/Smoke"] = "DestroyParticle";
             prefabSetups["Prefabs/Smoke"] = p => p.AddComponent<ParticleSystem>();
+            Engine.PrefabTypes["Prefabs/ExplosionEffect"] = "ExplosionEffectGenerate";
+            prefabSetups["Prefabs/Explosion"] = SetupExplosion;
             Engine.SetLength(typeof(ModalResult), "stampSprite", 4);
             prefabSetups["Prefabs/ModalResult"] = p =>
             {
@@ -240,7 +243,26 @@ namespace Host
             Set(entries[2], "_waitTime", 0.5f);
             Set(deaths[0], "_duration", 0.5f);
             Set(deaths[1], "_duration", 0.5f);
+            foreach (var (f, v) in new[] { ("_duration", 0.5f), ("_rotateSpeed", 0.05f), ("_angle", 6f), ("_Force", 25f), ("_deleteTime", 3f), ("_shotTime", 2f) })
+                Set(deaths[2], f, v);
             p.SetActive(false);
+        }
+
+        /// <summary>The blast of a bursting enemy: a growing trigger circle on its root, tag Explosion; it kills
+        /// the enemies it reaches.</summary>
+        static void SetupExplosion(GameObject p)
+        {
+            var explosion = p.GetComponent<Explosion>();
+            p.tag = "Explosion";
+            Set(explosion, "_collider2d", null, o => Drop((Component)o));
+            var circle = p.AddComponent<CircleCollider2D>();
+            circle.radius = 0.5f;
+            circle.isTrigger = true;
+            Set(explosion, "_collider2d", circle);
+            explosion._speed = 10;
+            explosion._range = 3;
+            explosion._damage = 1;
+            explosion._velocity = 5;
         }
 
         static void Prefab<T>(ComponentPool<T> pool, string path) where T : Component

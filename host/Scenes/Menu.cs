@@ -51,8 +51,8 @@ namespace Host
                 Set(b, "moveDistance", 300f);
                 Set(b, "button", null, x =>
                 {
-                    ((Button)x).interactable = false;
-                    ((Button)x).onClick.AddListener(() => menu.OnPushStage(id));
+                    ((Button)x).interactable = id == 5;
+                    ((Button)x).onClick.AddListener(() => { if (id == 5) menu.OnPushEndless(); else menu.OnPushStage(id); });
                 });
                 Set(b, "demon", null, x => ((Image)x).gameObject.SetActive(false));
                 Set(b, "clearMark", null, x => ((Image)x).gameObject.SetActive(false));

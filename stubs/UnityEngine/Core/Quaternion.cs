@@ -61,9 +61,10 @@ namespace UnityEngine
             if (d >= 1 - 1e-6f) return identity;
             if (d <= -1 + 1e-6f)
             {
-                var axis = Vector3.Cross(Vector3.right, f);
-                if (axis.sqrMagnitude < 1e-6f) axis = Vector3.Cross(Vector3.up, f);
-                return AngleAxis(180, axis);
+                // As Unity: about the axis across from and the basis vector least along it (right to left turns about y).
+                float ax = Math.Abs(f.x), ay = Math.Abs(f.y), az = Math.Abs(f.z);
+                var basis = ax < ay ? (ax < az ? Vector3.right : Vector3.forward) : (ay < az ? Vector3.up : Vector3.forward);
+                return AngleAxis(180, Vector3.Cross(f, basis));
             }
             var c = Vector3.Cross(f, t);
             return new Quaternion(c.x, c.y, c.z, 1 + d).normalized;
