@@ -80,7 +80,7 @@ namespace Tests
         }
     
         [Fact]
-        public void AStagePlayedToAClearScoresTheKillsShowsTheServersResultAndOpensTheNextStage()
+        public void AStagePlayedToAClearScoresTheKillsShowsTheServersResultOpensTheNextStageAndTheBookOpensTheKilledKinds()
         {
             using var game = new TestGame();
             OpenStage(game);
@@ -112,7 +112,14 @@ namespace Tests
             var menu = game.Run("call ModalResult.OnPushBack", "wait 3", "screen");
             Assert.Contains("[scene] scene_Menu", menu);
             Assert.Contains("難易度", menu);
-            Assert.Contains("difficultyButton[1]", game.Run("call ModalReward.DestroyModal", "wait 1", "call MenuController.OnPushStage 0", "wait 0.5", "screen"));
+            game.Run("call ModalReward.DestroyModal", "wait 1");
+
+            // The enemy book opens exactly the kinds killed in the stage.
+            var book = game.Run("call MenuController.OnPushEnemyBook", "wait 3.5", "screen");
+            var killed = kills.Select((n, i) => (n, id: i + 1)).Where(k => k.n > 0).ToArray();
+            Assert.Equal(killed.Length, book.Split("nameBase [Image]").Length - 1);
+            foreach (var k in killed) Assert.Contains("buttonName [Text] text=\"" + Master.Enemy.Instance.GetEnemy(k.id).Name + "\"", book);
+            Assert.Contains("difficultyButton[1]", game.Run("call EnemyBookController.OnPushBack", "wait 2.5", "call MenuController.OnPushStage 0", "wait 0.5", "screen"));
         }
 
         [Fact]
