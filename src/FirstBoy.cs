@@ -96,7 +96,7 @@ public class FirstBoy : Boss
                 enemy.Key.transform.position = _summonsPoint.position;
                 // Summon speed scales with stage difficulty, e.g. SpeedRate 1.5 gives (int)10.5 =
                 // 10.
-                enemy.Value.Initialize(info, (int)(7 * diffcultyinfo.SpeedRate), 0);
+                enemy.Value.Initialize(info, (int)(7 * diffcultyinfo.SpeedRate), 0, null, false);
                 _enemylist.Add(enemy.Value);
                 currentnum++;
                 yield return new WaitForSeconds(0.5f);

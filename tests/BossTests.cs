@@ -82,7 +82,7 @@ namespace Tests
             if (Boss.CurrentState == global::Boss.State.CHARGE)
             {
                 game.Run("call " + name + ".ReceiveAnimationStartCharge");
-                Until(game, global::Boss.State.SKILL, 5);
+                Until(game, Boss is Demon ? global::Boss.State.RUSH : global::Boss.State.SKILL, 5);
             }
             if (Boss.CurrentState == global::Boss.State.FUN) game.Run("call Braggart.ReceiveAnimationStartFun", "wait 4.2", "call Braggart.ReceiveAnimationExitFun");
             game.Run("call " + name + ".ReceiveAnimationSetState WAIT", "wait 0.05");
@@ -108,8 +108,8 @@ namespace Tests
             return game;
         }
 
-        /// <summary>Weak-point arrows lower the HP bar and flinch the boss within flinch_count + 1 hits; once dead and
-        /// its exit event called, the stage clears and the result shows.</summary>
+        /// <summary>Weak-point arrows (the boss settled in WAIT before each) lower the HP bar until it flinches; once dead
+        /// and its exit event called, the stage clears and the result shows.</summary>
         static void FlinchAndDefeat(TestGame game, string name)
         {
             int max = Hp;
@@ -132,7 +132,7 @@ namespace Tests
             (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
 
         [Fact]
-        public void WeakHitsPastTheFlinchCountFlinchTheFlinchZoneTakesArrowsAtOnePointTwoElseAHundredthAndBelowThirtyPercentTheChargeIsThePinchOne()
+        public void WeakHitsPastTheFlinchCountFlinchTheFlinchZoneTakesArrowsAtOnePointTwoElseAHundredthAndBelowThirtyPercentTheChargeIsThePinchOneWhoseSummonsGoWhenKilled()
         {
             using var game = BossStage(17, 4, 0);
             Enter(game, "FirstBoy");
@@ -179,6 +179,13 @@ namespace Tests
             game.Run("wait 0.05");
             Assert.Contains("PinchCharge", animator.GetSetTriggers());
             Assert.DoesNotContain("NormalCharge", animator.GetSetTriggers());
+            game.Run("call FirstBoy.ReceiveAnimationStartSkill", "wait 1.2");
+            var summons = Field<System.Collections.Generic.List<Enemy>>(boy, "_enemylist");
+            Assert.Equal(3, summons.Count);
+            for (int i = 0; i < 30 && summons.Any(e => e.State.GetCurrentState() == Enemy.EnemyState.ENTRY); i++) game.Run("wait 0.1");
+            foreach (var e in summons) e.TakeDamage(999);
+            Assert.DoesNotContain("No WaveController", game.Run("wait 3"));
+            Assert.All(summons, e => Assert.False(e.gameObject.activeSelf));
         }
 
         [Fact]
@@ -228,12 +235,38 @@ namespace Tests
             Assert.Equal(hp, Hp);
             Assert.Contains(Object.FindObjectsOfType<Arrow>(), a => a.IsFlip);
             game.Run("wait 3.5", "call Braggart.ReceiveAnimationExitFun", "call Braggart.ReceiveAnimationSetState WAIT");
-            Until(game, global::Boss.State.ATTACK, 5);
+            for (int i = 0; i < 50 && Boss.CurrentState != global::Boss.State.ATTACK; i++) { Settle(game, "Braggart"); game.Run("wait 0.1"); }
+            Assert.Equal(global::Boss.State.ATTACK, Boss.CurrentState);
             game.Run("call Braggart.ReceiveAnimationAttack", "wait 0.1");
             Assert.NotEmpty(Object.FindObjectsOfType<TenguItem>());
             game.Run("wait 3.5", "call Braggart.ReceiveAnimationSetState WAIT", "wait 0.1");
             Assert.True(Miko.Instance.hp < 3);
             FlinchAndDefeat(game, "Braggart");
+        }
+
+        [Fact]
+        public void TheMap5StagesBossesComeOneAfterTheOtherThenTheDemonsCloudAndSummonsComeItFlinchesAndItsDefeatClearsTheStage()
+        {
+            using var game = BossStage(17, 4, 0);
+            foreach (var (name, next) in new[] { ("FirstBoy", GameState.BOSS_NOMAL_APPEARANCE), ("WaterDemon", GameState.BOSS_APPEARANCE_UI) })
+            {
+                Enter(game, name);
+                Defeat(game, name);
+                Assert.Equal(next, State);
+            }
+            Assert.Contains("bossObj", game.Run("wait 0.5", "screen"));
+            game.Run("wait 4.5");
+            Enter(game, "Demon");
+            Until(game, global::Boss.State.ATTACK);
+            game.Run("call Demon.ReceiveAnimationAttack", "wait 0.1");
+            Assert.Contains(Object.FindObjectsOfType<Lightning>(), l => l.gameObject.activeInHierarchy);
+            game.Run("call Demon.ReceiveAnimationSetState WAIT", "wait 0.1");
+            Until(game, global::Boss.State.ATTACK);
+            game.Run("call Demon.ReceiveAnimationAttack", "wait 0.1");
+            Assert.Single(Field<System.Collections.Generic.List<Enemy>>(Boss, "_enemyList"));
+            game.Run("wait 2", "call Demon.ReceiveAnimationSetState WAIT");
+            Assert.True(Miko.Instance.hp < 3);
+            FlinchAndDefeat(game, "Demon");
         }
     }
 }
