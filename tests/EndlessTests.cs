@@ -25,7 +25,9 @@ namespace Tests
                 dataPath = first.DataPath;
             }
             var game = new TestGame(dataPath);
-            game.Run("wait 5", "call TitleController.TapStart", "wait 3", "call ModalReward.DestroyModal");
+            game.Run("wait 5", "call TitleController.TapStart");
+            Until(game, () => Object.FindObjectsOfType<ModalReward>().Length > 0);
+            game.Run("wait 0.5", "call ModalReward.DestroyModal");
             return game;
         }
 
@@ -34,6 +36,15 @@ namespace Tests
         {
             Until(game, () => Object.FindObjectsOfType<StageButton>().Any(b => b.name == "button[5]" && b.gameObject.activeInHierarchy));
             game.Run("click button", "wait 1");
+        }
+
+        /// <summary>From the endless result back to the menu, closing the reward modal if the run earned one.</summary>
+        static void BackToMenu(TestGame game)
+        {
+            game.Run("call ModalEndlessResult.OnPushBack");
+            Until(game, () => Object.FindObjectsOfType<MenuController>().Length > 0);
+            game.Run("wait 1.5");
+            if (Object.FindObjectsOfType<ModalReward>().Length > 0) game.Run("call ModalReward.DestroyModal", "wait 0.5");
         }
 
         static void Until(TestGame game, System.Func<bool> done, int seconds = 10)
@@ -102,7 +113,7 @@ namespace Tests
                 Assert.Contains("stampImage", result);
                 Assert.Contains("buttonObj", result);
 
-                a.Run("call ModalEndlessResult.OnPushBack", "wait 3", "call ModalReward.DestroyModal", "wait 0.5");
+                BackToMenu(a);
                 var (rows, user) = Ranking(a);
                 Assert.Contains(("あかね", scoreA, true), rows);
                 Assert.Equal(rows.Select(r => r.score).OrderByDescending(s => s), rows.Select(r => r.score));
@@ -123,7 +134,7 @@ namespace Tests
                 Assert.DoesNotContain("stampImage", result);
                 Assert.Equal(scoreB, GameManager.Instance.UserStage.GetUserStageScore(20));
 
-                b.Run("call ModalEndlessResult.OnPushBack", "wait 3", "call ModalReward.DestroyModal", "wait 0.5");
+                BackToMenu(b);
                 var (rows, user) = Ranking(b);
                 Assert.Equal(rows.Select(r => r.score).OrderByDescending(s => s), rows.Select(r => r.score));
                 int ia = rows.IndexOf(("あかね", scoreA, false)), ib = rows.IndexOf(("あおい", scoreB, true));

@@ -34,6 +34,7 @@ namespace Tests
             game.ToMenu();
             PlayStageOne(0, 3, 0, 0, 0, 0, 5);
             var book = game.Run("call MenuController.OnPushEnemyBook", "wait 3.5", "screen");
+            for (int i = 0; i < 20 && !book.Contains("Tutorial(Clone)"); i++) book = game.Run("wait 0.5", "screen");
             Assert.Contains("Tutorial(Clone)", book);
             Assert.Contains("text=\"16%\"", book);
             Assert.Equal(2, book.Split("nameBase [Image]").Length - 1);

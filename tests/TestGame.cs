@@ -51,7 +51,9 @@ namespace Tests
         /// <summary>From the splash to the menu as a new user: the terms, then the login.</summary>
         public string ToMenu()
         {
-            return Run("wait 5", "call TitleController.TapStart", "wait 1", "call ModalContract.Callback", "wait 3");
+            var output = Run("wait 5", "call TitleController.TapStart", "wait 1", "call ModalContract.Callback", "wait 2");
+            for (int i = 0; i < 40 && UnityEngine.Object.FindObjectsOfType<MenuController>().Length == 0; i++) output += Run("wait 0.25");
+            return output + Run("wait 1");
         }
 
         public void Dispose()
