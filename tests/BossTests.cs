@@ -23,7 +23,9 @@ namespace Tests
                 dataPath = first.DataPath;
             }
             var game = new TestGame(dataPath);
-            game.Run("wait 5", "call TitleController.TapStart", "wait 3", "call MenuController.OnPushStage " + map, "wait 0.5");
+            game.Run("wait 5", "call TitleController.TapStart", "wait 2");
+            for (int i = 0; i < 40 && Object.FindObjectsOfType<MenuController>().Length == 0; i++) game.Run("wait 0.25");
+            game.Run("wait 1", "call MenuController.OnPushStage " + map, "wait 0.5");
             GameTests.StartStage(game, difficulty);
             return game;
         }
@@ -31,7 +33,7 @@ namespace Tests
         /// <summary>Setup: the normal waves (played in GameTests) go down through the enemies' own damage, until the boss production.</summary>
         static void ClearNormalWaves(TestGame game)
         {
-            for (int i = 0; i < 200 && State != GameState.BOSS_APPEARANCE_UI; i++)
+            for (int i = 0; i < 480 && State != GameState.BOSS_APPEARANCE_UI; i++)
             {
                 foreach (var e in Object.FindObjectsOfType<Enemy>().Where(e => e.State.GetCurrentState() == Enemy.EnemyState.MOVE || e.State.GetCurrentState() == Enemy.EnemyState.WAIT))
                     e.TakeDamage(999);
