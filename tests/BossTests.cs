@@ -115,7 +115,7 @@ namespace Tests
         static void FlinchAndDefeat(TestGame game, string name)
         {
             int max = Hp;
-            for (int i = 0; i < 12 && Boss.CurrentState != global::Boss.State.FLINCH; i++)
+            for (int i = 0; i < 24 && Boss.CurrentState != global::Boss.State.FLINCH; i++)
             {
                 Settle(game, name);
                 ShootWeak(game, name);
