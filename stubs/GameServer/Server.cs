@@ -115,12 +115,12 @@ public sealed class GameServer : IDisposable
         ["action"] = new JsonObject(),
     };
 
-    /// <summary>Flags read by the client's update check: both false outside auth/login.</summary>
-    static JsonObject Flags(JsonObject action)
+    /// <summary>Flags read by the client's update check: set where the request's versions differ from the server's.</summary>
+    JsonObject Flags(JsonObject request, JsonObject reply)
     {
-        action["is_master_update"] = false;
-        action["is_resource_update"] = false;
-        return action;
+        reply["is_master_update"] = Int(request, "master_version", 0) != Int(master.MasterVersion, "all_version", 0);
+        reply["is_resource_update"] = Int(request, "resource_version", 0) != Int(master.ResourceVersion, "all_version", 0);
+        return reply;
     }
 
     JsonObject Api(string path, string body)
@@ -145,34 +145,34 @@ public sealed class GameServer : IDisposable
         {
             case "game/start":
                 user.GameToken = UserStore.NewToken(16);
-                return Ok(Flags(new JsonObject { ["game_token"] = user.GameToken, ["user_data"] = user.UserData() }));
+                return Ok(Flags(action, new JsonObject { ["game_token"] = user.GameToken, ["user_data"] = user.UserData() }));
             case "game/end": return GameEnd(user, action);
             case "custom/get":
-                return Ok(Flags(new JsonObject
+                return Ok(Flags(action, new JsonObject
                 {
                     ["user_achievement"] = user.UserAchievement(), ["user_bow"] = user.UserBow(), ["user_shikigami"] = user.UserShikigami(),
                 }));
             case "custom/save": return CustomSave(user, action);
-            case "dictionary/get": return Ok(Flags(new JsonObject { ["user_dictionary"] = user.UserDictionary() }));
+            case "dictionary/get": return Ok(Flags(action, new JsonObject { ["user_dictionary"] = user.UserDictionary() }));
             case "ranking/get":
-                return Ok(Flags(new JsonObject
+                return Ok(Flags(action, new JsonObject
                 {
                     ["ranking_data"] = Rules.Ranking(users.All, Int(action, "ranking_bottom", 0), Int(action, "ranking_top", 19)),
                 }));
             case "reward/receive":
                 user.ClearPending();
-                return Ok(Flags(new JsonObject()));
-            case "ad": return Ok(Flags(new JsonObject()));
+                return Ok(Flags(action, new JsonObject()));
+            case "ad": return Ok(Flags(action, new JsonObject()));
             case "novel/read/end":
             {
                 int id = Int(action, "novel_id", 0);
                 if (!master.NovelIds.Contains(id)) return Error(400, "指定されたお話が見つかりません。");
                 if (!user.Novels.Contains(id)) user.Novels.Add(id);
-                return Ok(Flags(new JsonObject { ["user_novel"] = user.UserNovel() }));
+                return Ok(Flags(action, new JsonObject { ["user_novel"] = user.UserNovel() }));
             }
             case "menu/exp":
                 Rules.AddExp(user, master, Random.Shared.Next(1, 11));
-                return Ok(Flags(new JsonObject { ["user_data"] = user.UserData() }));
+                return Ok(Flags(action, new JsonObject { ["user_data"] = user.UserData() }));
         }
         if (path.StartsWith("admin/debug/", StringComparison.Ordinal)) return Debug(user, path.Substring(12), action);
         return Error(404, "存在しないAPIです。");
@@ -183,7 +183,7 @@ public sealed class GameServer : IDisposable
         var uuid = Str(action, "uuid");
         if (string.IsNullOrEmpty(uuid)) return Error(400, "端末情報がありません。");
         var u = users.Login(uuid, master);
-        var reply = new JsonObject
+        var reply = Flags(action, new JsonObject
         {
             ["auth_token"] = u.AuthToken,
             ["user_data"] = u.UserData(),
@@ -192,9 +192,7 @@ public sealed class GameServer : IDisposable
             ["user_dictionary"] = u.UserDictionary(),
             ["resource_version"] = master.ResourceVersion.DeepClone(),
             ["master_version"] = master.MasterVersion.DeepClone(),
-            ["is_master_update"] = true,
-            ["is_resource_update"] = false,
-        };
+        });
         // The client opens the reward modal whenever user_reward is present, so it is sent only when something is pending.
         if (u.HasPending) reply["user_reward"] = u.UserReward();
         return Ok(reply);
@@ -222,7 +220,7 @@ public sealed class GameServer : IDisposable
             ["result_data"] = result,
         };
         if (u.HasPending) reply["user_reward"] = u.UserReward();
-        return Ok(Flags(reply));
+        return Ok(Flags(a, reply));
     }
 
     JsonObject CustomSave(User u, JsonObject a)
@@ -233,7 +231,7 @@ public sealed class GameServer : IDisposable
         var ng = Rules.CheckCustom(u, master, name, ach, shi, bow, dress);
         if (ng != null) return Ok(new JsonObject { ["user_data"] = u.UserData(), ["ng_message"] = ng });
         u.Name = name; u.AchievementId = ach; u.ShikigamiId = shi; u.BowId = bow; u.DressType = dress;
-        return Ok(Flags(new JsonObject { ["user_data"] = u.UserData() }));
+        return Ok(Flags(a, new JsonObject { ["user_data"] = u.UserData() }));
     }
 
     /// <summary>admin/debug/*: is_all grants everything of the kind, else the id column's item. New items become pending rewards.</summary>
@@ -262,7 +260,7 @@ public sealed class GameServer : IDisposable
                 break;
             default: return Error(404, "存在しないAPIです。");
         }
-        return Ok(Flags(new JsonObject { ["user_data"] = u.UserData() }));
+        return Ok(Flags(a, new JsonObject { ["user_data"] = u.UserData() }));
     }
 
     static IEnumerable<int> One(JsonObject a, string key, IEnumerable<int> valid)
