@@ -100,32 +100,6 @@ namespace DG.Tweening
             if (Controllable(t)) TweenManager.Guard(() => { TweenManager.Kill(t, complete); return 0; });
         }
 
-        public static void Complete(this Tween t)
-        {
-            if (Controllable(t)) TweenManager.Guard(() => TweenManager.Complete(t));
-        }
-
-        public static T Pause<T>(this T t) where T : Tween
-        {
-            if (Controllable(t)) TweenManager.Pause(t);
-            return t;
-        }
-
-        public static T Play<T>(this T t) where T : Tween
-        {
-            if (Controllable(t)) TweenManager.Guard(() => TweenManager.Play(t));
-            return t;
-        }
-
-        public static void Restart(this Tween t, bool includeDelay = true)
-        {
-            if (Controllable(t)) TweenManager.Guard(() => TweenManager.Restart(t));
-        }
-
-        public static bool IsActive(this Tween t) => t != null && t.active;
-
-        public static bool IsPlaying(this Tween t) => t != null && t.active && t.isPlaying;
-
         // A coroutine (on the hidden DOTween object) that ends once the tween is killed or completed.
         public static YieldInstruction WaitForKill(this Tween t)
         {

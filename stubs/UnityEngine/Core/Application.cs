@@ -8,7 +8,6 @@ namespace UnityEngine
     public static class Application
     {
         public static bool isEditor => false;
-        public static bool isPlaying => true;
 
         public static string persistentDataPath
         {

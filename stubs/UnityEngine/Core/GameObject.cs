@@ -26,11 +26,6 @@ namespace UnityEngine
             World.RefreshActive(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
-
         /// <summary>An object in the given scene (null: an asset or an object not yet placed) that has had no messages yet.</summary>
         internal GameObject(string name, SceneData scene)
         {
@@ -106,8 +101,6 @@ namespace UnityEngine
             foreach (var c in m_Components) if (c is T t) list.Add(t);
             return list.ToArray();
         }
-
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {

@@ -12,14 +12,6 @@ namespace UnityEngine
 
         Hash128(ulong a, ulong b) { u64_0 = a; u64_1 = b; }
 
-        public bool isValid => u64_0 != 0 || u64_1 != 0;
-
-        public static Hash128 Parse(string hashString)
-        {
-            var s = (hashString ?? "").Trim().PadRight(32, '0');
-            return new Hash128(Convert.ToUInt64(s.Substring(0, 16), 16), Convert.ToUInt64(s.Substring(16, 16), 16));
-        }
-
         public static Hash128 Compute(string data)
         {
             var b = MD5.HashData(Encoding.UTF8.GetBytes(data ?? ""));
@@ -30,7 +22,5 @@ namespace UnityEngine
         public bool Equals(Hash128 o) => u64_0 == o.u64_0 && u64_1 == o.u64_1;
         public override bool Equals(object o) => o is Hash128 h && Equals(h);
         public override int GetHashCode() => HashCode.Combine(u64_0, u64_1);
-        public static bool operator ==(Hash128 a, Hash128 b) => a.Equals(b);
-        public static bool operator !=(Hash128 a, Hash128 b) => !a.Equals(b);
     }
 }

@@ -55,7 +55,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        internal static void Clear() => cache.Clear();
     }
 }

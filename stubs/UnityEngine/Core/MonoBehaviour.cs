@@ -42,8 +42,6 @@ namespace UnityEngine
 
         public void StopCoroutine(IEnumerator routine) => Scheduler.Stop(this, c => c.m_Root == routine);
 
-        public void StopCoroutine(Coroutine routine) => Scheduler.Stop(this, c => c == routine);
-
         public void StopCoroutine(string methodName) => Scheduler.Stop(this, c => c.m_Method == methodName);
 
         public void StopAllCoroutines() => Scheduler.StopAll(this);

@@ -17,8 +17,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { m_Data = data; }
 
         public string name => m_Data?.Name ?? "";
-        public bool isLoaded => m_Data != null && m_Data.Loaded;
-        public bool IsValid() => m_Data != null;
     }
 
     public static class SceneManager
@@ -34,16 +32,12 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => new Scene(World.Active);
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new LoadOperation { Name = sceneName, Mode = mode, RequestFrame = Time.frameCount };
             pending.Add(op);
             return op;
         }
-
-        public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 
         /// <summary>Called at the start of each frame: activates the first queued load once it may.</summary>
         internal static void ProcessPending()

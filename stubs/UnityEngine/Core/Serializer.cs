@@ -65,7 +65,5 @@ namespace UnityEngine
 
         internal static bool HasParameterlessConstructor(Type t) =>
             t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
-
-        internal static void Clear() => fields.Clear();
     }
 }

@@ -65,9 +65,7 @@ namespace UnityEngine
         internal float m_Progress;
 
         public virtual bool isDone => m_Done;
-        public virtual float progress => m_Done ? 1f : m_Progress;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         protected internal override bool StandInKeepWaiting => !isDone;
 

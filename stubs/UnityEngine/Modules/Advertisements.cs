@@ -10,7 +10,6 @@ namespace UnityEngine.Advertisements
     public class ShowOptions
     {
         public Action<ShowResult> resultCallback { get; set; }
-        public string gamerSid { get; set; }
     }
 
     public static class Advertisement
@@ -18,16 +17,7 @@ namespace UnityEngine.Advertisements
         /// <summary>For tests: the result every Show gives, instead of GAME_ADS_RESULT.</summary>
         public static ShowResult? ResultOverride { get; set; }
 
-        public static bool isSupported => true;
-        public static bool isInitialized => true;
-        public static bool isShowing => false;
-
         public static bool IsReady() => true;
-        public static bool IsReady(string placementId) => true;
-
-        public static void Show() => Show(null, null);
-        public static void Show(string placementId) => Show(placementId, null);
-        public static void Show(ShowOptions showOptions) => Show(null, showOptions);
 
         public static void Show(string placementId, ShowOptions showOptions)
         {

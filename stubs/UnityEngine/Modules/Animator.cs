@@ -19,13 +19,8 @@ namespace UnityEngine
         internal int m_FullPath, m_Name;
         internal float m_NormalizedTime, m_Length, m_Speed;
 
-        public int fullPathHash => m_FullPath;
         public int shortNameHash => m_Name;
-        public int nameHash => m_FullPath;
         public float normalizedTime => m_NormalizedTime;
-        public float length => m_Length;
-        public float speed => m_Speed;
-        public bool loop => false;
 
         /// <summary>True for the state's name or its full path ("Base Layer.name").</summary>
         public bool IsName(string name)
@@ -39,7 +34,6 @@ namespace UnityEngine
     {
         internal AnimationClip m_Clip;
         public AnimationClip clip => m_Clip;
-        public float weight => 1f;
     }
 
     public class Animator : Behaviour, IEngineTick, IStandInClone
@@ -62,8 +56,6 @@ namespace UnityEngine
         Dictionary<string, float> m_ClipLengths = new Dictionary<string, float>();
         Dictionary<string, AnimationClip> m_Clips = new Dictionary<string, AnimationClip>();
         float m_Speed = 1f;
-
-        public float speed { get => m_Speed; set => m_Speed = value; }
 
         /// <summary>CRC-32 of the UTF-8 name, as Unity computes it.</summary>
         public static int StringToHash(string name)
@@ -186,13 +178,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Legacy Animation: Play starts its clip (1 s), isPlaying until it ends.</summary>
+    /// <summary>Legacy Animation: Play starts its clip (1 s).</summary>
     public sealed class Animation : Behaviour, IEngineTick
     {
         float m_Remaining;
 
         public AnimationClip clip { get; set; }
-        public bool isPlaying => m_Remaining > 0;
 
         public bool Play()
         {

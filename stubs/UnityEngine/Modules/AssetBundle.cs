@@ -45,18 +45,7 @@ namespace UnityEngine
             return bundle;
         }
 
-        /// <summary>A bundle read from bytes in the plain format above.</summary>
-        public static AssetBundle LoadFromMemory(byte[] binary) => FromBytes("", binary);
-
-        public bool isStreamedSceneAssetBundle => false;
-
-        public string[] GetAllAssetNames() => (string[])m_Names.Clone();
-
-        public bool Contains(string name) => Find(name) != null;
-
         string Find(string name) => m_Names.FirstOrDefault(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
-
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
 
         public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
 
@@ -65,8 +54,6 @@ namespace UnityEngine
             var listed = Find(name);
             return listed == null ? null : Load(listed, type);
         }
-
-        public Object[] LoadAllAssets() => LoadAllAssets(typeof(Object));
 
         public T[] LoadAllAssets<T>() where T : Object => LoadAllAssets(typeof(T)).OfType<T>().ToArray();
 
@@ -118,8 +105,6 @@ namespace UnityEngine
             }
             return manifest;
         }
-
-        public string[] GetAllAssetBundles() => m_Bundles.ToArray();
 
         public string[] GetDirectDependencies(string assetBundleName) =>
             m_Dependencies.TryGetValue(assetBundleName ?? "", out var deps) ? (string[])deps.Clone() : new string[0];

@@ -12,9 +12,6 @@ namespace UnityEngine
         private AudioClip() : this(1f) { }
 
         public float length { get; }
-        public int channels => 1;
-        public int frequency => 44100;
-        public int samples => (int)(length * frequency);
     }
 
     public sealed class AudioSource : Behaviour, IEngineTick, IStandInClone
@@ -25,10 +22,7 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
-        public float pitch { get => m_Pitch; set => m_Pitch = value; }
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public float time { get => m_Time; set => m_Time = value; }
 
         public bool isPlaying => !m_Paused && (m_Playing || m_OneShots.Count > 0);
 

@@ -49,30 +49,19 @@ namespace UnityEngine.EventSystems
 
     public interface IPointerDownHandler : IEventSystemHandler
     {
-        void OnPointerDown(PointerEventData eventData);
     }
 
     public abstract class AbstractEventData
     {
-        protected bool m_Used;
-        public virtual void Use() => m_Used = true;
-        public virtual bool used => m_Used;
     }
 
     public class BaseEventData : AbstractEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public GameObject selectedObject { get; set; }
     }
 
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public int pointerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public GameObject pointerPress { get; set; }
-        public int clickCount { get; set; }
     }
 }

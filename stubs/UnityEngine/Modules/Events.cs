@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent / UnityEvent<T0> with runtime
-// listeners (AddListener, RemoveListener, RemoveAllListeners, Invoke).
+// listeners (AddListener, RemoveAllListeners, Invoke).
 using System;
 using System.Collections.Generic;
 
@@ -13,8 +13,6 @@ namespace UnityEngine.Events
         internal readonly List<Delegate> m_Calls = new List<Delegate>();
 
         public void RemoveAllListeners() => m_Calls.Clear();
-
-        public int GetListenerCount() => m_Calls.Count;
 
         /// <summary>Each listener in order, over a copy (a listener may change the list); an exception is logged
         /// and the rest still run, as in Unity.</summary>
@@ -31,14 +29,11 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { if (call != null) m_Calls.Add(call); }
-        public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
         public void Invoke() => InvokeAll(d => ((UnityAction)d)());
     }
 
     public abstract class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) { if (call != null) m_Calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) => m_Calls.Remove(call);
         public void Invoke(T0 arg0) => InvokeAll(d => ((UnityAction<T0>)d)(arg0));
     }
 }

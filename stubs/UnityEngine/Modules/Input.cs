@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Input, Touch, TouchPhase and KeyCode. There is no device: the host feeds
-// one touch (FeedTouch) and key presses (FeedKeyDown) between frames. A fed touch is seen during the
+// one touch (FeedTouch) between frames. A fed touch is seen during the
 // next frame as touch 0 and as mouse button 0; Began and Moved become Stationary on the frames after,
 // until Ended or Canceled, which is seen for one frame. Several feeds before a frame are seen one per frame.
 using System;
@@ -43,9 +43,6 @@ namespace UnityEngine
             else Apply(phase, new Vector2(x, y));
         }
 
-        /// <summary>Stand-in for the host: the key reads as pressed (GetKeyDown, GetKey) during the next frame.</summary>
-        public static void FeedKeyDown(KeyCode key) => s_KeysDown.Add(key);
-
         static void Apply(TouchPhase phase, Vector2 pos)
         {
             var delta = s_HasTouch && phase != TouchPhase.Began ? pos - s_Touch.position : Vector2.zero;
@@ -83,8 +80,6 @@ namespace UnityEngine
         }
 
         public static int touchCount => s_HasTouch ? 1 : 0;
-        public static bool touchSupported => true;
-        public static bool mousePresent => false;
 
         public static Touch GetTouch(int index)
         {
@@ -102,7 +97,5 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => button == 0 && s_HasTouch && !Held;
 
         public static bool GetKeyDown(KeyCode key) => s_KeysDown.Contains(key) || key == KeyCode.Mouse0 && GetMouseButtonDown(0);
-        public static bool GetKey(KeyCode key) => s_KeysDown.Contains(key) || key == KeyCode.Mouse0 && GetMouseButton(0);
-        public static bool GetKeyUp(KeyCode key) => key == KeyCode.Mouse0 && GetMouseButtonUp(0);
     }
 }

@@ -30,8 +30,6 @@ namespace UnityEngine.Networking
     {
         byte[] m_Data;
 
-        public byte[] data => m_Data;
-
         /// <summary>The body as UTF-8 text ("" when there is none).</summary>
         public string text => m_Data != null && m_Data.Length > 0 ? Encoding.UTF8.GetString(m_Data) : "";
 
@@ -88,7 +86,6 @@ namespace UnityEngine.Networking
 
         public UnityWebRequest webRequest { get; }
         public override bool isDone => webRequest.isDone;
-        public override float progress => isDone ? 1f : 0.5f;
     }
 
     public class UnityWebRequest : IDisposable
@@ -113,8 +110,6 @@ namespace UnityEngine.Networking
         bool m_Done, m_Disposed;
 
         public UnityWebRequest() { }
-        public UnityWebRequest(string url) { this.url = url; }
-        public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
         {
@@ -132,13 +127,11 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public bool disposeUploadHandlerOnDispose { get; set; } = true;
-        public bool chunkedTransfer { get; set; }
 
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
-        public bool isModifiable => m_Task == null;
 
         /// <summary>True once the response (or a failure) is in; reading it takes the finished task's results.</summary>
         public bool isDone
@@ -149,9 +142,6 @@ namespace UnityEngine.Networking
                 return m_Done;
             }
         }
-
-        public float downloadProgress => isDone ? 1f : 0f;
-        public float uploadProgress => isDone || m_Task != null ? 1f : 0f;
 
         public static UnityWebRequest Get(string uri) =>
             new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);

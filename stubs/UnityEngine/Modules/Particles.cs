@@ -17,12 +17,9 @@ namespace UnityEngine
         public bool playOnAwake { get; set; } = true;
         public bool loop { get; set; }
         public float duration { get; set; } = 1f;
-        public float time { get => m_Time; set => m_Time = value; }
 
         public bool isPlaying { get { Awaken(); return m_Playing && !m_Paused; } }
         public bool isPaused { get { Awaken(); return m_Paused; } }
-        public bool isStopped { get { Awaken(); return !m_Playing && !m_Paused; } }
-        public bool isEmitting => isPlaying;
 
         /// <summary>Notes that the object is active now; when it was not seen active at the last engine tick
         /// (it was created or re-activated since), playOnAwake starts the system.</summary>

@@ -22,9 +22,6 @@ namespace UnityEngine
     public sealed class PhysicsMaterial2D : Object
     {
         public PhysicsMaterial2D() { }
-        public PhysicsMaterial2D(string name) { this.name = name; }
-        public float bounciness { get; set; }
-        public float friction { get; set; } = 0.4f;
     }
 
     public static class Physics2D
@@ -157,14 +154,6 @@ namespace UnityEngine
             get => transform.position;
             set => transform.position = new Vector3(value.x, value.y, transform.position.z);
         }
-
-        public float rotation
-        {
-            get => transform.eulerAngles.z;
-            set { var e = transform.eulerAngles; transform.eulerAngles = new Vector3(e.x, e.y, value); }
-        }
-
-        public Vector2 worldCenterOfMass => position;
 
         /// <summary>Force: applied over the next step (acceleration force / mass). Impulse: velocity += force / mass now.
         /// Only dynamic bodies are moved by forces.</summary>
@@ -320,9 +309,6 @@ namespace UnityEngine
         public Rigidbody2D rigidbody { get; }
         public Rigidbody2D otherRigidbody { get; }
         public Vector2 relativeVelocity { get; }
-        public bool enabled => true;
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
-        public Transform transform => gameObject != null ? gameObject.transform : null;
-        public int contactCount => 0;
     }
 }

@@ -8,8 +8,6 @@ namespace UnityEngine
     public class Texture : Object
     {
         internal int m_Width, m_Height;
-        public int width => m_Width;
-        public int height => m_Height;
     }
 
     public sealed class Texture2D : Texture
@@ -32,15 +30,9 @@ namespace UnityEngine
             m_PixelsPerUnit = pixelsPerUnit;
         }
 
-        /// <summary>pivot is relative to the rect (0..1), as in Unity.</summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite(texture, rect, pivot, pixelsPerUnit) { name = texture != null ? texture.name : "" };
-
         public Texture2D texture { get; }
         public Rect rect => m_Rect;
         public Rect textureRect => m_Rect;
-        /// <summary>In pixels from the rect's lower left corner.</summary>
-        public Vector2 pivot => m_Pivot;
         public float pixelsPerUnit => m_PixelsPerUnit;
 
         /// <summary>Local bounds in world units around the pivot.</summary>
@@ -49,7 +41,7 @@ namespace UnityEngine
             new Vector3(m_Rect.width / m_PixelsPerUnit, m_Rect.height / m_PixelsPerUnit, 0.2f));
     }
 
-    /// <summary>Named shader properties: colours and floats ("_Color" is color, white until set).</summary>
+    /// <summary>Named shader properties: colours and floats.</summary>
     public class Material : Object, IStandInClone
     {
         Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
@@ -64,13 +56,8 @@ namespace UnityEngine
             m_Floats = new Dictionary<string, float>(source.m_Floats);
         }
 
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-
         public void SetColor(string name, Color value) => m_Colors[name] = value;
-        public Color GetColor(string name) => m_Colors.TryGetValue(name, out var c) ? c : name == "_Color" ? Color.white : Color.clear;
         public void SetFloat(string name, float value) => m_Floats[name] = value;
-        public float GetFloat(string name) => m_Floats.TryGetValue(name, out var f) ? f : 0f;
-        public bool HasProperty(string name) => m_Colors.ContainsKey(name) || m_Floats.ContainsKey(name) || name == "_Color";
 
         void IStandInClone.OnCloned()
         {
@@ -88,11 +75,9 @@ namespace UnityEngine
         Material m_SharedMaterial;
         bool m_OwnsMaterial;
         int m_SortingOrder;
-        string m_SortingLayerName = "Default";
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
-        public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = value ?? "Default"; }
 
         public Material sharedMaterial
         {
@@ -115,8 +100,6 @@ namespace UnityEngine
             set => sharedMaterial = value;
         }
 
-        public bool isVisible => m_Enabled && gameObject != null && gameObject.activeInHierarchy;
-
         static Material DefaultMaterial()
         {
             if (Object.IsNull(s_Default)) s_Default = new Material { name = "Sprites-Default" };
@@ -130,12 +113,9 @@ namespace UnityEngine
     {
         Sprite m_Sprite;
         Color m_Color = Color.white;
-        bool m_FlipX, m_FlipY;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
-        public bool flipX { get => m_FlipX; set => m_FlipX = value; }
-        public bool flipY { get => m_FlipY; set => m_FlipY = value; }
     }
 
     public class Font : Object
@@ -150,7 +130,6 @@ namespace UnityEngine.U2D
     /// <summary>Atlas art is not here: GetSprite gives a blank sprite of that name.</summary>
     public class SpriteAtlas : Object
     {
-        public int spriteCount => 0;
         public Sprite GetSprite(string name) => (Sprite)Placeholder.Create(typeof(Sprite), name);
     }
 }

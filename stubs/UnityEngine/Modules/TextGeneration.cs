@@ -18,8 +18,6 @@ namespace UnityEngine
         public Vector3 normal;
         public Color color;
         public Vector2 uv0;
-
-        public static UIVertex simpleVert = new UIVertex { normal = new Vector3(0, 0, -1), color = Color.white };
     }
 
     public struct TextGenerationSettings
@@ -43,8 +41,6 @@ namespace UnityEngine
         readonly List<UIVertex> m_Verts = new List<UIVertex>();
 
         public IList<UIVertex> verts => m_Verts;
-        public int vertexCount => m_Verts.Count;
-        public int characterCount => m_Verts.Count / 4;
         public int lineCount { get; private set; }
 
         internal static Vector2 AnchorPivot(TextAnchor anchor) =>

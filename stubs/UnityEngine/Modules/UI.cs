@@ -1,6 +1,6 @@
 // Stand-in for uGUI (UnityEngine.UI) and its Canvas and CanvasGroup: the components keep the state the
 // scripts set and read (colours, sprites, text, values, interactable); Graphic and Text build their
-// meshes as uGUI does (StandInPopulateMesh runs that on demand, since nothing is drawn); Button.Press is
+// meshes as uGUI does (in OnPopulateMesh; nothing calls it, since nothing is drawn); Button.Press is
 // the host's click.
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -11,8 +11,6 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public Camera worldCamera { get; set; }
-        public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
         public float scaleFactor { get; set; } = 1f;
     }
 
@@ -21,7 +19,6 @@ namespace UnityEngine
         float m_Alpha = 1f;
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
     }
 }
@@ -33,11 +30,7 @@ namespace UnityEngine.UI
         readonly List<UIVertex> m_Verts = new List<UIVertex>();
         readonly List<int> m_Indices = new List<int>();
 
-        public int currentVertCount => m_Verts.Count;
-        public int currentIndexCount => m_Indices.Count;
-
         public void Clear() { m_Verts.Clear(); m_Indices.Clear(); }
-        public void AddVert(UIVertex v) => m_Verts.Add(v);
         public void AddVert(Vector3 position, Color color, Vector2 uv0) =>
             m_Verts.Add(new UIVertex { position = position, normal = new Vector3(0, 0, -1), color = color, uv0 = uv0 });
         public void AddTriangle(int idx0, int idx1, int idx2) { m_Indices.Add(idx0); m_Indices.Add(idx1); m_Indices.Add(idx2); }
@@ -50,17 +43,14 @@ namespace UnityEngine.UI
             AddTriangle(start + 2, start + 3, start);
         }
 
-        public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = m_Verts[i];
         public void Dispose() => Clear();
     }
 
     public abstract class Graphic : UIBehaviour
     {
         Color m_Color = Color.white;
-        bool m_RaycastTarget = true;
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public RectTransform rectTransform => transform as RectTransform;
 
         public Canvas canvas
@@ -93,14 +83,10 @@ namespace UnityEngine.UI
             vh.AddTriangle(0, 1, 2);
             vh.AddTriangle(2, 3, 0);
         }
-
-        /// <summary>Stand-in: builds the mesh as a canvas rebuild would (nothing draws it).</summary>
-        public void StandInPopulateMesh(VertexHelper vh) => OnPopulateMesh(vh);
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
@@ -110,7 +96,6 @@ namespace UnityEngine.UI
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public bool preserveAspect { get; set; }
 
         /// <summary>The sprite's size in pixels (at the canvas's 100 reference pixels per unit).</summary>
         public override void SetNativeSize()
@@ -147,12 +132,7 @@ namespace UnityEngine.UI
 
         public Font font { get => m_Font; set => m_Font = value; }
         public int fontSize { get => m_FontSize; set => m_FontSize = value; }
-        public float lineSpacing { get => m_LineSpacing; set => m_LineSpacing = value; }
-        public bool supportRichText { get => m_RichText; set => m_RichText = value; }
-        public FontStyle fontStyle { get => m_FontStyle; set => m_FontStyle = value; }
         public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
-        public HorizontalWrapMode horizontalOverflow { get => m_HorizontalOverflow; set => m_HorizontalOverflow = value; }
-        public VerticalWrapMode verticalOverflow { get => m_VerticalOverflow; set => m_VerticalOverflow = value; }
 
         public TextGenerator cachedTextGenerator => m_TextCache ??= new TextGenerator();
 
@@ -268,19 +248,11 @@ namespace UnityEngine.UI
         bool m_WholeNumbers;
         SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, false); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, false); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, false); } }
 
         /// <summary>Clamped to min..max (rounded with wholeNumbers); a change calls onValueChanged.</summary>
         public float value { get => m_Value; set => Set(value, true); }
-
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0 : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
 
         void Set(float input, bool sendCallback)
         {
@@ -311,10 +283,9 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        float m_Value, m_Size = 0.2f;
+        float m_Value;
 
         public float value { get => m_Value; set => m_Value = Mathf.Clamp01(value); }
-        public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
     }
 
     public class Dropdown : Selectable, IStandInClone
@@ -324,13 +295,10 @@ namespace UnityEngine.UI
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
             public string text { get; set; }
-            public Sprite image { get; set; }
         }
 
         List<OptionData> m_Options = new List<OptionData>();
         int m_Value;
-
-        public List<OptionData> options { get => m_Options; set => m_Options = value ?? new List<OptionData>(); }
 
         /// <summary>The selected option's index, kept within the options (unchanged while there are none).</summary>
         public int value
@@ -344,7 +312,6 @@ namespace UnityEngine.UI
         }
 
         public void AddOptions(List<string> options) { foreach (var s in options) m_Options.Add(new OptionData(s)); }
-        public void AddOptions(List<OptionData> options) => m_Options.AddRange(options);
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; }
 
         void IStandInClone.OnCloned() => m_Options = new List<OptionData>(m_Options);
@@ -354,12 +321,10 @@ namespace UnityEngine.UI
     {
         string m_Text = "";
         public string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int characterLimit { get; set; }
     }
 
     public class CanvasScaler : UIBehaviour
     {
         public float matchWidthOrHeight { get; set; }
-        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
     }
 }
