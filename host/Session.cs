@@ -1,6 +1,7 @@
 // One run of the game: the frame loop paced by the wall clock and the standard-input commands
 // (wait, call, click, type, slide, touch, pause, screen, #).
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -72,7 +73,9 @@ namespace Host
                         break;
                     case "call":
                         var dot = parts[1].LastIndexOf('.');
-                        Engine.CallOnActive(parts[1].Substring(0, dot), parts[1].Substring(dot + 1), parts.Skip(2).ToArray());
+                        var (type, index) = Indexed(parts[1].Substring(0, dot));
+                        if (index < 0) Engine.CallOnActive(type, parts[1].Substring(dot + 1), parts.Skip(2).ToArray());
+                        else Engine.Call(Nth(index, c => Engine.NamedLike(c.GetType(), type), type), parts[1].Substring(dot + 1), parts.Skip(2).ToArray());
                         break;
                     case "click":
                         Find<Button>(parts[1]).Press();
@@ -104,14 +107,39 @@ namespace Host
             }
         }
 
-        static T Find<T>(string name) where T : Component
+        /// <summary>NAME: the last made active T on an object of that name; NAME@N: the N-th (from 0) that `screen` lists.</summary>
+        static T Find<T>(string key) where T : Component
         {
+            var (name, index) = Indexed(key);
+            if (index >= 0) return (T)Nth(index, c => c is T && c.gameObject.name == name, typeof(T).Name + " named " + name);
             var found = UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.name == name && c.gameObject.activeInHierarchy);
             if (found == null) throw new InvalidOperationException("no active " + typeof(T).Name + " named " + name);
             return found;
         }
 
-        /// <summary>The text view of the screen: the active objects, each Text's content and each Image's sprite.</summary>
+        static (string, int) Indexed(string key)
+        {
+            var at = key.LastIndexOf('@');
+            return at < 0 ? (key, -1) : (key.Substring(0, at), int.Parse(key.Substring(at + 1), CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>The index-th of the components that fit, on the objects in the order `screen` lists them.</summary>
+        static Component Nth(int index, Func<Component, bool> fits, string what)
+        {
+            var found = Listed(Engine.Roots.Select(r => r.transform)).SelectMany(t => t.GetComponents<Component>()).Where(fits).ElementAtOrDefault(index);
+            if (found == null) throw new InvalidOperationException("no active " + what + " @" + index);
+            return found;
+        }
+
+        static IEnumerable<Transform> Listed(IEnumerable<Transform> transforms) =>
+            transforms.Where(Shown).SelectMany(t => new[] { t }.Concat(Listed(Enumerable.Range(0, t.childCount).Select(t.GetChild))));
+
+        /// <summary>Active, not hidden, and not scaled to nothing.</summary>
+        static bool Shown(Transform t) =>
+            t.gameObject.activeSelf && (t.gameObject.hideFlags & HideFlags.HideInHierarchy) == 0 && t.localScale.x != 0 && t.localScale.y != 0;
+
+        /// <summary>The text view of the screen: the objects seen, each Text's content, each Image's sprite and fill,
+        /// where each object of the game world stands, and each Animator's state and pending triggers.</summary>
         public static string Screenshot()
         {
             var text = new StringBuilder();
@@ -127,7 +155,7 @@ namespace Host
         static void Describe(Transform transform, int depth, StringBuilder text)
         {
             var go = transform.gameObject;
-            if (!go.activeSelf || (go.hideFlags & HideFlags.HideInHierarchy) != 0) return;
+            if (!Shown(transform)) return;
             text.Append(new string(' ', depth * 2)).Append(go.name);
             var names = go.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name).ToArray();
             if (names.Length > 0) text.Append(" [").Append(string.Join(", ", names)).Append(']');
@@ -135,6 +163,20 @@ namespace Host
             if (label != null && !string.IsNullOrEmpty(label.text)) text.Append(" text=\"").Append(label.text.Replace("\n", "\\n")).Append('"');
             var image = go.GetComponent<Image>();
             if (image != null && image.sprite != null) text.Append(" sprite=").Append(image.sprite.name);
+            var inv = CultureInfo.InvariantCulture;
+            if (image != null && image.fillAmount < 1) text.Append(" fill=").Append(image.fillAmount.ToString("0.00", inv));
+            var drawn = go.GetComponent<Renderer>();
+            if (drawn != null && drawn.sharedMaterial.HasProperty("_FillAmount"))
+                text.Append(" fill=").Append(Mathf.Clamp01(drawn.sharedMaterial.GetFloat("_FillAmount")).ToString("0.00", inv));
+            if (go.GetComponent<Collider2D>() != null || go.GetComponent<Rigidbody2D>() != null || go.GetComponent<SpriteRenderer>() != null)
+                text.Append(string.Format(inv, " pos=({0:0.0}, {1:0.0})", transform.position.x, transform.position.y));
+            var animator = go.GetComponent<Animator>();
+            if (animator != null && animator.GetCurrentStateName(0) != null)
+            {
+                text.Append(" state=").Append(animator.GetCurrentStateName(0)).Append('@').Append(animator.GetCurrentAnimatorStateInfo(0).normalizedTime.ToString("0.00", inv));
+                if (animator.GetSetTriggers().Length > 0)
+                    text.Append(" triggers=").Append(string.Join(",", animator.GetSetTriggers().Select(t => t + "(" + animator.GetTriggerAge(t).ToString("0.0", inv) + "s)")));
+            }
             text.AppendLine();
             for (int i = 0; i < transform.childCount; i++)
             {

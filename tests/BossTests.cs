@@ -176,7 +176,7 @@ namespace Tests
             game.Run("wait 0.05");
             Assert.Equal(global::Boss.State.FLINCH, boy.CurrentState);
             game.Run("call FirstBoy.ReceiveAnimationSetState WAIT", "wait 0.05");
-            animator.ResetTrigger("NormalCharge");
+            animator.ConsumeTrigger("NormalCharge");
             boy.RequestChangeState(global::Boss.State.CHARGE);
             game.Run("wait 0.05");
             Assert.Contains("PinchCharge", animator.GetSetTriggers());

@@ -18,8 +18,13 @@ namespace Host
             Engine.SetLength(typeof(ShikigamiPage), "particle", 3);
             Engine.SetLength(typeof(BowPage), "button", 4);
             // The titles page's button prefab (an asset the page's achievePrefab field holds).
-            prefabSetups["Prefabs/CustomButton"] = p => Set(p.GetComponent<CustomButton>(), "equipMark", null, m => ((Image)m).gameObject.SetActive(false));
-            prefabSetups["Prefabs/ModalUserName"] = p => Set(p.GetComponent<ModalUserName>(), "errorMessage", null, t => ((Text)t).gameObject.SetActive(false));
+            prefabSetups["Prefabs/CustomButton"] = p => CustomButton(p.GetComponent<CustomButton>());
+            prefabSetups["Prefabs/ModalUserName"] = p =>
+            {
+                var modal = p.GetComponent<ModalUserName>();
+                Set(modal, "errorMessage", null, t => ((Text)t).gameObject.SetActive(false));
+                Set(modal, "inputField", null, f => ((InputField)f).AddPersistentListener(modal, "OnValueChanged"));
+            };
         }
 
         static partial void BuildCustomPlayer()
@@ -49,10 +54,7 @@ namespace Host
             for (int i = 1; i < 4; i++)
             {
                 pages[i].gameObject.SetActive(false);
-                Set(pages[i], "button", null, list =>
-                {
-                    foreach (var b in (List<CustomButton>)list) Set(b, "equipMark", null, m => ((Image)m).gameObject.SetActive(false));
-                });
+                Set(pages[i], "button", null, list => ((List<CustomButton>)list).ForEach(CustomButton));
             }
             // The shikigami buttons show their pictures, which the detail modal shows too.
             Set(pages[2], "button", null, list =>
@@ -61,6 +63,13 @@ namespace Host
                 for (int i = 0; i < buttons.Count; i++) buttons[i].SetButtonImage(Resources.Load<Sprite>("Texture/Custom/shikigami_" + (i + 1)));
             });
             Set(pages[2], "particle", null, ps => { foreach (var p in (ParticleSystem[])ps) p.gameObject.SetActive(false); });
+        }
+
+        /// <summary>An item button: its equip mark hidden, pressed through its Button.</summary>
+        static void CustomButton(CustomButton button)
+        {
+            Set(button, "equipMark", null, m => ((Image)m).gameObject.SetActive(false));
+            button.gameObject.AddComponent<Button>().AddPersistentListener(button, "OnPushButton");
         }
     }
 

@@ -29,7 +29,12 @@ namespace Host
                 for (int i = 0; i < buttons.Length; i++)
                 {
                     buttons[i].SetButtonImage(Resources.Load<Sprite>("Texture/EnemyBook/enemy_" + (i + 1)));
-                    Set(buttons[i], "button", null, b => ((Button)b).interactable = false);
+                    var button = buttons[i];
+                    Set(button, "button", null, b =>
+                    {
+                        ((Button)b).interactable = false;
+                        ((Button)b).AddPersistentListener(button, "OnPushButton");
+                    });
                     Set(buttons[i], "nameBase", null, n => ((Image)n).gameObject.SetActive(false));
                     Set(buttons[i], "buttonImage", null, img => ((Image)img).color = Color.black);
                     Set(buttons[i], "actionNum", i % 3);

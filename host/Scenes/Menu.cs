@@ -61,6 +61,7 @@ namespace Host
             for (int i = 0; i < enemies.Count; i++)
             {
                 Set(enemies[i], "pattern", i);
+                enemies[i].gameObject.AddComponent<Button>().AddPersistentListener(enemies[i], "OnPushEnemy");
                 enemies[i].gameObject.SetActive(false);
             }
         }

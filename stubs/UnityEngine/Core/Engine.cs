@@ -132,7 +132,6 @@ namespace UnityEngine
         /// Throws InvalidOperationException / MissingMethodException when there is no such object or method.</summary>
         public static string CallOnActive(string typeName, string method, string[] args)
         {
-            args ??= new string[0];
             Component target = null;
             for (int i = World.Components.Count - 1; i >= 0 && target == null; i--)
             {
@@ -140,7 +139,13 @@ namespace UnityEngine
                 if (!c.m_Destroyed && c.m_GameObject.activeInHierarchy && NamedLike(c.GetType(), typeName)) target = c;
             }
             if (target == null) throw new InvalidOperationException($"no active object has a {typeName}");
+            return Call(target, method, args);
+        }
 
+        /// <summary>Invokes method (any access) on target, as CallOnActive does.</summary>
+        public static string Call(Component target, string method, string[] args)
+        {
+            args ??= new string[0];
             foreach (var m in Methods(target.GetType(), method))
             {
                 var ps = m.GetParameters();
@@ -168,7 +173,8 @@ namespace UnityEngine
             throw new MissingMethodException($"{target.GetType().Name} has no method {method} taking ({string.Join(", ", args)})");
         }
 
-        static bool NamedLike(Type t, string name)
+        /// <summary>Whether t, or a base class below MonoBehaviour, has that name or full name.</summary>
+        public static bool NamedLike(Type t, string name)
         {
             for (; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 if (t.Name == name || t.FullName == name) return true;

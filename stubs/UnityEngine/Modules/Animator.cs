@@ -1,8 +1,7 @@
 // Stand-in for UnityEngine's Animator, legacy Animation, AnimationClip, AnimatorStateInfo and
 // AnimatorClipInfo. The controllers' state graphs are art and are not here: Play sets a layer's current
-// state, whose normalizedTime then advances by deltaTime x speed / clip length (clips last 1 s unless the
-// host says otherwise with SetClipLength); triggers, bools, floats and ints are stored (a trigger stays
-// set until a Play or the host consumes it). State transitions and animation events are the host's.
+// state, whose normalizedTime then advances by deltaTime (clips last 1 s); triggers, bools, floats and
+// ints are stored (a trigger stays set until a Play or the host consumes it). State transitions and animation events are the host's.
 using System.Collections.Generic;
 using System.Text;
 
@@ -11,13 +10,13 @@ namespace UnityEngine
     public sealed class AnimationClip : Object
     {
         public AnimationClip() { }
-        public float length { get; internal set; } = 1f;
+        public float length { get; } = 1f;
     }
 
     public struct AnimatorStateInfo
     {
         internal int m_FullPath, m_Name;
-        internal float m_NormalizedTime, m_Length, m_Speed;
+        internal float m_NormalizedTime;
 
         public int shortNameHash => m_Name;
         public float normalizedTime => m_NormalizedTime;
@@ -49,13 +48,12 @@ namespace UnityEngine
         }
 
         Dictionary<int, Layer> m_Layers = new Dictionary<int, Layer>();
-        HashSet<string> m_Triggers = new HashSet<string>();
+        List<string> m_Triggers = new List<string>();   // in the order last set
+        Dictionary<string, float> m_TriggerTimes = new Dictionary<string, float>();
         Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
         Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         Dictionary<string, int> m_Ints = new Dictionary<string, int>();
-        Dictionary<string, float> m_ClipLengths = new Dictionary<string, float>();
         Dictionary<string, AnimationClip> m_Clips = new Dictionary<string, AnimationClip>();
-        float m_Speed = 1f;
 
         /// <summary>CRC-32 of the UTF-8 name, as Unity computes it.</summary>
         public static int StringToHash(string name)
@@ -117,25 +115,17 @@ namespace UnityEngine
                 m_Name = l.Hash,
                 m_FullPath = l.State != null ? StringToHash(LayerName(layerIndex) + "." + l.State) : 0,
                 m_NormalizedTime = l.Time,
-                m_Length = ClipLength(l.State),
-                m_Speed = 1f,
             };
         }
 
-        /// <summary>One clip: a placeholder named after the current state, of that state's length.</summary>
+        /// <summary>One clip: a placeholder named after the current state.</summary>
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
             string state = GetLayer(layerIndex).State ?? "";
             if (!m_Clips.TryGetValue(state, out var clip) || clip == null)
                 m_Clips[state] = clip = new AnimationClip { name = state };
-            clip.length = ClipLength(state);
             return new[] { new AnimatorClipInfo { m_Clip = clip } };
         }
-
-        float ClipLength(string state) => state != null && m_ClipLengths.TryGetValue(state, out var s) ? s : 1f;
-
-        /// <summary>Stand-in for the host: the clip length of a state (1 s unless set).</summary>
-        public void SetClipLength(string state, float seconds) => m_ClipLengths[state] = seconds;
 
         /// <summary>Stand-in for the host: the current state's name on that layer (null before any Play).</summary>
         public string GetCurrentStateName(int layer) => GetLayer(layer).State;
@@ -143,37 +133,42 @@ namespace UnityEngine
         void IEngineTick.EngineTick(float deltaTime)
         {
             foreach (var l in m_Layers.Values)
-                if (l.Has) l.Time += deltaTime * m_Speed / Mathf.Max(ClipLength(l.State), 1e-4f);
+                if (l.Has) l.Time += deltaTime;
         }
 
         // ---- parameters ----
 
-        public void SetTrigger(string name) => m_Triggers.Add(name);
-        public void ResetTrigger(string name) => m_Triggers.Remove(name);
+        public void SetTrigger(string name)
+        {
+            m_Triggers.Remove(name);
+            m_Triggers.Add(name);
+            m_TriggerTimes[name] = Time.time;
+        }
 
         /// <summary>Stand-in for the host: whether the trigger was set, clearing it (a transition used it).</summary>
         public bool ConsumeTrigger(string name) => m_Triggers.Remove(name);
 
-        /// <summary>Stand-in for the host: the triggers set and not yet consumed.</summary>
-        public string[] GetSetTriggers() => new List<string>(m_Triggers).ToArray();
+        /// <summary>Stand-in for the host: the triggers set and not yet consumed, the latest last.</summary>
+        public string[] GetSetTriggers() => m_Triggers.ToArray();
+
+        /// <summary>Stand-in for the host: the seconds since the trigger was last set.</summary>
+        public float GetTriggerAge(string name) => Time.time - m_TriggerTimes[name];
 
         public void SetBool(string name, bool value) => m_Bools[name] = value;
         public bool GetBool(string name) => m_Triggers.Contains(name) || m_Bools.TryGetValue(name, out var v) && v;
         public void SetFloat(string name, float value) => m_Floats[name] = value;
-        public float GetFloat(string name) => m_Floats.TryGetValue(name, out var v) ? v : 0f;
         public void SetInteger(string name, int value) => m_Ints[name] = value;
-        public int GetInteger(string name) => m_Ints.TryGetValue(name, out var v) ? v : 0;
 
         void IStandInClone.OnCloned()
         {
             var layers = new Dictionary<int, Layer>();
             foreach (var p in m_Layers) layers[p.Key] = new Layer { Has = p.Value.Has, State = p.Value.State, Hash = p.Value.Hash, Time = p.Value.Time };
             m_Layers = layers;
-            m_Triggers = new HashSet<string>(m_Triggers);
+            m_Triggers = new List<string>(m_Triggers);
+            m_TriggerTimes = new Dictionary<string, float>(m_TriggerTimes);
             m_Bools = new Dictionary<string, bool>(m_Bools);
             m_Floats = new Dictionary<string, float>(m_Floats);
             m_Ints = new Dictionary<string, int>(m_Ints);
-            m_ClipLengths = new Dictionary<string, float>(m_ClipLengths);
             m_Clips = new Dictionary<string, AnimationClip>();
         }
     }
@@ -191,8 +186,6 @@ namespace UnityEngine
             return true;
         }
 
-        public bool Play(string animation) => Play();
-        public void Stop() => m_Remaining = 0;
 
         void IEngineTick.EngineTick(float deltaTime) => m_Remaining -= deltaTime;
     }

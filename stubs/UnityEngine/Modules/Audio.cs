@@ -16,34 +16,30 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour, IEngineTick, IStandInClone
     {
-        float m_Volume = 1f, m_Pitch = 1f, m_Time;
-        bool m_Playing, m_Paused;
+        float m_Volume = 1f, m_Time;
+        bool m_Playing;
         List<float> m_OneShots = new List<float>();
 
         public AudioClip clip { get; set; }
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         public bool loop { get; set; }
 
-        public bool isPlaying => !m_Paused && (m_Playing || m_OneShots.Count > 0);
+        public bool isPlaying => m_Playing || m_OneShots.Count > 0;
 
-        /// <summary>Starts the clip from the beginning (resumes it when paused); nothing without a clip.</summary>
+        /// <summary>Starts the clip from the beginning; nothing without a clip.</summary>
         public void Play()
         {
             if (clip == null) return;
-            if (!(m_Paused && m_Playing)) m_Time = 0;
+            m_Time = 0;
             m_Playing = true;
-            m_Paused = false;
         }
 
         public void Stop()
         {
-            m_Playing = m_Paused = false;
+            m_Playing = false;
             m_Time = 0;
             m_OneShots.Clear();
         }
-
-        public void Pause() { if (isPlaying) m_Paused = true; }
-        public void UnPause() => m_Paused = false;
 
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
 
@@ -51,13 +47,11 @@ namespace UnityEngine
         {
             if (clip == null) return;
             m_OneShots.Add(clip.length);
-            m_Paused = false;
         }
 
         void IEngineTick.EngineTick(float deltaTime)
         {
-            if (m_Paused) return;
-            float step = deltaTime * Mathf.Abs(m_Pitch);
+            float step = deltaTime;
             for (int i = m_OneShots.Count - 1; i >= 0; i--)
                 if ((m_OneShots[i] -= step) <= 0) m_OneShots.RemoveAt(i);
             if (!m_Playing) return;

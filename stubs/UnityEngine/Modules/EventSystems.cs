@@ -35,7 +35,6 @@ namespace UnityEngine.EventSystems
         protected void OnEnable() { if (!s_Systems.Contains(this)) s_Systems.Add(this); }
         protected void OnDisable() => s_Systems.Remove(this);
 
-        public bool IsPointerOverGameObject() => PointerOverUI;
         public bool IsPointerOverGameObject(int pointerId) => PointerOverUI;
 
         internal static void Reset()

@@ -20,7 +20,6 @@ namespace UnityEngine
             if (type == typeof(Object) || type == typeof(AudioClip)) asset = new AudioClip(1f);
             else if (type == typeof(Sprite)) asset = new Sprite(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f), 100f);
             else if (type == typeof(Texture) || type == typeof(Texture2D)) asset = new Texture2D(100, 100);
-            else if (type == typeof(AnimationClip)) asset = new AnimationClip { length = 1f };
             else if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
             else
             {

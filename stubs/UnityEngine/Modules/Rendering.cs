@@ -58,6 +58,8 @@ namespace UnityEngine
 
         public void SetColor(string name, Color value) => m_Colors[name] = value;
         public void SetFloat(string name, float value) => m_Floats[name] = value;
+        public float GetFloat(string name) => m_Floats.TryGetValue(name, out var f) ? f : 0f;
+        public bool HasProperty(string name) => m_Colors.ContainsKey(name) || m_Floats.ContainsKey(name);
 
         void IStandInClone.OnCloned()
         {

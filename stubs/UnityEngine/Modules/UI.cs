@@ -116,7 +116,6 @@ namespace UnityEngine.UI
         int m_FontSize = 14;
         float m_LineSpacing = 1f;
         bool m_RichText = true;
-        FontStyle m_FontStyle;
         TextAnchor m_Alignment = TextAnchor.UpperLeft;
         HorizontalWrapMode m_HorizontalOverflow = HorizontalWrapMode.Wrap;
         VerticalWrapMode m_VerticalOverflow = VerticalWrapMode.Truncate;
@@ -154,7 +153,6 @@ namespace UnityEngine.UI
             lineSpacing = m_LineSpacing,
             richText = m_RichText,
             scaleFactor = pixelsPerUnit,
-            fontStyle = m_FontStyle,
             textAnchor = m_Alignment,
             verticalOverflow = m_VerticalOverflow,
             horizontalOverflow = m_HorizontalOverflow,
@@ -217,6 +215,30 @@ namespace UnityEngine.UI
             }
             return true;
         }
+
+        // Stand-in for a listener wired in the inspector: target's method gets each click or change (with
+        // the new value where the method takes one); the target is an Object field, so Instantiate points it
+        // at the copy.
+        MonoBehaviour m_PersistentTarget;
+        string m_PersistentMethod;
+
+        public void AddPersistentListener(MonoBehaviour target, string method)
+        {
+            m_PersistentTarget = target;
+            m_PersistentMethod = method;
+        }
+
+        protected void InvokePersistent(object value)
+        {
+            if (m_PersistentTarget == null) return;
+            try
+            {
+                var m = m_PersistentTarget.GetType().GetMethod(m_PersistentMethod, System.Type.EmptyTypes);
+                if (m != null) m.Invoke(m_PersistentTarget, null);
+                else m_PersistentTarget.GetType().GetMethod(m_PersistentMethod, new[] { value.GetType() }).Invoke(m_PersistentTarget, new[] { value });
+            }
+            catch (System.Exception e) { Debug.LogException(e.InnerException ?? e); }
+        }
     }
 
     public class Button : Selectable, IStandInClone
@@ -233,6 +255,7 @@ namespace UnityEngine.UI
         {
             if (!IsActive() || !IsInteractable()) return false;
             m_OnClick.Invoke();
+            InvokePersistent(null);
             return true;
         }
 
@@ -240,45 +263,26 @@ namespace UnityEngine.UI
         void IStandInClone.OnCloned() => m_OnClick = new ButtonClickedEvent();
     }
 
-    public class Slider : Selectable, IStandInClone
+    public class Slider : Selectable
     {
-        public class SliderEvent : UnityEvent<float> { }
-
-        float m_MinValue, m_MaxValue = 1f, m_Value;
+        float m_MaxValue = 1f, m_Value;
         bool m_WholeNumbers;
-        SliderEvent m_OnValueChanged = new SliderEvent();
 
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, false); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, false); } }
 
-        /// <summary>Clamped to min..max (rounded with wholeNumbers); a change calls onValueChanged.</summary>
+        /// <summary>Clamped to 0..max (rounded with wholeNumbers); a change calls the inspector's listener.</summary>
         public float value { get => m_Value; set => Set(value, true); }
 
         void Set(float input, bool sendCallback)
         {
-            float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
+            float v = Mathf.Clamp(input, Mathf.Min(0, m_MaxValue), Mathf.Max(0, m_MaxValue));
             if (m_WholeNumbers) v = Mathf.Round(v);
             if (m_Value == v) return;
             m_Value = v;
             if (!sendCallback) return;
-            m_OnValueChanged.Invoke(v);
-            if (m_PersistentTarget == null) return;
-            try { m_PersistentTarget.GetType().GetMethod(m_PersistentMethod, new[] { typeof(float) }).Invoke(m_PersistentTarget, new object[] { v }); }
-            catch (System.Exception e) { Debug.LogException(e.InnerException ?? e); }
+            InvokePersistent(v);
         }
-
-        // Stand-in for a listener wired in the inspector: target's method(float) gets each change; the
-        // target is an Object field, so Instantiate points it at the copy.
-        MonoBehaviour m_PersistentTarget;
-        string m_PersistentMethod;
-
-        public void AddPersistentListener(MonoBehaviour target, string method)
-        {
-            m_PersistentTarget = target;
-            m_PersistentMethod = method;
-        }
-
-        void IStandInClone.OnCloned() => m_OnValueChanged = new SliderEvent();
     }
 
     public class Scrollbar : Selectable
@@ -312,7 +316,6 @@ namespace UnityEngine.UI
         }
 
         public void AddOptions(List<string> options) { foreach (var s in options) m_Options.Add(new OptionData(s)); }
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; }
 
         void IStandInClone.OnCloned() => m_Options = new List<OptionData>(m_Options);
     }
@@ -320,7 +323,17 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         string m_Text = "";
-        public string text { get => m_Text; set => m_Text = value ?? ""; }
+        /// <summary>A change calls the inspector's onValueChanged listener, as uGUI's does.</summary>
+        public string text
+        {
+            get => m_Text;
+            set
+            {
+                if (m_Text == (value ?? "")) return;
+                m_Text = value ?? "";
+                InvokePersistent(m_Text);
+            }
+        }
     }
 
     public class CanvasScaler : UIBehaviour
