@@ -29,15 +29,7 @@ public class GalleryButtonContent : MonoBehaviour
         button.SetAction(() =>
         {
             // ギャラリーのモーダルを通して、連打でも一度だけ開く
-            var modal = GetComponentInParent<ModalGalley>();
-            if (modal != null)
-            {
-                modal.RequestButtnAction(() => NovelLoad.LoadStoryByGallery(novelId, novelType));
-            }
-            else
-            {
-                NovelLoad.LoadStoryByGallery(novelId, novelType);
-            }
+            GetComponentInParent<ModalGalley>().RequestButtnAction(() => NovelLoad.LoadStoryByGallery(novelId, novelType));
         });
     }
 

@@ -126,16 +126,6 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
             return;
         }
         DontDestroyOnLoad(gameObject);
-
-        // 通信と遷移の管理も一緒に残す（別のルートオブジェクトに置かれている場合）
-        if (NetWorkController != null && NetWorkController.transform.parent == null)
-        {
-            DontDestroyOnLoad(NetWorkController.gameObject);
-        }
-        if (TransitionController != null && TransitionController.transform.parent == null)
-        {
-            DontDestroyOnLoad(TransitionController.gameObject);
-        }
     }
 
     /// <summary>

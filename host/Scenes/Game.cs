@@ -125,7 +125,7 @@ namespace Host
             BuildGameEndless(stage);
         }
 
-        // The parts of the game scene for the skills (issue 7), bosses (issue 8) and endless mode (issue 9).
+        // The parts of the game scene for the skills, bosses and endless mode.
         static partial void RegisterGameSkills();
         static partial void RegisterGameBosses();
         static partial void RegisterGameEndless();

@@ -1,4 +1,4 @@
-// scene_Game's bosses (issue 8): one BossPool per boss in enemy-id order (FirstBoy, WaterDemon, MouthCleftWoman,
+// scene_Game's bosses: one BossPool per boss in enemy-id order (FirstBoy, WaterDemon, MouthCleftWoman,
 // Braggart, Demon) shared by the stage and every wave, and the host-made boss prefabs "Game/<Boss>": on the root
 // the boss, its status, animator and a kinematic body; children: a body zone (FlinchCollision, tag Boss), a weak
 // point (WeakCollision) above it, an attack point, an HP bar (BossHpIndicate; the Demon uses the UI's

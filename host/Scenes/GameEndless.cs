@@ -1,4 +1,4 @@
-// Endless mode (issue 9): the menu's endless modal (start and ranking pages, 19 ranking rows and the
+// Endless mode: the menu's endless modal (start and ranking pages, 19 ranking rows and the
 // user's row), the endless result modal, and the game scene's wave stock and "finish" sprite.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// scene_Game's skills (issue 7): the fan's wind (host-made "Game/Ogi" and "Game/DustStorm", growing circles
+// scene_Game's skills: the fan's wind (host-made "Game/Ogi" and "Game/DustStorm", growing circles
 // tagged Explosion and Patron), Prefabs/PatronPower (a Patron push around Miko), and the shikigami: cut-in
 // canvas, entry, barrier and tiger attack area. Cut-in and entry clips last 1 s; their animation events
 // (ShikigamiCutinProduct.*, ShikigamiEntryProduct.*) come by `call`.

@@ -76,14 +76,10 @@ namespace TALLENEX.Miko
             return nowArrow == null;
         }
 
-        /// <summary>矢をつがえる(プールが空なら何もしない) </summary>
+        /// <summary>矢をつがえる </summary>
         public void DisplayArrow()
         {
-            if (nowArrow == null) {
-                var pair = arrowPool.GetInstance();
-                if (pair.Key == null) return;
-                nowArrow = pair.Value;
-            }
+            if (nowArrow == null) nowArrow = arrowPool.GetInstance().Value;
             nowArrow.SetParent(arrowPoint);
             nowArrow.Display();
         }
@@ -137,10 +133,9 @@ namespace TALLENEX.Miko
 
         private IEnumerator ChargeShotCoroutine(Arrow firstArrow, Vector3 shotVec, int attack, Action callback)
         {
-            BowType type = bowInfo == null ? BowType.NOMAL : (BowType)bowInfo.BowType;
+            BowType type = (BowType)bowInfo.BowType;
             if (type == BowType.NONE) type = BowType.NOMAL;
-            float rate = bowInfo == null ? 1 : bowInfo.AttackRate;
-            int chargeAttack = (int)(attack * rate);
+            int chargeAttack = (int)(attack * bowInfo.AttackRate);
             int spread;
             int volley;
             GetChargePattern(type, out spread, out volley);
@@ -150,7 +145,6 @@ namespace TALLENEX.Miko
                 if (v > 0) yield return WaitGameTime(continuousInterval);
                 for (int i = 0; i < spread; i++) {
                     Arrow arrow = (v == 0 && i == 0) ? firstArrow : TakeArrow();
-                    if (arrow == null) continue;
                     // 中央から左右交互に広げる(0, +1, -1, +2, -2 ...)
                     int step = (i + 1) / 2 * (i % 2 == 1 ? 1 : -1);
                     Vector3 dir = Quaternion.Euler(0, 0, step * spreadAngle) * shotVec;
@@ -185,13 +179,12 @@ namespace TALLENEX.Miko
             }
         }
 
-        /// <summary>プールから矢を1本出す(空ならnull) </summary>
+        /// <summary>プールから矢を1本出す </summary>
         private Arrow TakeArrow()
         {
-            var pair = arrowPool.GetInstance();
-            if (pair.Key == null) return null;
-            pair.Value.Display();
-            return pair.Value;
+            var arrow = arrowPool.GetInstance().Value;
+            arrow.Display();
+            return arrow;
         }
 
         /// <summary>矢を弓から離してプールの下で飛ばす </summary>
@@ -271,7 +264,6 @@ namespace TALLENEX.Miko
             str.position = (from + to) * 0.5f;
             str.rotation = Quaternion.Euler(0, 0, GetAngle(diff));
             float parentScale = str.parent != null ? str.parent.lossyScale.x : 1;
-            if (parentScale == 0) parentScale = 1;
             str.localScale = new Vector3(diff.magnitude / parentScale, str.localScale.y, str.localScale.z);
         }
         #endregion
