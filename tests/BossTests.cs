@@ -18,14 +18,12 @@ namespace Tests
             {
                 first.ToMenu();
                 foreach (var id in new[] { 200, 1, 2, 3 }) Api.CallNovelReadEndApi(id);
-                DebugApi.CallDebuGetStageApi(false, stageId);
-                first.Run("wait 0.5");
+                first.Request(cb => DebugApi.CallDebuGetStageApi(false, stageId, cb));
                 dataPath = first.DataPath;
             }
             var game = new TestGame(dataPath);
-            game.Run("wait 5", "call TitleController.TapStart", "wait 2");
-            for (int i = 0; i < 40 && Object.FindObjectsOfType<MenuController>().Length == 0; i++) game.Run("wait 0.25");
-            game.Run("wait 1", "call MenuController.OnPushStage " + map, "wait 0.5");
+            game.Relogin();
+            GameTests.OpenMap(game, map);
             GameTests.StartStage(game, difficulty);
             return game;
         }
@@ -33,12 +31,12 @@ namespace Tests
         /// <summary>Setup: the normal waves (played in GameTests) go down through the enemies' own damage, until the boss production.</summary>
         static void ClearNormalWaves(TestGame game)
         {
-            for (int i = 0; i < 480 && State != GameState.BOSS_APPEARANCE_UI; i++)
+            game.Until(() =>
             {
                 foreach (var e in Object.FindObjectsOfType<Enemy>().Where(e => e.State.GetCurrentState() == Enemy.EnemyState.MOVE || e.State.GetCurrentState() == Enemy.EnemyState.WAIT))
                     e.TakeDamage(999);
-                game.Run("wait 0.25");
-            }
+                return State == GameState.BOSS_APPEARANCE_UI;
+            }, "the boss production", 240);
         }
 
         static Boss Boss => Object.FindObjectOfType<Boss>();
@@ -51,15 +49,15 @@ namespace Tests
             if (Boss is FirstBoy) game.Run("call FirstBoy.ReceiveAnimationOppenEye");
             int hp = Hp;
             GameTests.Shoot(game, Object.FindObjectOfType<WeakCollision>().transform.position);
-            for (int i = 0; i < 12 && Hp == hp; i++) game.Run("wait 0.05");
+            for (var clock = System.Diagnostics.Stopwatch.StartNew(); Hp == hp && clock.Elapsed.TotalSeconds < 3;) game.Run("wait 0.05");
         }
 
         /// <summary>Once Miko's encounter motion is over (she shoots only from idle), the boss's entry events; its exit starts the play.</summary>
         static void Enter(TestGame game, string name)
         {
-            for (int i = 0; i < 20 && Boss == null; i++) game.Run("wait 0.5");
+            game.Until(() => Boss != null, name);
             Assert.Equal(global::Boss.State.IDLE, Boss.CurrentState);
-            for (int i = 0; i < 60 && PlayerController.Instance.animator.GetCurrentStateName(0) != "idle"; i++) game.Run("wait 0.1");
+            game.Until(() => PlayerController.Instance.animator.GetCurrentStateName(0) == "idle", "Miko's idle");
             game.Run("call " + name + ".ReceiveAnimationSetState ENTRY", "wait 0.1", "call " + name + ".ReceiveAnimationSetState WAIT", "wait 0.1");
             Assert.Equal(GameState.GAME_PLAYING, State);
         }
@@ -84,50 +82,60 @@ namespace Tests
             if (Boss.CurrentState == global::Boss.State.CHARGE)
             {
                 game.Run("call " + name + ".ReceiveAnimationStartCharge");
-                Until(game, Boss is Demon ? global::Boss.State.RUSH : global::Boss.State.SKILL, 5);
+                Until(game, Boss is Demon ? global::Boss.State.RUSH : global::Boss.State.SKILL);
             }
             if (Boss.CurrentState == global::Boss.State.FUN) game.Run("call Braggart.ReceiveAnimationStartFun", "wait 4.2", "call Braggart.ReceiveAnimationExitFun");
             game.Run("call " + name + ".ReceiveAnimationSetState WAIT", "wait 0.05");
         }
 
-        /// <summary>Until the boss is in that state (at most seconds).</summary>
-        static void Until(TestGame game, global::Boss.State state, double seconds = 4)
+        static void Until(TestGame game, global::Boss.State state) => game.Until(() => Boss.CurrentState == state, state.ToString());
+
+        /// <summary>Runs the boss's attack until it hits Miko (thrown items that all missed are thrown again), then its
+        /// clip's end.</summary>
+        static void HitMiko(TestGame game, string name, bool rethrow = true)
         {
-            for (double t = 0; t < seconds && Boss.CurrentState != state; t += 0.1) game.Run("wait 0.1");
-            Assert.Equal(state, Boss.CurrentState);
+            game.Until(() =>
+            {
+                if (Miko.Instance.hp < 3) return true;
+                if (rethrow && !Object.FindObjectsOfType<ItemBase>().Any(i => i.gameObject.activeInHierarchy))
+                {
+                    if (Boss.CurrentState == global::Boss.State.ATTACK) game.Run("call " + name + ".ReceiveAnimationAttack");
+                    else Settle(game, name);
+                }
+                return false;
+            }, "a hit on Miko");
+            game.Run("call " + name + ".ReceiveAnimationSetState WAIT", "wait 0.1");
         }
 
         /// <summary>The stage ending with that boss played from its normal waves to the boss's entry.</summary>
         static TestGame ToBoss(int stageId, int map, string name)
         {
             var game = BossStage(stageId, map, 1);
-            game.Run("wait 4");
             ClearNormalWaves(game);
-            Assert.Contains("bossObj", game.Run("wait 0.5", "screen"));
-            game.Run("wait 4.5");
-            Assert.Equal(GameState.BOSS_APPEARANCE_OBJECT, State);
+            game.Until("bossObj");
+            game.Until(() => State == GameState.BOSS_APPEARANCE_OBJECT, "the boss's appearance");
             Enter(game, name);
             return game;
         }
 
-        /// <summary>Weak-point arrows (the boss settled in WAIT before each) lower the HP bar until it flinches; once dead
-        /// and its exit event called, the stage clears and the result shows.</summary>
-        static void FlinchAndDefeat(TestGame game, string name)
+        /// <summary>Weak-point arrows (the boss settled in WAIT before each) lower the HP bar until it flinches (unless
+        /// another test covers that); once dead and its exit event called, the stage clears and the result shows.</summary>
+        static void FlinchAndDefeat(TestGame game, string name, bool flinch = true)
         {
             int max = Hp;
-            for (int i = 0; i < 24 && Boss.CurrentState != global::Boss.State.FLINCH; i++)
+            game.Until(() =>
             {
                 Settle(game, name);
                 ShootWeak(game, name);
-            }
-            Assert.Equal(global::Boss.State.FLINCH, Boss.CurrentState);
+                return flinch ? Boss.CurrentState == global::Boss.State.FLINCH : Hp < max;
+            }, "the flinch", 180);
             Assert.True(Hp < max);
             Assert.True(Bar < max);
             Defeat(game, name);
-            for (int i = 0; i < 10 && State != GameState.RESULT_CLEAR_PRODUCT; i++) game.Run("wait 0.3");
-            Assert.Equal(GameState.RESULT_CLEAR_PRODUCT, State);
-            Assert.Contains("clearImage", game.Run("wait 1", "screen"));
-            Assert.Contains("ModalResult", game.Run("call GameUIController.OnPushResult", "wait 8", "screen"));
+            game.Until(() => State == GameState.RESULT_CLEAR_PRODUCT, "the clear");
+            game.Until("clearImage");
+            game.Run("call GameUIController.OnPushResult");
+            game.Until("ModalResult");
         }
 
         static T Field<T>(object o, string name) =>
@@ -159,14 +167,13 @@ namespace Tests
             var body = boy.GetComponentsInChildren<FlinchCollision>().First(f => f.name == "body");
             int attack = Miko.Instance.CurrentAttack;
             GameTests.Shoot(game, body.transform.position);
-            game.Run("wait 0.5");
+            game.Until(() => status.Hp != 195, "the flinch zone's hit");
             Assert.Equal(195 - (int)(attack * 1.2f), status.Hp);
             game.Run("call FirstBoy.ReceiveAnimationSetState WAIT", "wait 0.05");
             int hp = status.Hp;
             GameTests.Shoot(game, body.transform.position);
-            game.Run("wait 0.5");
+            game.Until(() => Object.FindObjectsOfType<Arrow>().Any(a => a.IsFlip), "the arrow turned back");
             Assert.Equal(hp - (int)(attack * 0.01f), status.Hp);
-            Assert.Contains(Object.FindObjectsOfType<Arrow>(), a => a.IsFlip);
 
             var animator = Field<Animator>(boy, "_animator");
             boy.RequestChangeState(global::Boss.State.CHARGE);
@@ -181,25 +188,23 @@ namespace Tests
             game.Run("wait 0.05");
             Assert.Contains("PinchCharge", animator.GetSetTriggers());
             Assert.DoesNotContain("NormalCharge", animator.GetSetTriggers());
-            game.Run("call FirstBoy.ReceiveAnimationStartSkill", "wait 1.2");
+            game.Run("call FirstBoy.ReceiveAnimationStartSkill");
             var summons = Field<System.Collections.Generic.List<Enemy>>(boy, "_enemylist");
-            Assert.Equal(3, summons.Count);
-            for (int i = 0; i < 30 && summons.Any(e => e.State.GetCurrentState() == Enemy.EnemyState.ENTRY); i++) game.Run("wait 0.1");
+            game.Until(() => summons.Count == 3 && summons.All(e => e.State.GetCurrentState() != Enemy.EnemyState.ENTRY), "three summons in");
             foreach (var e in summons) e.TakeDamage(999);
-            Assert.DoesNotContain("No WaveController", game.Run("wait 3"));
-            Assert.All(summons, e => Assert.False(e.gameObject.activeSelf));
+            game.Until(() => summons.All(e => !e.gameObject.activeSelf), "the summons gone");
+            Assert.DoesNotContain("No WaveController", game.Output.ToString());
         }
 
         [Fact]
-        public void FirstBoyEntersThrowsAtMikoFlinchesAfterWeakHitsAndItsDefeatClearsTheStage()
+        public void FirstBoyEntersThrowsAtMikoAndItsDefeatClearsTheStage()
         {
             using var game = ToBoss(2, 0, "FirstBoy");
             Until(game, global::Boss.State.ATTACK);
             game.Run("call FirstBoy.ReceiveAnimationAttack", "wait 0.1");
             Assert.NotEmpty(Object.FindObjectsOfType<HitotsumeItem>());
-            game.Run("wait 3.6", "call FirstBoy.ReceiveAnimationSetState WAIT", "wait 0.1");
-            Assert.True(Miko.Instance.hp < 3);
-            FlinchAndDefeat(game, "FirstBoy");
+            HitMiko(game, "FirstBoy");
+            FlinchAndDefeat(game, "FirstBoy", flinch: false);
         }
 
         [Fact]
@@ -209,8 +214,7 @@ namespace Tests
             Until(game, global::Boss.State.ATTACK);
             game.Run("call WaterDemon.ReceiveAnimationAttack", "wait 0.1");
             Assert.NotEmpty(Object.FindObjectsOfType<KappaItem>());
-            game.Run("wait 3.5", "call WaterDemon.ReceiveAnimationSetState WAIT", "wait 0.1");
-            Assert.True(Miko.Instance.hp < 3);
+            HitMiko(game, "WaterDemon");
             FlinchAndDefeat(game, "WaterDemon");
         }
 
@@ -221,8 +225,7 @@ namespace Tests
             Until(game, global::Boss.State.ATTACK);
             game.Run("call MouthCleftWoman.ReceiveAnimationAttack", "wait 0.1");
             Assert.NotEmpty(Object.FindObjectsOfType<KuchisakeItem>());
-            game.Run("wait 3.5", "call MouthCleftWoman.ReceiveAnimationSetState WAIT", "wait 0.1");
-            Assert.True(Miko.Instance.hp < 3);
+            HitMiko(game, "MouthCleftWoman");
             FlinchAndDefeat(game, "MouthCleftWoman");
         }
 
@@ -230,19 +233,22 @@ namespace Tests
         public void BraggartsStormTurnsArrowsBackItsLeavesHitMikoItFlinchesAfterWeakHitsAndItsDefeatClearsTheStage()
         {
             using var game = ToBoss(14, 3, "Braggart");
-            Until(game, global::Boss.State.FUN, 5);
+            Until(game, global::Boss.State.FUN);
             int hp = Hp;
             game.Run("call Braggart.ReceiveAnimationStartFun", "wait 0.1");
             ShootWeak(game, "Braggart");
             Assert.Equal(hp, Hp);
             Assert.Contains(Object.FindObjectsOfType<Arrow>(), a => a.IsFlip);
             game.Run("wait 3.5", "call Braggart.ReceiveAnimationExitFun", "call Braggart.ReceiveAnimationSetState WAIT");
-            for (int i = 0; i < 50 && Boss.CurrentState != global::Boss.State.ATTACK; i++) { Settle(game, "Braggart"); game.Run("wait 0.1"); }
-            Assert.Equal(global::Boss.State.ATTACK, Boss.CurrentState);
+            game.Until(() =>
+            {
+                if (Boss.CurrentState == global::Boss.State.ATTACK) return true;
+                Settle(game, "Braggart");
+                return false;
+            }, "the attack");
             game.Run("call Braggart.ReceiveAnimationAttack", "wait 0.1");
             Assert.NotEmpty(Object.FindObjectsOfType<TenguItem>());
-            game.Run("wait 3.5", "call Braggart.ReceiveAnimationSetState WAIT", "wait 0.1");
-            Assert.True(Miko.Instance.hp < 3);
+            HitMiko(game, "Braggart");
             FlinchAndDefeat(game, "Braggart");
         }
 
@@ -254,10 +260,9 @@ namespace Tests
             {
                 Enter(game, name);
                 Defeat(game, name);
-                Assert.Equal(next, State);
+                game.Until(() => State == next, next.ToString());
             }
-            Assert.Contains("bossObj", game.Run("wait 0.5", "screen"));
-            game.Run("wait 4.5");
+            game.Until("bossObj");
             Enter(game, "Demon");
             Until(game, global::Boss.State.ATTACK);
             game.Run("call Demon.ReceiveAnimationAttack", "wait 0.1");
@@ -266,8 +271,7 @@ namespace Tests
             Until(game, global::Boss.State.ATTACK);
             game.Run("call Demon.ReceiveAnimationAttack", "wait 0.1");
             Assert.Single(Field<System.Collections.Generic.List<Enemy>>(Boss, "_enemyList"));
-            game.Run("wait 2", "call Demon.ReceiveAnimationSetState WAIT");
-            Assert.True(Miko.Instance.hp < 3);
+            HitMiko(game, "Demon", rethrow: false);
             FlinchAndDefeat(game, "Demon");
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using UnityEngine.SceneManagement;
 using Xunit;
 using AudioType = AudioManager.AudioType;
 
@@ -11,6 +10,13 @@ namespace Tests
         static string Served(string file) =>
             File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "data", "cdn", "Assets", "Android", "Text", file))[0];
 
+        static void Config(TestGame game)
+        {
+            game.Run("call MenuController.OnPushConfig");
+            game.Until(TestGame.Any<ConfigController>, "the settings");
+            game.Run("wait 0.5");
+        }
+
         [Fact]
         public void SavedVolumesSurviveARestartAndUnsavedOnesAreUndoneOnClose()
         {
@@ -19,7 +25,8 @@ namespace Tests
             {
                 dataPath = game.DataPath;
                 game.ToMenu();
-                var set = game.Run("call MenuController.OnPushConfig", "wait 1.5", "call ConfigController.OnPushSoudMenu", "wait 0.5",
+                Config(game);
+                var set = game.Run("call ConfigController.OnPushSoudMenu", "wait 0.5",
                     "slide bgmVolume 3", "slide seVolume 5", "slide voiceVolume 8", "screen",
                     "call ModalAudioConfig.OnPlayeSEButtonDown", "call ModalAudioConfig.OnPlayVoiceButtonDown", "call ModalAudioConfig.OnSaveButtonDown", "wait 0.5",
                     "call ConfigController.OnPushSoudMenu", "wait 0.5", "slide bgmVolume 9");
@@ -42,19 +49,17 @@ namespace Tests
         {
             using var game = new TestGame();
             game.ToMenu();
-            var credits = game.Run("call MenuController.OnPushConfig", "wait 1.5", "call ConfigController.OnPushSectence 1", "wait 0.5", "screen");
-            Assert.Contains("titleText [Text] text=\"クレジット\"", credits);
-            Assert.Contains(Served("credit.txt"), credits);
-            var terms = game.Run("call ModalScrollSentence.Cancel", "wait 0.5", "call ConfigController.OnPushSectence 0", "wait 0.5", "screen");
-            Assert.Contains(Served("contract.txt"), terms);
-            var help = game.Run("call ModalScrollSentence.Cancel", "wait 0.5", "call ConfigController.OnPushHelp", "wait 0.5",
-                "call ModalHelp.ChangeAnswerPage 1", "wait 0.8", "screen");
-            Assert.Contains("answerText [Text] text=\"設定の「サウンド」", help);
-            Assert.DoesNotContain("buttonName", help);
-            var back = game.Run("call ModalHelp.BackPage", "wait 0.8", "screen");
-            Assert.Contains("buttonName [Text] text=\"音量を変えたい\"", back);
-            Assert.DoesNotContain("answerText", back);
-            Assert.Contains("[scene] scene_Menu", game.Run("call ConfigController.OnPushBackMenu", "wait 1.5"));
+            Config(game);
+            game.Run("call ConfigController.OnPushSectence 1");
+            Assert.Contains("titleText [Text] text=\"クレジット\"", game.Until(Served("credit.txt")));
+            game.Run("call ModalScrollSentence.Cancel", "wait 0.5", "call ConfigController.OnPushSectence 0");
+            game.Until(Served("contract.txt"));
+            game.Run("call ModalScrollSentence.Cancel", "wait 0.5", "call ConfigController.OnPushHelp", "wait 0.5", "call ModalHelp.ChangeAnswerPage 1");
+            Assert.Contains("answerText [Text] text=\"設定の「サウンド」", game.Until("buttonName", false));
+            game.Run("call ModalHelp.BackPage");
+            Assert.Contains("buttonName [Text] text=\"音量を変えたい\"", game.Until("answerText", false));
+            game.Run("call ConfigController.OnPushBackMenu");
+            game.Until(TestGame.Any<MenuController>, "the menu");
         }
 
         [Fact]
@@ -65,10 +70,14 @@ namespace Tests
             {
                 dataPath = game.DataPath;
                 game.ToMenu();
-                var title = game.Run("call MenuController.OnPushConfig", "wait 1.5", "call ConfigController.OnPushBackTitle", "wait 0.5",
-                    "call ModalYesNo.SetYes TITLE", "wait 1.5", "click contractButton", "call TitleController.OnPushCache", "wait 0.5", "screen");
-                Assert.Contains("[scene] scene_Title", title);
-                Assert.Contains("ModalCache(Clone)", title);
+                Config(game);
+                // The first log-in's resource update emptied Text/; the credits are cached there again.
+                Assert.False(Directory.Exists(Path.Combine(dataPath, "Text")));
+                game.Run("call ConfigController.OnPushSectence 1");
+                game.Until(Served("credit.txt"));
+                game.Run("call ModalScrollSentence.Cancel", "wait 0.5", "call ConfigController.OnPushBackTitle", "wait 0.5", "call ModalYesNo.SetYes TITLE");
+                game.Until(TestGame.Any<TitleController>, "the title");
+                Assert.Contains("ModalCache(Clone)", game.Run("wait 0.5", "click contractButton", "call TitleController.OnPushCache", "wait 0.5", "screen"));
                 Assert.True(Directory.Exists(Path.Combine(dataPath, "Text")));
                 game.Run("call ModalCache.DeleteCache", "wait 0.5");
                 Assert.False(Directory.Exists(Path.Combine(dataPath, "Master")));
@@ -77,9 +86,7 @@ namespace Tests
             }
 
             using var again = new TestGame(dataPath);
-            var login = again.Run("wait 5", "call TitleController.TapStart", "wait 3");
-            Assert.DoesNotContain("ModalContract", login);
-            Assert.Equal("scene_Menu", SceneManager.GetActiveScene().name);
+            Assert.False(again.Relogin());
             Assert.Equal(16, Directory.GetFiles(Path.Combine(dataPath, "Master")).Length);
         }
     }

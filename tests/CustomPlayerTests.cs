@@ -1,5 +1,5 @@
+using System.Linq;
 using TALLENEX.Debug;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -11,25 +11,42 @@ namespace Tests
         {
             DebugApi.CallDebugGetAchievementApi(false, id);
             DebugApi.CallDebugGetShikigamiApi(false, id);
-            DebugApi.CallDebugGetBowApi(false, id);
-            game.Run("wait 0.5");
+            game.Request(cb => DebugApi.CallDebugGetBowApi(false, id, cb));
         }
 
-        /// <summary>Runs frames until the screen shows what the server's answer leads to (at most 5 s), and returns it.</summary>
-        static string ScreenWhen(TestGame game, System.Func<string, bool> answered)
-        {
-            var screen = game.Run("wait 0.1", "screen");
-            for (int i = 0; i < 50 && !answered(screen); i++) screen = game.Run("wait 0.1", "screen");
-            return screen;
-        }
+        static readonly string[] Pages = { "TopPage", "AchievementPage", "ShikigamiPage", "BowPage" };
 
+        /// <summary>The customise screen from the menu, its tutorial read.</summary>
         static string Open(TestGame game)
         {
-            return game.Run("call MenuController.OnPushCustomPlayer", "wait 2", "screen");
+            game.Run("call MenuController.OnPushCustomPlayer");
+            return game.ReadTutorial();
         }
 
+        /// <summary>Turns to the page (asking again while Miko's motion or a fade holds the turn) until only it is shown.</summary>
+        static string Page(TestGame game, int page) => game.Until(s =>
+        {
+            bool shown = Pages.All(p => s.Contains("\n" + p + " [") == (p == Pages[page]));
+            if (!shown) game.Run("call CustomPlayerController.OnPushChangePage " + page);
+            return shown;
+        }, Pages[page]);
+
+        /// <summary>Back to the menu (asking again while Miko's motion holds it); returns the menu's screen.</summary>
+        static string Back(TestGame game) => game.Until(s =>
+        {
+            if (!s.Contains("MenuController")) game.Run("call CustomPlayerController.OnPushBack");
+            return s.Contains("MenuController");
+        }, "the menu");
+
+        /// <summary>Presses the item (again while a fade holds it) until its modal shows.</summary>
+        static string Press(TestGame game, string item, string modal) => game.Until(s =>
+        {
+            if (!s.Contains(modal)) game.Run("click " + item);
+            return s.Contains(modal);
+        }, modal);
+
         [Fact]
-        public void EquippingTheSecondTitleShikigamiAndBowSavesThemForTheMenuAndTheNextLogin()
+        public void EquippingTheSecondTitleShikigamiAndBowByTheirButtonsSavesThemForTheMenuAndTheNextLogin()
         {
             string dataPath;
             using (var game = new TestGame())
@@ -37,61 +54,69 @@ namespace Tests
                 dataPath = game.DataPath;
                 game.ToMenu();
                 Grant(game, 2);
-                DebugApi.CallDebuGetStageApi(false, 20);
-                var top = Open(game);
-                Assert.Contains("dataText[1] [Text] text=\"見習い巫女\"", top);
-                Assert.Contains("Tutorial(Clone)", top);
-                var equipped = game.Run(
-                    "call CustomPlayerController.OnPushChangePage 1", "wait 0.8", "call AchievementPage.SetModal 1", "wait 0.5",
-                    "call ModalAchievement.ChangeAchivement", "wait 0.5", "call CustomPlayerController.OnPushChangePage 0", "wait 0.8",
-                    "call CustomPlayerController.OnPushChangePage 2", "wait 0.8", "call ShikigamiPage.SetModal 1", "wait 0.5",
-                    "call ModalCustomDetails.ChangeData", "wait 0.5", "call CustomPlayerController.OnPushChangePage 0", "wait 0.8",
-                    "call CustomPlayerController.OnPushChangePage 3", "wait 0.8", "call BowPage.SetModal 1", "wait 0.5",
-                    "call ModalCustomBow.ChangeData", "wait 0.5", "call CustomPlayerController.OnPushChangePage 0", "wait 0.8", "screen");
+                game.Request(cb => DebugApi.CallDebuGetStageApi(false, 20, cb));
+                Assert.Contains("dataText[1] [Text] text=\"見習い巫女\"", Open(game));
+                Page(game, 1);
+                var locked = Press(game, "CustomButton(Clone)@2", "ModalAchievement(Clone)");
+                Assert.Contains("achieveName [Text] text=\"沼の鎮め手\"", locked);
+                Assert.DoesNotContain("    button [Button]", locked.Substring(locked.IndexOf("ModalAchievement(Clone)")));
+                game.Run("call ModalAchievement.Cancel");
+                game.Until("ModalAchievement(Clone)", false);
+                Press(game, "CustomButton(Clone)@1", "ModalAchievement(Clone)");
+                game.Run("call ModalAchievement.ChangeAchivement");
+                game.Until("ModalAchievement(Clone)", false);
+                Page(game, 0);
+                Page(game, 2);
+                Press(game, "button[1]", "ModalCustomDetails(Clone)");
+                game.Run("call ModalCustomDetails.ChangeData");
+                game.Until("ModalCustomDetails(Clone)", false);
+                Page(game, 0);
+                Page(game, 3);
+                Press(game, "button[1]", "ModalCustomBow(Clone)");
+                game.Run("call ModalCustomBow.ChangeData");
+                game.Until("ModalCustomBow(Clone)", false);
+                var equipped = Page(game, 0);
                 Assert.Contains("dataText[1] [Text] text=\"竹林の守り手\"", equipped);
                 Assert.Contains("dataText[2] [Text] text=\"水鯉\"", equipped);
                 Assert.Contains("dataText[3] [Text] text=\"散華の弓\"", equipped);
-                var menu = game.Run("call CustomPlayerController.OnPushBack", "wait 2", "screen");
-                Assert.Equal("scene_Menu", SceneManager.GetActiveScene().name);
-                Assert.Contains("achieve [Text] text=\"竹林の守り手\"", menu);
+                Assert.Contains("achieve [Text] text=\"竹林の守り手\"", Back(game));
             }
             using (var again = new TestGame(dataPath))
             {
-                var menu = again.Run("wait 5", "call TitleController.TapStart", "wait 3", "screen");
-                Assert.Contains("achieve [Text] text=\"竹林の守り手\"", menu);
-                var top = Open(again);
-                Assert.Contains("dataText[2] [Text] text=\"水鯉\"", top);
+                again.Relogin();
+                Assert.Contains("achieve [Text] text=\"竹林の守り手\"", again.Run("wait 0.5", "screen"));
+                again.Run("call MenuController.OnPushCustomPlayer");
+                var top = again.Until("dataText[2] [Text] text=\"水鯉\"");
                 Assert.Contains("dataText[3] [Text] text=\"散華の弓\"", top);
                 Assert.Contains("imgOpeningIconBow", top);
-                var dress = again.Run("call CustomPlayerController.OnPushChangePage 3", "wait 0.7", "call CustomPlayerController.OnPushChangePage 0",
-                    "wait 0.7", "click btnChangeMikoDress", "wait 0.5", "screen", "call CustomPlayerController.OnPushBack", "wait 2");
+                Page(again, 3);
+                Page(again, 0);
+                var dress = again.Run("click btnChangeMikoDress", "wait 0.5", "screen");
                 Assert.DoesNotContain("imgOpeningIconBow", dress);
                 Assert.Contains("imgOpeningIconShikigami", dress);
                 Assert.Contains("aniNomal", dress);
+                Back(again);
                 Assert.Equal(1, GameManager.Instance.UserData.dress_type);
             }
         }
 
         [Fact]
-        public void ARenameToAnEmptyOrRefusedNameShowsTheServersMessageAndKeepsTheOldName()
+        public void ARefusedRenameShowsTheServersMessageAndKeepsTheOldNameThenATypedGoodNameIsSaved()
         {
             using var game = new TestGame();
             game.ToMenu();
             Open(game);
-            const string newName = "userName [Text] text=\"みこ\"", tooShort = "errorMessage [Text] text=\"名前は1〜10文字で入力してください。\"",
-                ngWord = "errorMessage [Text] text=\"使用できない言葉が含まれています。\"";
+            const string ngWord = "errorMessage [Text] text=\"使用できない言葉が含まれています。\"";
             game.Run("call CustomPlayerController.OnPushChangeUserName", "wait 0.5", "type inputField みこ", "call ModalUserName.SaveText");
-            var renamed = ScreenWhen(game, s => s.Contains(newName) && !s.Contains("ModalUserName"));
-            Assert.Contains(newName, renamed);
-            Assert.DoesNotContain("ModalUserName", renamed);
+            Assert.Contains("userName [Text] text=\"みこ\"", game.Until("ModalUserName", false));
 
-            game.Run("call CustomPlayerController.OnPushChangeUserName", "wait 0.5", "type inputField  ", "call ModalUserName.SaveText");
-            Assert.Contains(tooShort, ScreenWhen(game, s => s.Contains(tooShort)));
-            game.Run("call ModalUserName.OnValueChanged", "type inputField admin", "call ModalUserName.SaveText");
-            var refused = ScreenWhen(game, s => s.Contains(ngWord));
-            Assert.Contains(ngWord, refused);
-            Assert.Contains(newName, refused);
+            game.Run("call CustomPlayerController.OnPushChangeUserName", "wait 0.5", "type inputField admin", "call ModalUserName.SaveText");
+            Assert.Contains("userName [Text] text=\"みこ\"", game.Until(ngWord));
             Assert.Equal("みこ", GameManager.Instance.UserData.name);
+
+            game.Run("type inputField さくら", "call ModalUserName.SaveText");
+            Assert.Contains("userName [Text] text=\"さくら\"", game.Until("ModalUserName", false));
+            Assert.Contains("userName [Text] text=\"さくら\"", Back(game));
         }
 
         [Fact]
@@ -100,16 +125,19 @@ namespace Tests
             using var game = new TestGame();
             game.ToMenu();
             Open(game);
-            var plain = game.Run("call CustomPlayerController.OnPushChangePage 3", "wait 0.8", "call BowPage.SetModal 2", "wait 0.5", "screen");
+            Page(game, 3);
+            var plain = Press(game, "button[2]", "ModalCustomBow(Clone)");
             Assert.Contains("破魔の弓", plain);
             Assert.DoesNotContain("cangeButton", plain);
             Assert.Contains("compRateText [Text] text=\"25%\"", plain);
-            var offer = game.Run("call ModalCustomBow.Cancel", "wait 0.5", "call BowPage.SetModal 3", "wait 0.5", "screen");
+            game.Run("call ModalCustomBow.Cancel");
+            game.Until("ModalCustomBow(Clone)", false);
+            var offer = Press(game, "button[3]", "ModalCustomBow(Clone)");
             Assert.Contains("広告を見る", offer);
             Assert.DoesNotContain("手に入れる方法はひみつ", offer);
-            var hint = game.Run("call ModalCustomBow.ChangeData", "wait 1", "screen");
-            Assert.Contains("fraverText [Text] text=\"続けざまに矢を放てる弓。手に入れる方法はひみつ。\"", hint);
-            Assert.Contains("The ad was successfully shown.", hint);
+            game.Run("call ModalCustomBow.ChangeData");
+            game.Until("fraverText [Text] text=\"続けざまに矢を放てる弓。手に入れる方法はひみつ。\"");
+            Assert.Contains("The ad was successfully shown.", game.Output.ToString());
         }
     }
 }

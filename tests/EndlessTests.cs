@@ -20,13 +20,12 @@ namespace Tests
                 foreach (var id in new[] { 200, 1, 2, 3 }) Api.CallNovelReadEndApi(id);
                 DebugApi.CallDebuGetStageApi(false, 20);
                 GameManager.Instance.UserData.name = name;
-                Api.CallCustomSaveApi();
-                first.Run("wait 0.5");
+                first.Request(cb => Api.CallCustomSaveApi(cb));
                 dataPath = first.DataPath;
             }
             var game = new TestGame(dataPath);
-            game.Run("wait 5", "call TitleController.TapStart");
-            Until(game, () => Object.FindObjectsOfType<ModalReward>().Length > 0);
+            game.Login();
+            game.Until(TestGame.Any<ModalReward>, "the rewards");
             game.Run("wait 0.5", "call ModalReward.DestroyModal");
             return game;
         }
@@ -34,7 +33,7 @@ namespace Tests
         /// <summary>Presses the endless button once the menu shows it.</summary>
         static void OpenEndless(TestGame game)
         {
-            Until(game, () => Object.FindObjectsOfType<StageButton>().Any(b => b.name == "button[5]" && b.gameObject.activeInHierarchy));
+            game.Until(() => Object.FindObjectsOfType<StageButton>().Any(b => b.name == "button[5]" && b.gameObject.activeInHierarchy), "the endless button");
             game.Run("click button", "wait 1");
         }
 
@@ -42,22 +41,17 @@ namespace Tests
         static void BackToMenu(TestGame game)
         {
             game.Run("call ModalEndlessResult.OnPushBack");
-            Until(game, () => Object.FindObjectsOfType<MenuController>().Length > 0);
+            game.Until(TestGame.Any<MenuController>, "the menu");
             game.Run("wait 1.5");
             if (Object.FindObjectsOfType<ModalReward>().Length > 0) game.Run("call ModalReward.DestroyModal", "wait 0.5");
-        }
-
-        static void Until(TestGame game, System.Func<bool> done, int seconds = 10)
-        {
-            for (int i = 0; i < seconds * 4 && !done(); i++) game.Run("wait 0.25");
-            Assert.True(done());
         }
 
         /// <summary>The endless button, then the ranking page: the rows (name, score, own mark) and the user's row.</summary>
         static (List<(string name, int score, bool mine)> rows, string user) Ranking(TestGame game)
         {
             OpenEndless(game);
-            var screen = game.Run("call ModalEndless.OnPushChangePage 1", "wait 1", "screen");
+            game.Run("call ModalEndless.OnPushChangePage 1");
+            var screen = game.Until(s => Regex.IsMatch(s, @"userData \[RankingData\]\n(\s+.*\n)*?\s+rank \[Text\] text="), "the ranking");
             var rows = new List<(string, int, bool)>();
             foreach (Match m in Regex.Matches(screen, @"data\[\d+\] \[RankingData\]\n(?:\s+(?!\s|data\[|userData).*\n)*"))
                 rows.Add((Regex.Match(m.Value, "uName \\[Text\\] text=\"(.*)\"").Groups[1].Value,
@@ -76,18 +70,26 @@ namespace Tests
                 OpenEndless(game);
                 game.Run("call ModalEndless.OnPushStageStart");
             }
-            Until(game, () => GameController.Instance != null && GameTests.State == GameState.GAME_PLAYING);
-            for (int k = 0; k < 30 && GameController.Instance.gameScore.EnemyDethCount.Sum() < kills; k++)
+            game.Until(() => GameController.Instance != null && GameTests.State == GameState.GAME_PLAYING, "the play");
+            game.Until(() =>
             {
                 var enemy = Object.FindObjectsOfType<Enemy>().Where(e => e.State.GetCurrentState() == Enemy.EnemyState.MOVE)
                     .OrderBy(e => e.transform.position.x).FirstOrDefault();
-                if (enemy == null) game.Run("wait 0.3");
-                else GameTests.Shoot(game, enemy.transform.position + new Vector3(-1.5f, 0));
-            }
-            Assert.True(GameController.Instance.gameScore.EnemyDethCount.Sum() >= kills);
-            Until(game, () => GameTests.State == GameState.CONTINUE_MODAL, 40);
-            Assert.Contains("failedImage [Image] sprite=finish", game.Run("call ModalContinue.FaildStage", "wait 1.5", "screen"));
-            return game.Run("call GameUIController.OnPushResult", reveal ? "wait 7" : "wait 1", reveal ? "wait 0" : "call ModalEndlessResult.Skip", "wait 1.5", "screen");
+                if (enemy != null && GameController.Instance.gameScore.EnemyDethCount.Sum() < kills) GameTests.Shoot(game, enemy.transform.position + new Vector3(-1.5f, 0));
+                return GameController.Instance.gameScore.EnemyDethCount.Sum() >= kills;
+            }, kills + " kills", 120);
+            game.Until(() => GameTests.State == GameState.CONTINUE_MODAL, "the continue", 120);
+            game.Run("call ModalContinue.FaildStage");
+            game.Until("failedImage [Image] sprite=finish");
+            game.Run("call GameUIController.OnPushResult", "wait 1", reveal ? "wait 0" : "call ModalEndlessResult.Skip");
+            string last = null;
+            return game.Until(s =>
+            {
+                var scores = string.Join(",", new[] { "stageScore", "bestScore", "killScore" }.Select(f => Shown(s, f)));
+                bool counted = scores == last;
+                last = scores;
+                return counted && s.Contains("buttonObj");
+            }, "the result counted up");
         }
 
         static int Shown(string screen, string score) =>
@@ -127,8 +129,8 @@ namespace Tests
                 Assert.Contains("stampImage", result);
 
                 var token = GameManager.Instance.GameToken;
-                Assert.Contains("[scene] scene_Game", b.Run("call ModalEndlessResult.OnPushRetry", "wait 2"));
-                Assert.NotEqual(token, GameManager.Instance.GameToken);
+                b.Run("call ModalEndlessResult.OnPushRetry");
+                b.Until(() => SceneManager.GetActiveScene().name == "scene_Game" && GameController.Instance != null && GameManager.Instance.GameToken != token, "the retry");
                 result = PlayToResult(b, 0);
                 Assert.Equal(scoreB, Shown(result, "bestScore"));
                 Assert.DoesNotContain("stampImage", result);

@@ -33,20 +33,19 @@ namespace Tests
             using var game = new TestGame();
             game.ToMenu();
             PlayStageOne(0, 3, 0, 0, 0, 0, 5);
-            var book = game.Run("call MenuController.OnPushEnemyBook", "wait 3.5", "screen");
-            for (int i = 0; i < 20 && !book.Contains("Tutorial(Clone)"); i++) book = game.Run("wait 0.5", "screen");
-            Assert.Contains("Tutorial(Clone)", book);
+            game.Run("call MenuController.OnPushEnemyBook");
+            var book = game.ReadTutorial();
             Assert.Contains("text=\"16%\"", book);
             Assert.Equal(2, book.Split("nameBase [Image]").Length - 1);
             Assert.Contains("buttonName [Text] text=\"豆狸\"", book);
             Assert.Contains("buttonName [Text] text=\"金色狐火\"", book);
 
-            var modal = game.Run("call EnemyBookController.OnPushModalEnemyBook 1", "wait 0.5", "screen");
+            var modal = game.Run("click button@1", "wait 0.5", "screen");
             Assert.Contains("nameText [Text] text=\"豆狸\"", modal);
             Assert.Contains("fraverText [Text] text=\"地面を駆ける小さな狸。大妖に呼ばれてよく現れる。\"", modal);
             Assert.Contains("killText [Text] text=\"3\"", modal);
             Assert.DoesNotContain("effRare", modal);
-            var rare = game.Run("call ModalEnemyBook.Cancel", "wait 0.5", "call EnemyBookController.OnPushModalEnemyBook 6", "wait 0.5", "screen");
+            var rare = game.Run("call ModalEnemyBook.Cancel", "wait 0.5", "click button@6", "wait 0.5", "screen");
             Assert.Contains("killText [Text] text=\"5\"", rare);
             Assert.Contains("effRare", rare);
 
@@ -55,8 +54,8 @@ namespace Tests
             game.Run("wait 0.2");
             Assert.NotEqual(Vector3.zero, tanuki.transform.Find("buttonImage").localPosition);
 
-            var back = game.Run("call ModalEnemyBook.Cancel", "wait 0.5", "call EnemyBookController.OnPushBack", "wait 2");
-            Assert.Contains("[scene] scene_Menu", back);
+            game.Run("call ModalEnemyBook.Cancel", "wait 0.5", "call EnemyBookController.OnPushBack");
+            game.Until(TestGame.Any<MenuController>, "the menu");
         }
     }
 }

@@ -26,20 +26,20 @@ namespace Tests
 
         static Enemy.EnemyState StateOf(Enemy e) => e.State.GetCurrentState();
 
-        /// <summary>Runs frames until done (at most seconds); a shell waiting to be shot is shot, as an arrow on it does, unless wait.</summary>
-        static void Until(TestGame game, Func<bool> done, double seconds = 6, bool launch = true)
+        /// <summary>Runs frames until done; a shell waiting to be shot is shot, as an arrow on it does, unless launch is off.</summary>
+        static void Until(TestGame game, Func<bool> done, bool launch = true)
         {
-            for (double t = 0; t < seconds && !done(); t += 0.1)
+            game.Until(() =>
             {
-                game.Run("wait 0.1");
                 if (launch) foreach (var e in UnityEngine.Object.FindObjectsOfType<Enemy>()) if (e.CompareTag("PreShell")) e.IsShot = true;
-            }
+                return done();
+            }, "the waves' state");
         }
 
         /// <summary>Once they have come in, deals each enemy its remaining HP.</summary>
         static void Kill(TestGame game, params Enemy[] enemies)
         {
-            Until(game, () => enemies.All(e => StateOf(e) != Enemy.EnemyState.ENTRY), 3);
+            Until(game, () => enemies.All(e => StateOf(e) != Enemy.EnemyState.ENTRY));
             foreach (var e in enemies)
                 if (StateOf(e) == Enemy.EnemyState.MOVE || StateOf(e) == Enemy.EnemyState.WAIT) e.TakeDamage(e.Status.Hp);
         }
@@ -68,7 +68,7 @@ namespace Tests
                 GameTests.Shoot(game, enemies[1].transform.position + new Vector3(-1.5f, 0));
             Assert.Equal(new[] { 14, 1, 10 }, enemies.Select(e => e.Status.Hp));
             Assert.Equal(1, GameController.Instance.gameScore.ArrowHitCount);
-            Until(game, () => enemies[1].Status.HpIndeicate.LifeCurrentAmount == 1, 1);
+            Until(game, () => enemies[1].Status.HpIndeicate.LifeCurrentAmount == 1);
             Assert.Equal(16, enemies[1].Status.MaxHp);
 
             var gauge = GameController.Instance.gameUIController.shikigami;
@@ -79,7 +79,7 @@ namespace Tests
             Assert.Equal(new[] { 1, 0, 0 }, GameController.Instance.gameScore.EnemyDethCount.Take(3));
             Assert.Equal(time * 1.05f, Field<float>(gauge, "time"), 4);
 
-            Until(game, () => Queue().Length == 2, 8);
+            Until(game, () => Queue().Length == 2);
             foreach (var left in new[] { 1, 0 })
             {
                 Kill(game, Enemies(Latest));
@@ -114,10 +114,10 @@ namespace Tests
             Until(game, () => Queue().Length == 5);
             Assert.Equal(new[] { 4, 5, 6, 1 }, Ids(Latest));
             var e = Enemies(Latest);
-            Until(game, () => e.All(x => StateOf(x) == Enemy.EnemyState.MOVE), 3);
+            Until(game, () => e.All(x => StateOf(x) == Enemy.EnemyState.MOVE));
             var kills = GameController.Instance.gameScore.EnemyDethCount.ToArray();
             Kill(game, e[0]);
-            Until(game, () => StateOf(e[3]) != Enemy.EnemyState.MOVE, 1);
+            Until(game, () => StateOf(e[3]) != Enemy.EnemyState.MOVE);
             Assert.Equal(new[] { 1, 0, 0, 1, 0 }, GameController.Instance.gameScore.EnemyDethCount.Zip(kills, (n, k) => n - k).Take(5));
             Assert.Equal(Enemy.EnemyState.MOVE, StateOf(e[1]));
             Kill(game, e);
@@ -127,7 +127,7 @@ namespace Tests
             e = Enemies(Latest);
             Kill(game, e[0]);
             Assert.Equal("PreShell", e[0].tag);
-            Until(game, () => e[0].CompareTag("Shell"), 3, false);
+            Until(game, () => e[0].CompareTag("Shell"), false);
             Assert.Equal(Enemy.EnemyState.PREDEAD, StateOf(e[0]));
             Kill(game, e);
             Until(game, () => Queue().Length == 3);
@@ -137,7 +137,7 @@ namespace Tests
             Assert.Equal(new[] { 6, 1, 3, 4, 5 }, Ids(Latest));
             var held = Latest;
 
-            Until(game, () => Queue().Length == 1, 6, false);
+            Until(game, () => Queue().Length == 1, false);
             var last = Latest;
             Kill(game, Enemies(last));
             Until(game, () => !last.gameObject.activeSelf);

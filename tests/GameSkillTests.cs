@@ -17,14 +17,12 @@ namespace Tests
         /// <summary>Plays until a moving enemy is within distance of Miko.</summary>
         static Enemy[] WaitForEnemiesNear(TestGame game, float distance)
         {
-            for (int i = 0; i < 60; i++)
-            {
-                var near = Moving().Where(e => Vector3.Distance(e.transform.position, Miko.Instance.transform.position) < distance).ToArray();
-                if (near.Length > 0) return near;
-                game.Run("wait 0.25");
-            }
-            return new Enemy[0];
+            var near = new Enemy[0];
+            game.Until(() => (near = Moving().Where(e => Vector3.Distance(e.transform.position, Miko.Instance.transform.position) < distance).ToArray()).Length > 0, "enemies near");
+            return near;
         }
+
+        static void Until(TestGame game, CoolTime gauge, CoolTime.SkillState state) => game.Until(() => gauge.skillState == state, gauge.name + " " + state);
 
         [Fact]
         public void TheFanBlowsAwayNearbyEnemiesAndRefillsAndPauseFreezesThePlayUntilClosedOrLeftForTheMenu()
@@ -32,37 +30,35 @@ namespace Tests
             using var game = new TestGame();
             GameTests.OpenStage(game);
             GameTests.StartStage(game);
-            game.Run("wait 4");
-            Assert.Equal(CoolTime.SkillState.CHARGE_COMP, UI.ogi.skillState);
+            Until(game, UI.ogi, CoolTime.SkillState.CHARGE_COMP);
             var near = WaitForEnemiesNear(game, 10);
-            Assert.NotEmpty(near);
             game.Run("call GameUIController.OnPushSkill 2", "wait 0.1");
             Assert.Equal(Miko.MikoState.SKILL_OGI, Miko.Instance.currentMikoState);
             Assert.True(Miko.Instance.isInvincibleTime);
             Assert.Equal(CoolTime.SkillState.COOL_TIME, UI.ogi.skillState);
-            game.Run("wait 1");
-            Assert.All(near, e => Assert.NotEqual(Enemy.EnemyState.MOVE, e.State.GetCurrentState()));
+            game.Until(() => near.All(e => e.State.GetCurrentState() != Enemy.EnemyState.MOVE), "the near enemies blown away");
             Assert.Equal(1, GameController.Instance.gameScore.OgiUseCount);
             Assert.True(GameController.Instance.gameScore.GetEnemyDethCount() >= near.Length);
 
             var token = GameManager.Instance.GameToken;
-            var paused = game.Run("call GameUIController.OnPushPause", "wait 0.5", "screen");
+            game.Run("call GameUIController.OnPushPause");
+            game.Until("ModalPause");
             Assert.Equal(GameState.GAME_PAUSING, State);
-            Assert.Contains("ModalPause", paused);
             var enemies = Moving();
             var at = enemies.Select(e => e.transform.position).ToArray();
             game.Run("wait 1");
             Assert.Equal(at, enemies.Select(e => e.transform.position));
             Assert.Equal(CoolTime.SkillState.COOL_TIME, UI.ogi.skillState);
-            Assert.DoesNotContain("ModalPause", game.Run("call ModalPause.DestroyModal", "wait 1", "screen"));
-            Assert.Equal(GameState.GAME_PLAYING, State);
-            Assert.NotEqual(token, GameManager.Instance.GameToken);
-            game.Run("wait 9");
-            Assert.Equal(CoolTime.SkillState.CHARGE_COMP, UI.ogi.skillState);
+            game.Run("call ModalPause.DestroyModal");
+            game.Until("ModalPause", false);
+            game.Until(() => State == GameState.GAME_PLAYING && token != GameManager.Instance.GameToken, "the play again with a new game token");
+            Until(game, UI.ogi, CoolTime.SkillState.CHARGE_COMP);
 
-            Assert.Contains("ModalPause", game.Run("pause on", "wait 0.5", "pause off", "wait 0.3", "screen"));
+            game.Run("pause on", "wait 0.5", "pause off");
+            game.Until("ModalPause");
             Assert.Equal(GameState.GAME_PAUSING, State);
-            Assert.Contains("[scene] scene_Menu", game.Run("call ModalPause.OnPushLoadScene 1", "wait 2"));
+            game.Run("call ModalPause.OnPushLoadScene 1");
+            game.Until(TestGame.Any<MenuController>, "the menu");
         }
 
         [Fact]
@@ -71,12 +67,10 @@ namespace Tests
             using var game = new TestGame();
             GameTests.OpenStage(game);
             DebugApi.CallDebugGetShikigamiApi(false, 3);
-            game.Run("wait 0.5");
             GameManager.Instance.UserData.shikigami_id = 3;
-            Api.CallCustomSaveApi();
-            game.Run("wait 0.5");
+            game.Request(cb => Api.CallCustomSaveApi(cb));
             GameTests.StartStage(game);
-            game.Run("wait 4");
+            GameTests.Playing(game);
             Assert.Equal(3, Shikigami.Instance.ShikigamiInfo.ShikigamiType);
             Miko.Instance.isInvincibleTime = true;
 
@@ -96,29 +90,26 @@ namespace Tests
             int kills = GameController.Instance.gameScore.GetEnemyDethCount();
             game.Run("wait 1.2", "call ShikigamiEntryProduct.PlayIdleAnimation");
             Assert.True(Shikigami.Instance.IsShikigamiActive);
-            game.Run("wait 4");
-            Assert.True(GameController.Instance.gameScore.GetEnemyDethCount() > kills);
-            Assert.Equal(CoolTime.SkillState.COOL_TIME, UI.shikigami.skillState);
+            game.Until(() => GameController.Instance.gameScore.GetEnemyDethCount() > kills, "the tiger's kills");
+            Until(game, UI.shikigami, CoolTime.SkillState.COOL_TIME);
 
             // Fox: the attack rises for the effect time.
             game.Run("call Shikigami.SetShikigamiInfo 1", "wait 1.5");
             UI.shikigami.ChangeSkillState(CoolTime.SkillState.CHARGE_COMP);
             int basic = Miko.Instance.basicAttack;
-            game.Run("call GameUIController.OnPushSkill 1", "wait 2.3");
-            Assert.Equal((int)(basic * 1.5f), Miko.Instance.CurrentAttack);
-            game.Run("wait 10");
-            Assert.Equal(basic, Miko.Instance.CurrentAttack);
-            Assert.Equal(CoolTime.SkillState.COOL_TIME, UI.shikigami.skillState);
+            game.Run("call GameUIController.OnPushSkill 1");
+            game.Until(() => Miko.Instance.CurrentAttack == (int)(basic * 1.5f), "the fox's attack");
+            game.Until(() => Miko.Instance.CurrentAttack == basic, "the attack back");
+            Until(game, UI.shikigami, CoolTime.SkillState.COOL_TIME);
 
             // Carp: the barrier spreads around Miko, then folds away.
             game.Run("call Shikigami.SetShikigamiInfo 2", "wait 1.5");
             UI.shikigami.ChangeSkillState(CoolTime.SkillState.CHARGE_COMP);
-            game.Run("call GameUIController.OnPushSkill 1", "wait 3.5");
+            game.Run("call GameUIController.OnPushSkill 1");
             var barrier = Object.FindObjectsOfType<SpriteRenderer>().First(s => s.CompareTag("Barrier"));
-            Assert.Equal(6, barrier.transform.localScale.x, 1);
-            game.Run("wait 8");
-            Assert.Equal(0, barrier.transform.localScale.x, 1);
-            Assert.Equal(CoolTime.SkillState.COOL_TIME, UI.shikigami.skillState);
+            game.Until(() => Mathf.Abs(barrier.transform.localScale.x - 6) < 0.05f, "the barrier spread");
+            game.Until(() => barrier.transform.localScale.x < 0.05f, "the barrier folded");
+            Until(game, UI.shikigami, CoolTime.SkillState.COOL_TIME);
             Assert.Equal(3, GameController.Instance.gameScore.ShikigamiUseCount);
         }
 
@@ -128,28 +119,28 @@ namespace Tests
             using var game = new TestGame();
             GameTests.OpenStage(game);
             GameTests.StartStage(game);
-            for (int i = 0; i < 40 && State != GameState.CONTINUE_MODAL; i++) game.Run("wait 1");
-            Assert.Equal(GameState.CONTINUE_MODAL, State);
+            game.Until(() => State == GameState.CONTINUE_MODAL, "the continue", 120);
             try
             {
                 Advertisement.ResultOverride = ShowResult.Skipped;
-                var skipped = game.Run("call ModalContinue.ShowRewardedAd", "wait 0.5", "screen");
-                Assert.Contains("txtMessage [Text] text=\"広告の再生を完了してください\"", skipped);
-                Assert.Contains("ModalContinue", game.Run("click btnClose", "wait 0.5", "screen"));
+                game.Run("call ModalContinue.ShowRewardedAd");
+                game.Until("txtMessage [Text] text=\"広告の再生を完了してください\"");
+                game.Run("click btnClose");
+                Assert.Contains("ModalContinue", game.Until("広告の再生を完了してください", false));
                 Assert.Equal(GameState.CONTINUE_MODAL, State);
 
                 Advertisement.ResultOverride = ShowResult.Finished;
-                var revived = game.Run("call ModalContinue.ShowRewardedAd", "wait 0.3", "screen");
+                game.Run("call ModalContinue.ShowRewardedAd");
+                game.Until("PatronPower(Clone)");
                 Assert.Equal(GameState.GAME_PLAYING, State);
                 Assert.Equal(3, Miko.Instance.hp);
-                Assert.Contains("PatronPower(Clone)", revived);
-                Assert.DoesNotContain("ModalContinue", game.Run("wait 0.5", "screen"));
+                game.Until("ModalContinue", false);
             }
             finally
             {
                 Advertisement.ResultOverride = null;
             }
-            for (int i = 0; i < 40 && State == GameState.GAME_PLAYING; i++) game.Run("wait 1");
+            game.Until(() => State != GameState.GAME_PLAYING, "the second death", 120);
             Assert.Equal(GameState.RESULT_FAILED_PRODUCT, State);
         }
     }

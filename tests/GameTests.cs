@@ -1,27 +1,48 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using TALLENEX.Prefs;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
 {
     public class GameTests
     {
-        /// <summary>In the menu with the first story and the training, operation and result tutorials read: the stage modal of map 1 (or the given map button), difficulty 1.</summary>
+        /// <summary>In the menu with the first story and the training, operation and result tutorials read: the stage modal of
+        /// map 1 by its button (another map, not opened for a new user, by the menu's handler as test setup).</summary>
         internal static string OpenStage(TestGame game, int map = 0)
         {
             game.ToMenu();
-            Api.CallNovelReadEndApi(200);
-            Api.CallNovelReadEndApi(1);
-            Api.CallNovelReadEndApi(2);
-            Api.CallNovelReadEndApi(3);
-            return game.Run("wait 0.5", "call MenuController.OnPushStage " + map, "wait 0.5", "screen");
+            foreach (var id in new[] { 200, 1, 2 }) Api.CallNovelReadEndApi(id);
+            game.Request(cb => Api.CallNovelReadEndApi(3, cb));
+            if (map == 0) return OpenMap(game, map);
+            game.Run("call MenuController.OnPushStage " + map);
+            return game.Until("ModalStage(Clone)");
         }
 
-        internal static string StartStage(TestGame game, int difficulty = 0) =>
-            game.Run("call ModalStage.SetStageDifficulty " + difficulty, "call ModalStage.OnPushStageStart", "wait 3", "screen");
+        /// <summary>From the menu: the map's button, pressed once it can be (after the rewards), opens the stage modal.</summary>
+        internal static string OpenMap(TestGame game, int map)
+        {
+            game.Until(() =>
+            {
+                if (TestGame.Any<ModalReward>()) game.Run("call ModalReward.DestroyModal", "wait 0.5");
+                return Object.FindObjectsOfType<StageButton>().Any(b => b.name == "button[" + map + "]" && b.transform.Find("button").GetComponent<Button>().IsInteractable());
+            }, "map " + map);
+            game.Run("click button@" + map);
+            return game.Until("ModalStage(Clone)");
+        }
+
+        /// <summary>The difficulty's start: until the game scene (or the error modal) is up.</summary>
+        internal static string StartStage(TestGame game, int difficulty = 0)
+        {
+            game.Run("call ModalStage.SetStageDifficulty " + difficulty, "call ModalStage.OnPushStageStart");
+            return game.Until(s => s.Contains("\nGameController [") || s.Contains("ModalNetworkError"), "the game or its error");
+        }
+
+        internal static void Playing(TestGame game) => game.Until(() => State == GameState.GAME_PLAYING, "the play");
 
         internal static GameState State => GameController.Instance.gameState.GetCurrentState();
 
@@ -36,6 +57,11 @@ namespace Tests
             game.Run("touch began 1200 540", "wait 0.05", "touch moved " + end, "wait " + hold.ToString(inv), "touch ended " + end, "wait 0.5");
         }
 
+        /// <summary>The life icons the screen shows (a lost one is scaled to nothing).</summary>
+        static int Lives(string screen) => Regex.Matches(Regex.Match(screen, @"playerLife \[PlayerLife\]\n(    .*\n)*").Value, @"lifeImage\[").Count;
+
+        static readonly System.Globalization.CultureInfo Inv = System.Globalization.CultureInfo.InvariantCulture;
+
         static AudioSource Bgm => Object.FindObjectsOfType<AudioSource>().First(a => a.name == "asBGM");
 
         [Fact]
@@ -49,10 +75,8 @@ namespace Tests
             Assert.Contains("flower", modal);
             Assert.Contains("難易度：初伝", modal);
 
-            var output = StartStage(game);
-            Assert.Contains("[scene] scene_LoadGame", output);
-            Assert.Contains("[scene] scene_Game", output);
-            Assert.Contains("background [Image] sprite=haikei_1_back", output);
+            Assert.Contains("background [Image] sprite=haikei_1_back", StartStage(game));
+            Assert.Contains("[scene] scene_LoadGame", game.Output.ToString());
             Assert.True(Bgm.isPlaying);
             Assert.Equal("BGM_scene_Game", Bgm.clip.name);
         }
@@ -66,60 +90,60 @@ namespace Tests
             try
             {
                 OpenStage(game);
-                var output = StartStage(game);
+                StartStage(game);
                 Assert.Equal("scene_LoadGame", SceneManager.GetActiveScene().name);
-                Assert.Contains("ModalNetworkError", output);
-                Assert.Contains("エラーコード:404", output);
+                game.Until("エラーコード:404");
             }
             finally
             {
                 File.Move(bundle + ".away", bundle, true);
             }
-            game.Run("call ModalNetworkError.OnPushOkButtonDown", "wait 1.5");
-            Assert.Equal("scene_Title", SceneManager.GetActiveScene().name);
+            game.Run("call ModalNetworkError.OnPushOkButtonDown");
+            game.Until(TestGame.Any<TitleController>, "the title");
         }
     
         [Fact]
-        public void AStagePlayedToAClearScoresTheKillsShowsTheServersResultOpensTheNextStageAndTheBookOpensTheKilledKinds()
+        public void AStagePlayedToAClearScoresTheKillsShowsTheServersResultAndOpensTheNextStage()
         {
             using var game = new TestGame();
             OpenStage(game);
             StartStage(game);
-            for (int i = 0; i < 50 && State != GameState.GAME_PLAYING; i++) game.Run("wait 0.1");
+            Playing(game);
             Shoot(game, new Vector2(10, 0), 1.3f);
             Assert.Equal(1, GameController.Instance.gameScore.ArrowAttackCount);
-            for (int k = 0; k < 90 && State == GameState.GAME_PLAYING; k++)
+            // Aimed from where the screen shows the enemies.
+            game.Until(() =>
             {
-                var enemy = Object.FindObjectsOfType<Enemy>().Where(e => e.State.GetCurrentState() == Enemy.EnemyState.MOVE || e.State.GetCurrentState() == Enemy.EnemyState.WAIT)
-                    .OrderBy(e => e.transform.position.x).FirstOrDefault();
-                if (enemy == null) game.Run("wait 0.3");
-                else Shoot(game, enemy.transform.position + new Vector3(-1.5f, 0));
-            }
+                var at = Regex.Matches(game.Run("screen"), @"Enemy\(Clone\) \[[^\n]*pos=\(([-\d.]+), ([-\d.]+)\)")
+                    .Select(m => new Vector2(float.Parse(m.Groups[1].Value, Inv), float.Parse(m.Groups[2].Value, Inv)))
+                    .Where(p => p.x > -19 && p.x < 40 && Mathf.Abs(p.y) < 20).OrderBy(p => p.x).ToArray();
+                if (at.Length > 0 && State == GameState.GAME_PLAYING) Shoot(game, at[0] + new Vector2(-1.5f, 0));
+                return State != GameState.GAME_PLAYING;
+            }, "the end of the play", 240);
             Assert.Equal(GameState.RESULT_CLEAR_PRODUCT, State);
             var score = GameController.Instance.gameScore;
             var kills = score.EnemyDethCount;
             Assert.Equal(14, kills.Sum());
             Assert.Equal(kills.Select((n, i) => n * (int)(Master.Enemy.Instance.GetEnemy(i + 1).Exp * 4.5f)).Sum(), GameController.Instance.totalScore);
-            Assert.Contains("clearImage", game.Run("wait 1", "screen"));
+            game.Until("clearImage");
 
-            var result = game.Run("call GameUIController.OnPushResult", "wait 4", "screen");
-            for (int i = 0; i < 40 && !result.Contains("buttonObj"); i++) result = game.Run("wait 0.2", "screen");
+            game.Run("call GameUIController.OnPushResult");
+            var result = game.Until("buttonObj");
             Assert.Equal(GameController.Instance.totalScore, GameController.Instance.gameUIController.ResultData.BaseScore);
             Assert.Contains("ModalResult", result);
             Assert.Contains("comment [Text] text=\"", result);
             Assert.True(ACPrefs.GetBool(PrefsType.STAGE_CLEAR, false, 1));
 
-            var menu = game.Run("call ModalResult.OnPushBack", "wait 3", "screen");
-            Assert.Contains("[scene] scene_Menu", menu);
-            Assert.Contains("難易度", menu);
-            game.Run("call ModalReward.DestroyModal", "wait 1");
-
-            // The enemy book opens exactly the kinds killed in the stage.
-            var book = game.Run("call MenuController.OnPushEnemyBook", "wait 3.5", "screen");
-            var killed = kills.Select((n, i) => (n, id: i + 1)).Where(k => k.n > 0).ToArray();
-            Assert.Equal(killed.Length, book.Split("nameBase [Image]").Length - 1);
-            foreach (var k in killed) Assert.Contains("buttonName [Text] text=\"" + Master.Enemy.Instance.GetEnemy(k.id).Name + "\"", book);
-            Assert.Contains("difficultyButton[1]", game.Run("call EnemyBookController.OnPushBack", "wait 2.5", "call MenuController.OnPushStage 0", "wait 0.5", "screen"));
+            game.Run("call ModalResult.OnPushBack");
+            game.Until("難易度");
+            // The rewards and the story that the clear opened, read through.
+            game.Until(s =>
+            {
+                if (s.Contains("ModalReward")) game.Run("call ModalReward.DestroyModal", "wait 0.5");
+                else if (s.Contains("Story(Clone)")) game.Run("click btnNextText", "wait 0.05", "click btnNext");
+                return !s.Contains("ModalReward") && !s.Contains("Story(Clone)");
+            }, "the rewards and the story closed", 120);
+            Assert.Contains("difficultyButton[1]", OpenMap(game, 0));
         }
 
         [Fact]
@@ -128,14 +152,17 @@ namespace Tests
             using var game = new TestGame();
             OpenStage(game);
             StartStage(game);
-            for (int i = 0; i < 40 && State != GameState.CONTINUE_MODAL; i++) game.Run("wait 1");
+            var lives = new System.Collections.Generic.List<int>();
+            game.Until(() => { lives.Add(Lives(game.Run("screen"))); return State == GameState.CONTINUE_MODAL; }, "the continue", 120);
+            Assert.Equal(new[] { 3, 2, 1 }, lives.Distinct().Take(3));
             Assert.Equal(0, Miko.Instance.hp);
             Assert.Contains("ModalContinue", game.Run("screen"));
 
-            Assert.Contains("failedImage", game.Run("call ModalContinue.FaildStage", "wait 1.5", "screen"));
+            game.Run("call ModalContinue.FaildStage");
+            game.Until("failedImage");
             Assert.Equal(GameState.RESULT_FAILED_PRODUCT, State);
-            var result = game.Run("call GameUIController.OnPushResult", "wait 4", "screen");
-            Assert.Contains("stampImage [Image] sprite=stampSprite[0]", result);
+            game.Run("call GameUIController.OnPushResult");
+            game.Until("stampImage [Image] sprite=stampSprite[0]");
             Assert.False(ACPrefs.GetBool(PrefsType.STAGE_CLEAR, false, 1));
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -15,13 +14,13 @@ namespace Tests
             using (var game = new TestGame())
             {
                 dataPath = game.DataPath;
-                var terms = game.Run("wait 5", "call TitleController.TapStart", "wait 1", "screen");
+                game.Login();
+                var terms = game.Until("利用規約");
                 Assert.Contains("ModalContract", terms);
-                Assert.Contains("利用規約", terms);
                 Assert.False(Directory.Exists(Path.Combine(dataPath, "User")));
 
-                var login = game.Run("call ModalContract.Callback", "wait 3");
-                Assert.Contains("[scene] scene_Menu", login);
+                game.Run("call ModalContract.Callback");
+                game.Until(TestGame.Any<MenuController>, "the menu");
                 Assert.Single(Directory.GetFiles(Path.Combine(dataPath, "User")));
                 Assert.Equal(16, Directory.GetFiles(Path.Combine(dataPath, "Master")).Length);
                 Assert.DoesNotContain("{", File.ReadAllText(Directory.GetFiles(Path.Combine(dataPath, "User"))[0]));
@@ -30,9 +29,7 @@ namespace Tests
 
             using (var again = new TestGame(dataPath))
             {
-                var login = again.Run("wait 5", "call TitleController.TapStart", "wait 3");
-                Assert.DoesNotContain("ModalContract", login);
-                Assert.Contains("[scene] scene_Menu", login);
+                Assert.False(again.Relogin());
                 Assert.Equal(1, Rewritten(saved, dataPath));   // the resource version, which every log-in saves
             }
 
@@ -44,7 +41,7 @@ namespace Tests
             Directory.CreateDirectory(Path.Combine(dataPath, "Text"));
             using (var old = new TestGame(dataPath))
             {
-                Assert.Contains("[scene] scene_Menu", old.Run("wait 5", "call TitleController.TapStart", "wait 3"));
+                old.Relogin();
                 Assert.False(Directory.Exists(Path.Combine(dataPath, "Text")));
                 Assert.Equal(16, Rewritten(saved, dataPath));
             }
@@ -59,16 +56,16 @@ namespace Tests
         public void WithTheServerDownTheErrorModalShowsAndOkReturnsToTheTitle()
         {
             using var game = new TestGame();
-            game.Run("wait 5", "call TitleController.TapStart", "wait 1");
+            game.Login();
+            game.Until(TestGame.Any<ModalContract>, "the terms");
             Environment.SetEnvironmentVariable("GAME_API_URL", "http://127.0.0.1:9/");
             try
             {
-                var error = game.Run("call ModalContract.Callback", "wait 2", "screen");
-                Assert.Contains("ModalNetworkError", error);
-                Assert.Contains("エラーコード:500", error);
-                var back = game.Run("call ModalNetworkError.OnPushOkButtonDown", "wait 2");
-                Assert.Contains("[scene] scene_Title", back);
-                Assert.Equal("scene_Title", SceneManager.GetActiveScene().name);
+                game.Run("call ModalContract.Callback");
+                Assert.Contains("ModalNetworkError", game.Until("エラーコード:500"));
+                var title = UnityEngine.Object.FindObjectOfType<TitleController>();
+                game.Run("call ModalNetworkError.OnPushOkButtonDown");
+                game.Until(() => title == null && TestGame.Any<TitleController>(), "the title again");
             }
             finally
             {

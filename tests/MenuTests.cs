@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using TALLENEX.Debug;
 using Xunit;
@@ -12,26 +13,15 @@ namespace Tests
             for (int i = 0; i < pages; i++) game.Run("click btnNextText", "wait 0.05", "click btnNext", "wait 0.05");
         }
 
-        /// <summary>Runs frames until the screen shows (or no longer shows) the text; returns that screen.</summary>
-        static string Until(TestGame game, string text, bool shown = true, double seconds = 10)
-        {
-            var screen = game.Run("screen");
-            for (double t = 0; t < seconds && screen.Contains(text) != shown; t += 0.1) screen = game.Run("wait 0.1", "screen");
-            Assert.True(screen.Contains(text) == shown, (shown ? "never shown: " : "still shown: ") + text);
-            return screen;
-        }
-
         /// <summary>Waits until the page's text is typed out and the next button is back.</summary>
         static string Typed(TestGame game, string text)
         {
-            Until(game, text);
-            return Until(game, "btnNext [Button]");
+            game.Until(text);
+            return game.Until("btnNext [Button]");
         }
 
         static string FirstStageButton(string screen) =>
             screen.Substring(screen.IndexOf("button[0]"), screen.IndexOf("button[1]") - screen.IndexOf("button[0]"));
-
-        static string Relogin(TestGame game) => game.Run("wait 5", "call TitleController.TapStart", "wait 3");
 
         /// <summary>A user who has met enemy 1 (debug grant), logged in again: the book reward is pending.</summary>
         static TestGame MenuWithMetEnemy()
@@ -40,12 +30,11 @@ namespace Tests
             using (var first = new TestGame())
             {
                 first.ToMenu();
-                DebugApi.CallDebugGetDictionaryApi(false, 1);
-                first.Run("wait 0.5");
+                first.Request(cb => DebugApi.CallDebugGetDictionaryApi(false, 1, cb));
                 dataPath = first.DataPath;
             }
             var game = new TestGame(dataPath);
-            Relogin(game);
+            game.Relogin();
             return game;
         }
 
@@ -72,14 +61,14 @@ namespace Tests
             game.Run("click btnNext");
             Next(game, 24);
             game.Run("click btnNextText");
-            var screen = Until(game, "ifUserName");
+            var screen = game.Until("ifUserName");
             Assert.Contains("text=\"それでは、あなたのお名前を教えてください。\"", screen);
 
             game.Run("type ifUserName ばかもの", "click btnDecision");
             screen = Typed(game, "text=\"その名前は使用できません。\\n別の名前を入力してください。\"");
             Assert.DoesNotContain("ifUserName", screen);
             game.Run("click btnNext");
-            Until(game, "ifUserName");
+            game.Until("ifUserName");
 
             game.Run("type ifUserName さくら", "click btnDecision");
             screen = Typed(game, "すてきなお名前ですね！ あらためて、ようこそ弓巫女学園へ。\"");
@@ -92,11 +81,11 @@ namespace Tests
             Assert.Contains("txtTitle [Text] text=\"修行のはじまり\"", screen);
             game.Run("click btnNext");
             Next(game, 2);
-            Until(game, "TutorialController", false);
+            game.Until("TutorialController", false);
 
             using var again = new TestGame(game.DataPath);
-            screen = Relogin(again) + again.Run("screen");
-            Assert.Contains("MenuController", screen);
+            again.Relogin();
+            screen = again.Run("wait 1", "screen");
             Assert.Contains("userName [Text] text=\"さくら\"", screen);
             Assert.DoesNotContain("StoryController", screen);
             Assert.DoesNotContain("TutorialController", screen);
@@ -106,36 +95,54 @@ namespace Tests
         public void PendingRewardsAreListedAndTheStageButtonsComeAfterTheModalCloses()
         {
             using var game = MenuWithMetEnemy();
-            var screen = game.Run("screen");
-            Assert.Contains("あやかし図鑑", screen);
+            var screen = game.Until("あやかし図鑑");
             Assert.Contains("imgReleaseBook", screen);
             Assert.Contains("cloud", FirstStageButton(screen));
 
             game.Run("call ModalReward.DestroyModal");
-            Until(game, "ModalReward", false);
-            var close = game.Run("wait 0.7", "screen");
-            Assert.DoesNotContain("cloud", FirstStageButton(close));
+            string close = null;
+            game.Until(() => !FirstStageButton(close = game.Run("screen")).Contains("cloud"), "the first map without its cloud");
             Assert.Contains("cloud", close.Substring(close.IndexOf("button[1]")));
 
             using var again = new TestGame(game.DataPath);
-            Assert.DoesNotContain("ModalReward", Relogin(again) + again.Run("screen"));
+            again.Relogin();
+            Assert.DoesNotContain("ModalReward", again.Run("wait 1", "screen"));
         }
 
+        static int Left(string screen) => int.Parse(Regex.Match(screen, "nextExp \\[Text\\] text=\"あと(\\d+)\"").Groups[1].Value);
+
         [Fact]
-        public void TappingAMenuMonsterGainsExpAndLowersTheExpLeft()
+        public void TappingTwoMenuMonstersInOneVisitGainsExpForEach()
         {
             using var game = MenuWithMetEnemy();
-            var screen = game.Run("screen");
-            Assert.Contains("sprite=enemyImage[0]", screen);
-            game.Run("call MenuEnemy.OnPushEnemy");
-            var output = Until(game, "txtEnemyExp(Clone)");
-            var left = int.Parse(Regex.Match(output, "nextExp \\[Text\\] text=\"あと(\\d+)\"").Groups[1].Value);
-            Assert.InRange(left, 190, 199);
-            Assert.Contains("txtEnemyExp(Clone) [Text] text=\"" + (200 - left) + "\"", output);
+            game.Run("call ModalReward.DestroyModal");
+            // The menu places one to four monsters: visits until two came.
+            var monsters = new MenuEnemy[0];
+            for (int i = 0; i < 10 && monsters.Length < 2; i++)
+            {
+                if (i > 0)
+                {
+                    game.Run("call MenuController.OnPushConfig");
+                    game.Until(TestGame.Any<ConfigController>, "the settings");
+                    game.Run("wait 0.5", "call ConfigController.OnPushBackMenu");
+                    game.Until(TestGame.Any<MenuController>, "the menu");
+                }
+                monsters = UnityEngine.Object.FindObjectsOfType<MenuEnemy>().Where(m => m.gameObject.activeInHierarchy).ToArray();
+            }
+            Assert.Contains("sprite=enemyImage[0]", game.Run("wait 1", "screen"));
+            int left = 200;
+            foreach (var monster in monsters.Take(2))
+            {
+                game.Run("click " + monster.name);
+                var screen = game.Until(s => s.Contains("txtEnemyExp(Clone)") && Left(s) < left, "exp from " + monster.name);
+                Assert.Contains("txtEnemyExp(Clone) [Text] text=\"" + (left - Left(screen)) + "\"", screen);
+                left = Left(screen);
+                game.Until("txtEnemyExp(Clone)", false);
+            }
         }
 
         [Fact]
-        public void TheGalleryListsTheReadStoryByTitleAndReplaysIt()
+        public void TheGalleryListsTheReadStoriesByTitleAndEachReplaysFromItsFirstPage()
         {
             string dataPath;
             using (var first = new TestGame())
@@ -143,23 +150,26 @@ namespace Tests
                 first.ToMenu();
                 Api.CallNovelReadEndApi(200);
                 Api.CallNovelReadEndApi(1);
-                first.Run("wait 0.5");
+                first.Request(cb => Api.CallNovelReadEndApi(104, cb));
                 dataPath = first.DataPath;
             }
             using var game = new TestGame(dataPath);
-            Relogin(game);
-            var screen = game.Run("call MenuController.OnPushGallery", "wait 1", "screen");
+            game.Relogin();
+            game.Run("call MenuController.OnPushGallery");
+            var screen = game.Until("text=\"はじめての修行\"");
             Assert.Contains("text=\"弓巫女学園へようこそ\"", screen);
-            Assert.Contains("text=\"ステージ1クリアで解放\"", screen);
+            Assert.Contains("text=\"ステージ5クリアで解放\"", screen);
 
-            game.Run("click objGalleryContent");
-            var replay = Until(game, "text=\"ここは弓巫女学園。妖を祓う巫女を育てる学び舎です。\"");
-            Assert.Contains("txtTitle [Text] text=\"-弓巫女学園へようこそ-\"", replay);
-
-            var skip = game.Run("click btnSkip", "wait 0.5", "screen");
-            Assert.Contains("ストーリーを終了しますか？", skip);
-            game.Run("click btnYes");
-            Until(game, "StoryController", false);
+            foreach (var (content, title, page) in new[] { ("objGalleryContent(Clone)@0", "はじめての修行", "はじめての修行、おつかれさまでした！"),
+                ("objGalleryContent", "弓巫女学園へようこそ", "ここは弓巫女学園。妖を祓う巫女を育てる学び舎です。") })
+            {
+                game.Run("click " + content);
+                Assert.Contains("txtTitle [Text] text=\"-" + title + "-\"", game.Until("text=\"" + page + "\""));
+                game.Until("btnSkip [Button]");
+                Assert.Contains("ストーリーを終了しますか？", game.Run("click btnSkip", "wait 0.5", "screen"));
+                game.Run("click btnYes");
+                game.Until("StoryController", false);
+            }
         }
     }
 }

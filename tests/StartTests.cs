@@ -9,11 +9,9 @@ namespace Tests
         public void SplashFadesInItsLogosThenOpensTheTitle()
         {
             using var game = new TestGame();
-            var output = game.Run("wait 6", "screen");
+            var output = game.Until("imgTitleLog");
             Assert.Equal("scene_Title", SceneManager.GetActiveScene().name);
-            Assert.Contains("[scene] scene_Title", output);
             Assert.Contains("TitleController", output);
-            Assert.Contains("imgTitleLog", output);
         }
     }
 }

@@ -1,11 +1,13 @@
 // Runs the game in-process as the host does, on a fresh data folder, with the server stand-in
 // started once for the whole test run, and keeps what the game printed.
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using Host;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -49,12 +51,69 @@ namespace Tests
         }
 
         /// <summary>From the splash to the menu as a new user: the terms, then the login.</summary>
-        public string ToMenu()
+        public void ToMenu()
         {
-            var output = Run("wait 5", "call TitleController.TapStart", "wait 1", "call ModalContract.Callback", "wait 2");
-            for (int i = 0; i < 40 && UnityEngine.Object.FindObjectsOfType<MenuController>().Length == 0; i++) output += Run("wait 0.25");
-            return output + Run("wait 1");
+            Login();
+            Until(Any<ModalContract>, "the terms");
+            Run("call ModalContract.Callback");
+            Until(Any<MenuController>, "the menu");
+            Run("wait 1");
         }
+
+        /// <summary>A returning user's start, from the splash to the menu; whether the terms were asked on the way.</summary>
+        public bool Relogin()
+        {
+            Login();
+            bool terms = false;
+            Until(() => { terms |= Any<ModalContract>(); return Any<MenuController>(); }, "the menu");
+            return terms;
+        }
+
+        /// <summary>Pages through the tutorial window until it closes; returns the screen it opened on.</summary>
+        public string ReadTutorial()
+        {
+            var first = Until("Tutorial(Clone)");
+            Until(() => !Run("wait 1", "click btnNextText", "wait 0.2", "click btnNext", "wait 0.5", "screen").Contains("Tutorial(Clone)"), "the tutorial read");
+            return first;
+        }
+
+        /// <summary>Sends a request (handed its callback) and runs frames until it is answered; the game sends its requests
+        /// one at a time, so every earlier one is answered too.</summary>
+        public void Request(Action<Action> send)
+        {
+            bool answered = false;
+            send(() => answered = true);
+            Until(() => answered, "the server's answer");
+        }
+
+        public static bool Any<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().Length > 0;
+
+        /// <summary>From the splash, the title's start.</summary>
+        public void Login()
+        {
+            Until(() => SceneManager.GetActiveScene().name == "scene_Title", "the title");
+            Run("wait 1", "call TitleController.TapStart");
+        }
+
+        /// <summary>Runs frames until done, for at most a minute (or the given seconds) of wall clock: a busy machine runs
+        /// the game slower than the clock.</summary>
+        public void Until(Func<bool> done, string what, double seconds = 60)
+        {
+            bool ok = false;
+            for (var clock = Stopwatch.StartNew(); !(ok = done()) && clock.Elapsed.TotalSeconds < seconds;) Run("wait 0.1");
+            Assert.True(ok, "never came: " + what + "\n" + Run("screen"));
+        }
+
+        /// <summary>Runs frames until the screen shows what is awaited; returns that screen.</summary>
+        public string Until(Func<string, bool> shows, string what, double seconds = 60)
+        {
+            string screen = null;
+            Until(() => shows(screen = Run("screen")), what, seconds);
+            return screen;
+        }
+
+        /// <summary>Until the screen shows the text (or, not shown, no longer shows it).</summary>
+        public string Until(string text, bool shown = true) => Until(s => s.Contains(text) == shown, (shown ? "" : "gone: ") + text);
 
         public void Dispose()
         {

@@ -51,7 +51,7 @@ namespace Host
                 Set(b, "moveDistance", 300f);
                 Set(b, "button", null, x =>
                 {
-                    ((Button)x).interactable = id == 5;
+                    ((Button)x).interactable = id >= 4;   // maps 5 and 6 are only shown (SetButton), never released
                     ((Button)x).onClick.AddListener(() => { if (id == 5) menu.OnPushEndless(); else menu.OnPushStage(id); });
                 });
                 Set(b, "demon", null, x => ((Image)x).gameObject.SetActive(false));
