@@ -131,6 +131,7 @@ namespace Tests
             }, "the flinch", 180);
             Assert.True(Hp < max);
             Assert.True(Bar < max);
+            game.Until(s => System.Text.RegularExpressions.Regex.IsMatch(s, @"(_lifeRenderer \[SpriteRenderer\]|_lifeImage \[Image\]) fill=0\.\d\d"), "the HP bar falling on the screen");
             Defeat(game, name);
             game.Until(() => State == GameState.RESULT_CLEAR_PRODUCT, "the clear");
             game.Until("clearImage");
@@ -201,6 +202,7 @@ namespace Tests
         {
             using var game = ToBoss(2, 0, "FirstBoy");
             Until(game, global::Boss.State.ATTACK);
+            Assert.Matches(@"FirstBoy\(Clone\) \[[^\n]*pos=\([-\d.]+, [-\d.]+\) state=PreIdle@[\d.]+ triggers=[^\n]*Attack\(0\.\ds\)", game.Run("screen"));
             game.Run("call FirstBoy.ReceiveAnimationAttack", "wait 0.1");
             Assert.NotEmpty(Object.FindObjectsOfType<HitotsumeItem>());
             HitMiko(game, "FirstBoy");

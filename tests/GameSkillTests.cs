@@ -22,6 +22,9 @@ namespace Tests
             return near;
         }
 
+        static float OgiFill(string screen) =>
+            float.Parse(System.Text.RegularExpressions.Regex.Match(screen, @"ogi \[CoolTime\]\n\s+coolTimeImg \[Image\] fill=([\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+
         static void Until(TestGame game, CoolTime gauge, CoolTime.SkillState state) => game.Until(() => gauge.skillState == state, gauge.name + " " + state);
 
         [Fact]
@@ -39,6 +42,8 @@ namespace Tests
             game.Until(() => near.All(e => e.State.GetCurrentState() != Enemy.EnemyState.MOVE), "the near enemies blown away");
             Assert.Equal(1, GameController.Instance.gameScore.OgiUseCount);
             Assert.True(GameController.Instance.gameScore.GetEnemyDethCount() >= near.Length);
+            float fill = OgiFill(game.Run("screen"));
+            game.Until(() => OgiFill(game.Run("screen")) > fill, "the fan's gauge filling on the screen");
 
             var token = GameManager.Instance.GameToken;
             game.Run("call GameUIController.OnPushPause");
