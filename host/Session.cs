@@ -74,8 +74,10 @@ namespace Host
                     case "call":
                         var dot = parts[1].LastIndexOf('.');
                         var (type, index) = Indexed(parts[1].Substring(0, dot));
-                        if (index < 0) Engine.CallOnActive(type, parts[1].Substring(dot + 1), parts.Skip(2).ToArray());
-                        else Engine.Call(Nth(index, c => Engine.NamedLike(c.GetType(), type), type), parts[1].Substring(dot + 1), parts.Skip(2).ToArray());
+                        string method = parts[1].Substring(dot + 1);
+                        var args = parts.Skip(2).ToArray();
+                        if (index < 0) Engine.CallOnActive(type, method, args);
+                        else Engine.Call(Nth(index, c => Engine.NamedLike(c.GetType(), type), type), method, args);
                         break;
                     case "click":
                         Find<Button>(parts[1]).Press();
@@ -171,11 +173,13 @@ namespace Host
             if (go.GetComponent<Collider2D>() != null || go.GetComponent<Rigidbody2D>() != null || go.GetComponent<SpriteRenderer>() != null)
                 text.Append(string.Format(inv, " pos=({0:0.0}, {1:0.0})", transform.position.x, transform.position.y));
             var animator = go.GetComponent<Animator>();
-            if (animator != null && animator.GetCurrentStateName(0) != null)
+            var state = animator != null ? animator.GetCurrentStateName(0) : null;
+            if (state != null)
             {
-                text.Append(" state=").Append(animator.GetCurrentStateName(0)).Append('@').Append(animator.GetCurrentAnimatorStateInfo(0).normalizedTime.ToString("0.00", inv));
-                if (animator.GetSetTriggers().Length > 0)
-                    text.Append(" triggers=").Append(string.Join(",", animator.GetSetTriggers().Select(t => t + "(" + animator.GetTriggerAge(t).ToString("0.0", inv) + "s)")));
+                text.Append(" state=").Append(state).Append('@').Append(animator.GetCurrentAnimatorStateInfo(0).normalizedTime.ToString("0.00", inv));
+                var triggers = animator.GetSetTriggers();
+                if (triggers.Length > 0)
+                    text.Append(" triggers=").Append(string.Join(",", triggers.Select(t => t + "(" + animator.GetTriggerAge(t).ToString("0.0", inv) + "s)")));
             }
             text.AppendLine();
             for (int i = 0; i < transform.childCount; i++)

@@ -10,7 +10,8 @@ namespace Tests
         static string Served(string file) =>
             File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "data", "cdn", "Assets", "Android", "Text", file))[0];
 
-        static void Config(TestGame game)
+        /// <summary>The settings screen from the menu, once it is up.</summary>
+        internal static void Config(TestGame game)
         {
             game.Run("call MenuController.OnPushConfig");
             game.Until(TestGame.Any<ConfigController>, "the settings");

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using TALLENEX.Debug;
 using Xunit;
@@ -23,27 +24,22 @@ namespace Tests
             return game.ReadTutorial();
         }
 
-        /// <summary>Turns to the page (asking again while Miko's motion or a fade holds the turn) until only it is shown.</summary>
-        static string Page(TestGame game, int page) => game.Until(s =>
+        /// <summary>Gives the command (again while Miko's motion or a fade holds it) until the screen shows its result.</summary>
+        static string Retry(TestGame game, string command, Func<string, bool> done, string what) => game.Until(s =>
         {
-            bool shown = Pages.All(p => s.Contains("\n" + p + " [") == (p == Pages[page]));
-            if (!shown) game.Run("call CustomPlayerController.OnPushChangePage " + page);
-            return shown;
-        }, Pages[page]);
+            if (!done(s)) game.Run(command);
+            return done(s);
+        }, what);
 
-        /// <summary>Back to the menu (asking again while Miko's motion holds it); returns the menu's screen.</summary>
-        static string Back(TestGame game) => game.Until(s =>
-        {
-            if (!s.Contains("MenuController")) game.Run("call CustomPlayerController.OnPushBack");
-            return s.Contains("MenuController");
-        }, "the menu");
+        /// <summary>Turns to the page until only it is shown.</summary>
+        static string Page(TestGame game, int page) => Retry(game, "call CustomPlayerController.OnPushChangePage " + page,
+            s => Pages.All(p => s.Contains("\n" + p + " [") == (p == Pages[page])), Pages[page]);
 
-        /// <summary>Presses the item (again while a fade holds it) until its modal shows.</summary>
-        static string Press(TestGame game, string item, string modal) => game.Until(s =>
-        {
-            if (!s.Contains(modal)) game.Run("click " + item);
-            return s.Contains(modal);
-        }, modal);
+        /// <summary>Back to the menu; returns the menu's screen.</summary>
+        static string Back(TestGame game) => Retry(game, "call CustomPlayerController.OnPushBack", s => s.Contains("MenuController"), "the menu");
+
+        /// <summary>Presses the item until its modal shows.</summary>
+        static string Press(TestGame game, string item, string modal) => Retry(game, "click " + item, s => s.Contains(modal), modal);
 
         [Fact]
         public void EquippingTheSecondTitleShikigamiAndBowByTheirButtonsSavesThemForTheMenuAndTheNextLogin()

@@ -122,9 +122,8 @@ namespace Tests
             {
                 if (i > 0)
                 {
-                    game.Run("call MenuController.OnPushConfig");
-                    game.Until(TestGame.Any<ConfigController>, "the settings");
-                    game.Run("wait 0.5", "call ConfigController.OnPushBackMenu");
+                    ConfigTests.Config(game);
+                    game.Run("call ConfigController.OnPushBackMenu");
                     game.Until(TestGame.Any<MenuController>, "the menu");
                 }
                 monsters = UnityEngine.Object.FindObjectsOfType<MenuEnemy>().Where(m => m.gameObject.activeInHierarchy).ToArray();

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's Animator, legacy Animation, AnimationClip, AnimatorStateInfo and
 // AnimatorClipInfo. The controllers' state graphs are art and are not here: Play sets a layer's current
 // state, whose normalizedTime then advances by deltaTime (clips last 1 s); triggers, bools, floats and
-// ints are stored (a trigger stays set until a Play or the host consumes it). State transitions and animation events are the host's.
+// ints are stored (a trigger stays set until a Play or the host consumes it). State transitions and
+// animation events are the host's.
 using System.Collections.Generic;
 using System.Text;
 
