@@ -115,13 +115,14 @@ public class Arrow : MonoBehaviour {
   }
 
   public void Reset(){
+    // Stop first: it starts the stopped arrow's wait, which a reset arrow must not keep.
+    this.Stop();
 		this.isResetFade = false;
 		this.isResetWait = false;
 		this.resetFadeTime = 0;
 		this.resetTime = 0;
     this.isGround = false;
     this.isFlip = false;
-    this.Stop();
     this.srArrow.color = Color.white;
     this.transform.SetParent(this.parent);
     // Reset returns the arrow to its pool parent and hides it; Display depends on this to show a

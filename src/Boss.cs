@@ -351,9 +351,10 @@ public class Boss : MonoBehaviour
     }
     public virtual void StopGameTime(bool isContinue)
     {
-        _animator.enabled = false;
-        // Captured after disabling the animator so the resume point matches the frozen pose.
+        // Captured before disabling the animator (a disabled one reports no state), so the resume
+        // point matches the frozen pose.
         _animatorStateInfo = _animator.GetCurrentAnimatorStateInfo(0);
+        _animator.enabled = false;
         if (_psCharge.isPlaying)
         {
             _psCharge.Pause();

@@ -91,12 +91,14 @@ public class Braggart : Boss
 
         if (SingletonMonoBehaviour<GameController>.Instance.IsTimeStop) { return; }
 
+#if DEVELOPMENT_BUILD || UNITY_EDITOR
         //デバッグコマンド(必ずピンチ状態に至る)
         if (Input.GetKeyDown(KeyCode.Space))
         {
             // Takes 70% of current HP as a weak-spot hit to force the pinch threshold.
             TakeDamage((int)(_status.Hp * 0.7), true);
         }
+#endif
 
         StateUpdate();
     }

@@ -427,7 +427,12 @@ public class Demon : Boss
 				}
 				return;
 			}
-			this._currentWeakCount += damage;
+			// Only weak-point hits count toward the flinch.
+			if (!isweak)
+			{
+				return;
+			}
+			this._currentWeakCount++;
 			if (this._currentWeakCount > this._bossInfo.FlinchCount && base.RequestChangeState(Boss.State.FLINCH))
 			{
 				this._currentWeakCount = 0;

@@ -29,9 +29,8 @@ public class DigEntry : EnemyCommandBace
         _currentTime = 0;
         _isDig = false;
         SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("SE_appear", 0);
-        // The tween starts from local Y but is applied as a world Y; these match only when the
-        // parent sits at world origin.
-        _enemy.gameObject.transform.DOMoveY(transform.localPosition.y - _endValue, _duration).OnKill(() =>
+        // The enemy's own world Y, as the tween moves it in world space.
+        _enemy.gameObject.transform.DOMoveY(_enemy.gameObject.transform.position.y - _endValue, _duration).OnKill(() =>
         {
             // OnKill fires when the tween finishes or is killed, so an early kill also starts the
             // wait.

@@ -136,6 +136,7 @@ public class Enemy : MonoBehaviour
         // Only a moving or waiting enemy reacts to a collision.
         if (enemyState == EnemyState.ENTRY
           || EnemyState.PREDEAD == enemyState
+          || EnemyState.ATTACK == enemyState
           || EnemyState.DEAD == enemyState) return;
         // 矢印フリップから接触
         if (other.gameObject.CompareTag("Obstacle") && !this.gameObject.CompareTag("Obstacle"))
@@ -614,11 +615,13 @@ public class Enemy : MonoBehaviour
 
     void StopAnimation()
     {
-        _animator.enabled = false;
-        // The times are read after disabling the animator so they can be replayed from the same
-        // point later.
+        // The times are read before disabling the animator (a disabled one reports no state), so
+        // they can be replayed from the same point later; an animator already stopped (WAIT, then
+        // a time stop) keeps the times it saved then.
+        if (!_animator.enabled) return;
         _baseLayerTime = _animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
         _baseNameHash = _animator.GetCurrentAnimatorStateInfo(0).shortNameHash;
         _animationLayerTime = _animator.GetCurrentAnimatorStateInfo(1).normalizedTime;
+        _animator.enabled = false;
     }
 }

@@ -124,8 +124,8 @@ public class KuchisakeItem : ItemBase
         _spreadTime = 0;
         _nowRotateSpeed = Random.Range(1f, 10f);
 
-        // Color takes components in the 0 to 1 range, so values above 1 are not scaled down.
-        SetColor(new Color(199, 0, 255, 1f));
+        // Color takes components in the 0 to 1 range: purple (199, 0, 255) out of 255.
+        SetColor(new Color(199f / 255f, 0f, 1f, 1f));
 
 
         _startPosition = transform.position;

@@ -180,9 +180,9 @@ public class Lightning : MonoBehaviour
     {
         _hpIndicate.Damage(_number, 1);
 
-        // Post-decrement compares the value before the hit; with _lifeNumber 3 it returns true
-        // only on the fourth hit.
-        return 0 > _number--;
+        // Pre-decrement compares the value after the hit; with _lifeNumber 3 it returns true
+        // on the fourth hit, once hits exceed the life.
+        return 0 > --_number;
     }
 
     /// <summary>

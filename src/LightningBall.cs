@@ -188,8 +188,8 @@ public class LightningBall : MonoBehaviour
     /// </summary>
     public bool Damage()
     {
-        // Same post-decrement rule as Lightning: destroyed once hits exceed _lifeNumber.
-        return 0 > _currentLife--;
+        // Same pre-decrement rule as Lightning: destroyed once hits exceed _lifeNumber.
+        return 0 > --_currentLife;
     }
 
     public void ReStartGameTime()

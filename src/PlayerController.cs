@@ -53,7 +53,8 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
         }
         //離すとき
         else if (AppUtil.GetTouch() == TouchInfo.Ended) {
-            if(EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId)) return;
+            // A drag begun on the field (animator off) is released wherever the finger leaves.
+            if(animator.enabled && EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId)) return;
             miko.InputTouchEnded(() => {
                 animator.enabled = true;
             });
@@ -78,8 +79,8 @@ public class PlayerController : SingletonMonoBehaviour<PlayerController>
         }
 
         if (callback != null) {
-            // The clip length is read on the same frame as the Play call, so it may be the
-            // previous clip until the transition starts.
+            // Evaluated at once, so the clip read is the one just played, not the previous one.
+            animator.Update(0);
             StartCoroutine(WaitCroutine(animator.GetCurrentAnimatorClipInfo(0)[0].clip.length, () => {
                 callback();
             }));

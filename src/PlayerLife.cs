@@ -66,7 +66,7 @@ public class PlayerLife : SingletonMonoBehaviour<PlayerLife>
                {
                 end = false;
                 SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("SE_start_product", 0);
-                isLife[i] = true;
+                isLife[Num] = true;
                 return;
             }); ;
             // The end flag is cleared in OnComplete, so this loop holds the coroutine until the

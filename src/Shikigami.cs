@@ -299,11 +299,14 @@ public class Shikigami : SingletonMonoBehaviour<Shikigami> {
 		srBarrier.transform.DOScale(barrierScale, expansionTime).SetEase(Ease.InCirc);
 
 		endAction = () => {
+			// The end is deferred until the shrink finishes; the flag is raised now so Update does
+			// not call this again each frame of the 0.5 s tween.
+			isEndAction = true;
 			// バリアを消す
 			srBarrier.DOColor(new Color(srBarrier.color.r, srBarrier.color.g, srBarrier.color.b, 0.0f), 0.5f);
-			// The end is deferred until the shrink finishes, so isEndAction is set only after this
-			// 0.5 s tween.
 			srBarrier.transform.DOScale(new Vector3 (0f, 0f, 1f), 0.5f).OnComplete(() => {
+				// The endless rotation ends with the barrier.
+				srBarrier.transform.DOKill();
 				EndShikigami();	
 			});
 		};

@@ -41,9 +41,9 @@ public class ShikigamiEntryProduct : MonoBehaviour {
 	/// <param name="callback">アニメーション再生終了時に呼ばれる関数</param>
 	public void StartShikigamiExit (System.Action callback) {
 		animator.Play (clipExit.name);
-		// The length is read right after Play, so it may still be the previous state's clip until
-		// the Animator updates. Scaled time is used, so a pause delays the callback.
-		StartCoroutine (WaitCroutine(animator.GetCurrentAnimatorClipInfo(0)[0].clip.length, () => {
+		// The state is named like clipExit, so its length is that clip's (the animator still reports
+		// the previous clip until it updates). Scaled time is used, so a pause delays the callback.
+		StartCoroutine (WaitCroutine(clipExit.length, () => {
 			callback.Invoke();
 		}));
 	}

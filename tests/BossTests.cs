@@ -62,11 +62,12 @@ namespace Tests
             Assert.Equal(GameState.GAME_PLAYING, State);
         }
 
-        /// <summary>Brings the boss down to one arrow's worth by its own damage (no weak hit), then the killing arrow on the
-        /// weak point and the death events: the wave is released.</summary>
+        /// <summary>Brings the boss down to one arrow's worth by its own damage (no weak hit; a charge due runs its course
+        /// first), then the killing arrow on the weak point and the death events: the wave is released.</summary>
         static void Defeat(TestGame game, string name)
         {
             game.Run("call " + name + ".ReceiveAnimationSetState WAIT", "wait 0.1");
+            Settle(game, name);
             Boss.TakeDamage(Boss.GetComponent<EnemyStatus>().Hp - 1);
             game.Run("call " + name + ".ReceiveAnimationSetState WAIT", "wait 0.1");
             for (int i = 0; i < 3 && Boss.CurrentState != global::Boss.State.DEAD; i++) ShootWeak(game, name);
@@ -266,6 +267,10 @@ namespace Tests
             }
             game.Until("bossObj");
             Enter(game, "Demon");
+            // An arrow's worth of damage off the weak point builds no flinch.
+            Boss.TakeDamage(10);
+            game.Run("wait 0.05");
+            Assert.Equal(global::Boss.State.WAIT, Boss.CurrentState);
             Until(game, global::Boss.State.ATTACK);
             game.Run("call Demon.ReceiveAnimationAttack", "wait 0.1");
             Assert.Contains(Object.FindObjectsOfType<Lightning>(), l => l.gameObject.activeInHierarchy);

@@ -25,6 +25,9 @@ namespace Tests
         static float OgiFill(string screen) =>
             float.Parse(System.Text.RegularExpressions.Regex.Match(screen, @"ogi \[CoolTime\]\n\s+coolTimeImg \[Image\] fill=([\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
 
+        static float CoolTimeElapsed() =>
+            (float)typeof(CoolTime).GetField("time", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(UI.shikigami);
+
         static void Until(TestGame game, CoolTime gauge, CoolTime.SkillState state) => game.Until(() => gauge.skillState == state, gauge.name + " " + state);
 
         [Fact]
@@ -115,6 +118,10 @@ namespace Tests
             game.Until(() => Mathf.Abs(barrier.transform.localScale.x - 6) < 0.05f, "the barrier spread");
             game.Until(() => barrier.transform.localScale.x < 0.05f, "the barrier folded");
             Until(game, UI.shikigami, CoolTime.SkillState.COOL_TIME);
+            // The skill ends once: the cool time then runs on from its start, not restarted again.
+            float coolStart = Time.time - CoolTimeElapsed();
+            game.Run("wait 1");
+            Assert.InRange(Time.time - coolStart - CoolTimeElapsed(), -0.05f, 0.05f);
             Assert.Equal(3, GameController.Instance.gameScore.ShikigamiUseCount);
         }
 
@@ -139,6 +146,16 @@ namespace Tests
                 game.Until("PatronPower(Clone)");
                 Assert.Equal(GameState.GAME_PLAYING, State);
                 Assert.Equal(3, Miko.Instance.hp);
+
+                // Hit while the lives refill (the last icon back, the next growing), then once more: one life shown.
+                var hit = typeof(Miko).GetMethod("ReceiveDamage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                game.Until(() => GameTests.Lives(game.Run("screen")) == 2, "the lives refilling");
+                hit.Invoke(Miko.Instance, new object[] { 1 });
+                game.Run("wait 1");
+                hit.Invoke(Miko.Instance, new object[] { 1 });
+                game.Run("wait 0.5");
+                Assert.Equal(1, Miko.Instance.hp);
+                Assert.Equal(1, GameTests.Lives(game.Run("screen")));
                 game.Until("ModalContinue", false);
             }
             finally

@@ -46,19 +46,29 @@ namespace Tests
 
         internal static GameState State => GameController.Instance.gameState.GetCurrentState();
 
-        /// <summary>A drag from the right of Miko back along the aim (gravity allowed for) toward target, held hold seconds.</summary>
-        internal static void Shoot(TestGame game, Vector2 target, float hold = 0.3f)
+        /// <summary>A drag from the right of Miko back along the aim (gravity allowed for) toward target, held hold seconds;
+        /// the finger may be lifted over a button.</summary>
+        internal static void Shoot(TestGame game, Vector2 target, float hold = 0.3f, bool releaseOverUI = false)
         {
             Vector2 from = Miko.Instance.transform.position + new Vector3(1.5f, 1f);
             float dx = target.x - from.x, dy = target.y - from.y, angle = Mathf.Atan2(dy, dx);
             for (int i = 0; i < 4; i++) { float t = dx / (40 * Mathf.Cos(angle)); angle = Mathf.Atan2(dy + 4.905f * t * t, dx); }
             var inv = System.Globalization.CultureInfo.InvariantCulture;
             string end = string.Format(inv, "{0} {1}", 1200 - 405 * Mathf.Cos(angle), 540 - 405 * Mathf.Sin(angle));
-            game.Run("touch began 1200 540", "wait 0.05", "touch moved " + end, "wait " + hold.ToString(inv), "touch ended " + end, "wait 0.5");
+            game.Run("touch began 1200 540", "wait 0.05", "touch moved " + end, "wait " + hold.ToString(inv));
+            UnityEngine.EventSystems.EventSystem.PointerOverUI = releaseOverUI;
+            try
+            {
+                game.Run("touch ended " + end, "wait 0.5");
+            }
+            finally
+            {
+                UnityEngine.EventSystems.EventSystem.PointerOverUI = false;
+            }
         }
 
         /// <summary>The life icons the screen shows (a lost one is scaled to nothing).</summary>
-        static int Lives(string screen) => Regex.Matches(Regex.Match(screen, @"playerLife \[PlayerLife\]\n(    .*\n)*").Value, @"lifeImage\[").Count;
+        internal static int Lives(string screen) => Regex.Matches(Regex.Match(screen, @"playerLife \[PlayerLife\]\n(    .*\n)*").Value, @"lifeImage\[").Count;
 
         static readonly System.Globalization.CultureInfo Inv = System.Globalization.CultureInfo.InvariantCulture;
 
@@ -109,8 +119,10 @@ namespace Tests
             OpenStage(game);
             StartStage(game);
             Playing(game);
-            Shoot(game, new Vector2(10, 0), 1.3f);
+            // Drawn on the field, released over a button: the arrow still leaves and Miko can draw again.
+            Shoot(game, new Vector2(10, 0), 1.3f, releaseOverUI: true);
             Assert.Equal(1, GameController.Instance.gameScore.ArrowAttackCount);
+            game.Until(() => PlayerController.Instance.animator.enabled, "Miko's animator back on");
             // Aimed from where the screen shows the enemies.
             game.Until(() =>
             {
@@ -144,6 +156,7 @@ namespace Tests
                 return !s.Contains("ModalReward") && !s.Contains("Story(Clone)");
             }, "the rewards and the story closed", 120);
             Assert.Contains("difficultyButton[1]", OpenMap(game, 0));
+
         }
 
         [Fact]

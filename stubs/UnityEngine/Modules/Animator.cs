@@ -131,6 +131,9 @@ namespace UnityEngine
         /// <summary>Stand-in for the host: the current state's name on that layer (null before any Play).</summary>
         public string GetCurrentStateName(int layer) => GetLayer(layer).State;
 
+        /// <summary>Evaluates the animator now, advancing its states by deltaTime (a Play here is already current).</summary>
+        public void Update(float deltaTime) => ((IEngineTick)this).EngineTick(deltaTime);
+
         void IEngineTick.EngineTick(float deltaTime)
         {
             foreach (var l in m_Layers.Values)
