@@ -99,9 +99,8 @@ public static class AESCryption
                 {
                     using (StreamReader sr = new StreamReader(ctStream))
                     {
-                        // Returns only the first line of the plaintext; an empty plaintext gives
-                        // null.
-                        plain = sr.ReadLine();
+                        // The whole plaintext, line breaks included.
+                        plain = sr.ReadToEnd();
                     }
                 }
             }

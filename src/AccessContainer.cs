@@ -92,19 +92,24 @@ public class AccessContainer
             {
                 NetWorkController.CallErrorModal(cdic["code"].ToString(), cdic["message"].ToString());
                 // エラーコールバック呼び出し
-                container.errorCallBack((System.Object)response, container.args);
+                if (container.errorCallBack != null)
+                {
+                    container.errorCallBack((System.Object)response, container.args);
+                }
             }
             else {
 
                 // The success callback receives only the "action" part of the reply.
                 ResponseCommon(deserializeddata);
 
-                container.successedCallBack(deserializeddata["action"], container.args);
+                if (container.successedCallBack != null)
+                {
+                    container.successedCallBack(deserializeddata["action"], container.args);
+                }
             }
         }
         else {
-            // Replies with no "common" block call the success callback only when one is set; the
-            // branch above does not check for null.
+            // Replies with no "common" block call the success callback only when one is set.
             if (container.successedCallBack != null)
             {
                 ResponseCommon(deserializeddata);

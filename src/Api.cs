@@ -91,7 +91,7 @@ public class Api : MonoBehaviour
                 }
 
                 //マスター情報更新アップデートのAPIを叩いてくれる
-                if (Convert.ToBoolean(convertToDictionary["is_master_update"])) {
+                if (convertToDictionary.ContainsKey("is_master_update") && Convert.ToBoolean(convertToDictionary["is_master_update"])) {
                     // Master tables are refreshed before successCB runs, so the caller sees
                     // updated master data; the resource_version saved above is already current
                     // when this request is built.

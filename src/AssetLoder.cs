@@ -60,15 +60,16 @@ public class AssetLoder : SingletonMonoBehaviour<AssetLoder>
 			{
 				_request = _requestList.Dequeue();
 				Access(_request);
-				if (_requestList.Count == 0)
-				{
-					GameManager.Instance.NetWorkHideConnecting();
-				}
 			}
 		}
 		else if (_request._isNextStart)
 		{
 			_request = null;
+			// Hidden once the last request is done, not when it starts.
+			if (_requestList.Count == 0)
+			{
+				GameManager.Instance.NetWorkHideConnecting();
+			}
 		}
 	}
 

@@ -292,6 +292,10 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
 		{
 			clips.AddRange(new List<string>(dicCommonClipSE.Keys));
 		}
+		if (clips.Count == 0)
+		{
+			return;
+		}
 		PlaySE(clips[UnityEngine.Random.Range(0, clips.Count)]);
 	}
 

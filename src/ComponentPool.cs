@@ -193,7 +193,8 @@ public class ComponentPool<T> : MonoBehaviour where T : Component
                 if ( rest == 0 )
                     break;
 
-                if ( !obj.gameObject.activeSelf )
+                // An object destroyed elsewhere (with its parent) is dropped too.
+                if ( obj == null || !obj.gameObject.activeSelf )
                 {
                     pooledObjectList.Remove( obj );
                     pooledObjectDic.Remove( obj );

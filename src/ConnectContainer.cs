@@ -84,8 +84,10 @@ public class ConnectContainer {
         var stringBase = new byte[tokenLength];
         // A cryptographic generator is used because the same routine creates the device UUID that
         // identifies the player.
-        var rand = new RNGCryptoServiceProvider();
-        rand.GetBytes(stringBase);
+        using (var rand = new RNGCryptoServiceProvider())
+        {
+            rand.GetBytes(stringBase);
+        }
 
         var hashStr = new StringBuilder();
         for(var i = 0; i < stringBase.Length; i++) {

@@ -18,7 +18,12 @@ public class DebugManager : SingletonMonoBehaviour<DebugManager>
 
     protected override void Awake()
     {
+#if DEVELOPMENT_BUILD || UNITY_EDITOR
+        base.Awake();
+#else
+        // The debug tools are left out of a release build.
         Destroy(gameObject);
+#endif
     }
 
     /// <summary>

@@ -114,6 +114,8 @@ public class NetWorkController : MonoBehaviour
 
             byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(param_encrypt);
 
+            // The handler Post made is released before it is replaced.
+            www.uploadHandler.Dispose();
             www.uploadHandler = new UploadHandlerRaw(bodyRaw);
             www.disposeUploadHandlerOnDispose = true;
             www.disposeDownloadHandlerOnDispose = true;
@@ -174,6 +176,7 @@ public class NetWorkController : MonoBehaviour
 
         if(isTimeOut)
         {
+            webRequest.Dispose();
             yield break;
         }
 
@@ -189,6 +192,7 @@ public class NetWorkController : MonoBehaviour
             HttpCode(webRequest, container);
         }
 
+        webRequest.Dispose();
         webRequest = null;
         yield return null;
     }
@@ -234,6 +238,8 @@ public class NetWorkController : MonoBehaviour
         catch (System.Exception e)
         {
             ACDebug.LogError(e.Message);
+            // A reply that could not be handled fails like a lost one, and the queue goes on.
+            FailureResponse(www, container);
         }
         finally
         {

@@ -36,10 +36,19 @@ public abstract class SavableSingletonBase<T> where T :SavableSingletonBase<T>, 
                     // The key pair must be read before decrypting. A file decrypts correctly only
                     // while the same stored pair remains in ACPrefs.
                     checkAESKey();
-                    var decrypt = AESCryption.Decrypt( data, AES_IV, AES_Key );
-                    LoadFromJSON(decrypt);
+                    try
+                    {
+                        var decrypt = AESCryption.Decrypt( data, AES_IV, AES_Key );
+                        LoadFromJSON(decrypt);
+                    }
+                    catch ( Exception e )
+                    {
+                        Debug.Log( e.ToString() );
+                    }
                 }
-                else
+                // A file that does not decrypt or parse (cut off, another key pair) is taken as
+                // no file.
+                if ( instance == null )
                 {
 					instance = new T();
 					instance.isLoaded = true;
@@ -129,8 +138,8 @@ public abstract class SavableSingletonBase<T> where T :SavableSingletonBase<T>, 
     {
         try
         {
-            // A parse failure is only logged. The instance stays null, and the next Instance
-            // access tries to load again.
+            // A parse failure is only logged. The instance stays null; Instance then starts from a
+            // new T.
             instance = JsonUtility.FromJson<T>( json );
             instance.isLoaded = true;
             instance.PostLoad();

@@ -31,6 +31,14 @@ namespace Tests
             {
                 Assert.False(again.Relogin());
                 Assert.Equal(1, Rewritten(saved, dataPath));   // the resource version, which every log-in saves
+
+                // A master reply with an error code (a token the server no longer knows): the error shows, the queue goes on.
+                var token = GameManager.Instance.AuthToken;
+                GameManager.Instance.AuthToken = "expired";
+                Api.CallMasterApi();
+                again.Until("エラーコード:401");
+                GameManager.Instance.AuthToken = token;
+                again.Request(cb => Api.CallNovelReadEndApi(1, cb));
             }
 
             // Saved versions older than the server's: the cached texts go and the master is downloaded again.
@@ -44,6 +52,14 @@ namespace Tests
                 old.Relogin();
                 Assert.False(Directory.Exists(Path.Combine(dataPath, "Text")));
                 Assert.Equal(16, Rewritten(saved, dataPath));
+            }
+
+            // A save cut off mid-write reads as no save: the next start is a first launch again.
+            var auth = Directory.GetFiles(Path.Combine(dataPath, "User"))[0];
+            File.WriteAllText(auth, File.ReadAllText(auth).Substring(0, 10));
+            using (var cut = new TestGame(dataPath))
+            {
+                cut.ToMenu();
             }
         }
 

@@ -136,10 +136,10 @@ public sealed class GameServer : IDisposable
         }
 
         if (path == "auth/login") return Login(action);
-        if (path == "master") return Ok(master.Tables.DeepClone().AsObject());
 
         var user = users.FindByToken(Str(action, "auth_token"));
         if (user == null) return Error(401, "認証に失敗しました。\nタイトルに戻ります。");
+        if (path == "master") return Ok(master.Tables.DeepClone().AsObject());
 
         switch (path)
         {
