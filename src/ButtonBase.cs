@@ -115,13 +115,12 @@ public class ButtonBase : MonoBehaviour
                 return;
             }
             isPush = true;
-            // With no callback set, isPush stays true and every later press is ignored.
             if (callback != null)
             {
                 AudioManager.Instance.PlaySE("SE_ui_tap", 0.0f);
                 callback(id);
-                isPush = false;
             }
+            isPush = false;
         });
     }
 }

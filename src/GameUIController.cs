@@ -85,6 +85,7 @@ public class GameUIController : MonoBehaviour
 		if (SingletonMonoBehaviour<GameManager>.Instance.ResolutionType == ResolutionType.SCOPE)
 		{
 			imgShikigamiInfoBack.sprite = spScopeBackImage;
+			imgMikoAttackInfoBack.sprite = spScopeBackImage;
 			txtShikigamiInfo.transform.localPosition = Vector3.zero;
 			txtMikoAttackINfo.transform.localPosition = Vector3.zero;
 		}
@@ -345,10 +346,9 @@ public class GameUIController : MonoBehaviour
 
 	public void ReStartGameTime()
 	{
-		// DORestart replays the tweens from their start, including any delay, instead of resuming
-		// where they were paused.
-		imgShikigamiTigerAttack.DORestart(true);
-		rtShikigamiInfo.DORestart(true);
+		// The paused tweens resume where they were paused.
+		imgShikigamiTigerAttack.DOPlay();
+		rtShikigamiInfo.DOPlay();
 		shikigami.ReStartGameTime();
 		ogi.ReStartGameTime();
 	}

@@ -212,8 +212,9 @@ public class MenuEnemy : MonoBehaviour
                         + "現在の攻撃力 : " + SingletonMonoBehaviour<GameManager>.Instance.UserData.user_attack, false);
                 }
 
-                // These steps are appended from inside the callback, after the sequence has
-                // already started playing.
+                // The first sequence has already started (a started sequence takes no more steps),
+                // so these go in a new one.
+                seq = DOTween.Sequence();
                 seq.Append(enemy.DOFade(0, 0.5f).OnStart(() => {
                     SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("SE_shikigami_blast");
                     smoke.Play();

@@ -73,6 +73,7 @@ public class ModalEndless : ModalBase
 
 	private void SetRankindData()
 	{
+		rankIn = false;
 		if (SingletonMonoBehaviour<GameManager>.Instance.RankingData != null && SingletonMonoBehaviour<GameManager>.Instance.RankingData.GetRankingList.Count != 0)
 		{
 			int num = 0;
@@ -96,7 +97,6 @@ public class ModalEndless : ModalBase
 				num++;
 			}
 		}
-		// rankIn is never reset, so once the player was found, a later refresh keeps that rank.
 		if (!rankIn)
 		{
 			userData.SetRank("圏外");

@@ -109,8 +109,11 @@ public class ModalResult : ModalBase
         // then starts from the not-yet-running branch.
         seq.Join(bg.DOColor(new Color(0, 0, 0, 0.5f), .5f).OnComplete(() =>
         {
-            // 結果表示開始
-            StartCoroutine(routine);
+            // 結果表示開始 (not when Skip came first: routine is then the running skip)
+            if (!isRanning)
+            {
+                StartCoroutine(routine);
+            }
         }));
     }
 
@@ -208,7 +211,7 @@ public class ModalResult : ModalBase
         }
         else
         {
-            // Marks the intro as consumed so the pending OnComplete start of Result exits at once.
+            // Marks the intro as consumed so the pending OnComplete does not start Result.
             isRanning = true;
             routine = null;
         }
@@ -352,8 +355,8 @@ public class ModalResult : ModalBase
         //ミッション終了時、経験値バーが上昇するなら経験値バーの上昇処理
         if (this.isLevelGauge)
         {
-            // The unscaled delta is used, so the gauge still moves while timeScale is 0.
-            this.time += Time.fixedUnscaledDeltaTime;
+            // The unscaled frame delta is used, so the gauge still moves while timeScale is 0.
+            this.time += Time.unscaledDeltaTime;
 
             // Lerp clamps t, so overshooting the last frame lands exactly on the target.
             float num = time / levelGaugeTime;
@@ -422,9 +425,8 @@ public class ModalResult : ModalBase
         //レベルアップ音再生
         AudioManager.Instance.PlaySE("SE_levelup");
 
-        // This is a strict greater-than. Exp exactly equal to the next total fills the bar through
-        // the else branch without raising currentLevel, so no level-up plays on that pass.
-        if (score > Master.PlayerLv.Instance.GetPlayerLv(currentLevel + 1).TotalExp)
+        // Exp equal to the next total reaches that rank, as the server counts it.
+        if (score >= Master.PlayerLv.Instance.GetPlayerLv(currentLevel + 1).TotalExp)
         {
             // A full bar: current equals next, so the fill is 1.
             SetExp(Master.PlayerLv.Instance.GetPlayerLv(currentLevel + 1).TotalExp,

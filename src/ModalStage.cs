@@ -75,7 +75,7 @@ public class ModalStage : ModalBase
         for (int num = 0; num < list.Count; num++)
         {
             //もし難易度が紅夜（５）だったなら
-            if (list[num].MapType == 5)
+            if (list[num].Difficulty == 5)
             {
                 difficultyButton[num].SetImage();
             }

@@ -201,11 +201,10 @@ public class ScoreController : MonoBehaviour
             numberArray[i].sprite = atlas.GetSprite(num);
         }
 
-        // Hides the slot one place above the highest digit, which a longer earlier score may have
-        // left on.
-        if ((digit != listNum) && numberArray[digit].gameObject.activeSelf)
+        // Hides the slots above the highest digit, which a longer earlier score may have left on.
+        for (int i = digit; i < listNum; i++)
         {
-            numberArray[digit].gameObject.SetActive(false);
+            numberArray[i].gameObject.SetActive(false);
         }
         // Setting the direction here starts the per-frame rolling in Update after every call.
         isCountUp = true;

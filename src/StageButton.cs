@@ -98,7 +98,7 @@ public class StageButton : ButtonBase
         isReleaseProduct = true;
 
         Sequence sequence = DOTween.Sequence();
-        Vector3 pos = cloud.rectTransform.position;
+        Vector3 pos = cloud.rectTransform.anchoredPosition;
 
         // The one-second delay lets the menu appear before the cloud slides away.
         sequence.AppendInterval(1.0f);

@@ -30,14 +30,12 @@ public class TextExtention : Text
         if (font == null)
             return;
 		
-        // m_Text is rewritten in place. This comparison stops the space indices from being
-        // recomputed from text that is already replaced. "a b c" gives indices {1,3} and the text
-        // "a|b|c".
+        // m_Text keeps its spaces (it is what the scene saves); the generator gets a copy with
+        // placeholders. "a b c" gives indices {1,3} and the copy "a|b|c".
         if (m_Text != m_replacedText)
         {
             m_whiteSpaceIndexies  = this.AnyIndexOf(m_Text, ' ');
-            m_Text                = m_Text.Replace(' ', m_tempCharacter);
-            m_replacedText        = m_Text;
+            m_replacedText        = m_Text.Replace(' ', m_tempCharacter);
         }
 
         // We don't care if we the font Texture changes while we are doing our Update.
@@ -48,8 +46,7 @@ public class TextExtention : Text
         Vector2 extents = rectTransform.rect.size;
 
         var settings = GetGenerationSettings(extents);
-        // text now returns the placeholder version.
-        cachedTextGenerator.Populate(text, settings);
+        cachedTextGenerator.Populate(m_replacedText, settings);
 
         Rect inputRect = rectTransform.rect;
 

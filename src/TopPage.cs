@@ -126,6 +126,7 @@ public class TopPage : MonoBehaviour
             valuelevelGauge = (float)(current - before) / (float)(next - before);
 
             //ゲージアニメーションをonにする
+            time = 0;
             isLevelGaugeTime = true;
         }
     }

@@ -122,7 +122,8 @@ public class TutorialController : NovelBase
   {
     base.OnNextTextButtonDown();
 
-    if (currentPage > tutorialInfoList.Count) { return; }
+    // Past the last page the window is already closing.
+    if (currentPage >= tutorialInfoList.Count) { return; }
 
     // A press while text is still typing completes it instead of turning the page.
     if (isMessageUpdate)

@@ -157,6 +157,22 @@ namespace Tests
             }, "the rewards and the story closed", 120);
             Assert.Contains("difficultyButton[1]", OpenMap(game, 0));
 
+            // The clear gave 186 exp; a failed play with one からかさ (14) down ends exactly on rank 2's 200.
+            StartStage(game);
+            Playing(game);
+            game.Until(() =>
+            {
+                var kasa = Object.FindObjectsOfType<Enemy>().FirstOrDefault(e => e.Status.Exp == 14 && e.State.GetCurrentState() == Enemy.EnemyState.MOVE);
+                kasa?.TakeDamage(kasa.Status.Hp);
+                return kasa != null;
+            }, "a からかさ");
+            game.Until(() => State == GameState.CONTINUE_MODAL, "the continue", 120);
+            game.Run("call ModalContinue.FaildStage");
+            game.Until("failedImage");
+            game.Run("call GameUIController.OnPushResult");
+            var ranked = game.Until("buttonObj");
+            Assert.Equal(200, GameManager.Instance.UserData.total_exp);
+            Assert.Contains("currentLevelText [Text] text=\"二段\"", ranked);
         }
 
         [Fact]

@@ -137,6 +137,7 @@ namespace Tests
                 Assert.Contains("txtEnemyExp(Clone) [Text] text=\"" + (left - Left(screen)) + "\"", screen);
                 left = Left(screen);
                 game.Until("txtEnemyExp(Clone)", false);
+                game.Until(() => !monster.transform.Find("enemy").gameObject.activeSelf, monster.name + " faded away");
             }
         }
 
