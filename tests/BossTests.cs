@@ -140,8 +140,7 @@ namespace Tests
             game.Until("ModalResult");
         }
 
-        static T Field<T>(object o, string name) =>
-            (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
+        static T Field<T>(object o, string name) => GameRuleTests.Field<T>(o, name);
 
         [Fact]
         public void WeakHitsPastTheFlinchCountFlinchTheFlinchZoneTakesArrowsAtOnePointTwoElseAHundredthAndBelowThirtyPercentTheChargeIsThePinchOneWhoseSummonsGoWhenKilled()

@@ -12,7 +12,7 @@ namespace Tests
     {
         static StageManager Stage => StageManager.Instance;
 
-        static T Field<T>(object o, string name) =>
+        internal static T Field<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 
         /// <summary>The wave ids still queued.</summary>

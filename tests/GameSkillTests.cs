@@ -25,8 +25,7 @@ namespace Tests
         static float OgiFill(string screen) =>
             float.Parse(System.Text.RegularExpressions.Regex.Match(screen, @"ogi \[CoolTime\]\n\s+coolTimeImg \[Image\] fill=([\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
 
-        static float CoolTimeElapsed() =>
-            (float)typeof(CoolTime).GetField("time", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(UI.shikigami);
+        static float CoolTimeElapsed() => GameRuleTests.Field<float>(UI.shikigami, "time");
 
         static void Until(TestGame game, CoolTime gauge, CoolTime.SkillState state) => game.Until(() => gauge.skillState == state, gauge.name + " " + state);
 
