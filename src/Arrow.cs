@@ -78,8 +78,8 @@ public class Arrow : MonoBehaviour {
 
     // The arrow is rotated to face the direction of its current velocity each frame, so it points
     // along its arc.
-    Vector2 thisAngle = this.rd.GetPointVelocity ((Vector2)this.rd.transform.position);
-    base.transform.eulerAngles = new Vector3 (0.0f, 0.0f, Calculation.GetAngle (Vector2.right, thisAngle));
+    Vector2 velocity = this.rd.GetPointVelocity ((Vector2)this.rd.transform.position);
+    base.transform.eulerAngles = new Vector3 (0.0f, 0.0f, Calculation.GetAngle (Vector2.right, velocity));
 
 		if(base.transform.position.x > upperRightVec.x - 3f){
 			this.Reset();

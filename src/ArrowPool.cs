@@ -13,13 +13,13 @@ public class ArrowPool : ComponentPool<Arrow>
   /// <returns></returns>
   public override System.Collections.Generic.KeyValuePair<GameObject, Arrow> GetInstance()
   {
-    var obj = base.GetInstance();
+    var instance = base.GetInstance();
     // Every instance handed out is moved under this pool and reset, so a reused arrow keeps no old
     // target.
-    obj.Value.SetParent(transform);
-    obj.Value.Reset();    //矢印とターゲット情報のリセット
+    instance.Value.SetParent(transform);
+    instance.Value.Reset();    //矢印とターゲット情報のリセット
 
-    return obj;
+    return instance;
   }
   #endregion
 

@@ -11,7 +11,7 @@ public class DestroyParticle : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		_particles = System.Array.FindAll(GetComponentsInChildren<ParticleSystem>(), obj => obj);
+		_particles = System.Array.FindAll(GetComponentsInChildren<ParticleSystem>(), particle => particle);
 	}
 
 	// Update is called once per frame
