@@ -118,12 +118,12 @@ public class Braggart : Boss
         while (shootnum > currentnum)
         {
             //リーフカッターを発射し、アイテムリストに追加する
-            GameObject obj = _leafCutter.Shoot(
+            GameObject leaf = _leafCutter.Shoot(
                 new Vector3(target.x, target.y + Random.Range(-5f, 5f), target.z),
                 new Vector3(own.x + Random.Range(-5f, 5f), own.y + Random.Range(0, 3f), own.z),
                 Random.Range(_minLeafSpeed, _maxLeafSpeed), Random.Range(_minShootAngle, _maxShootAngle));
             // The tracked list must empty before UpdateWait starts the next attack or storm.
-            _itemList.Add(obj);
+            _itemList.Add(leaf);
             currentnum++;
         }
         // All leaves come out in the same frame; the coroutine never waits.
@@ -154,9 +154,8 @@ public class Braggart : Boss
             {
                 //リーフカッターを発射し、アイテムリストに追加する
                 Vector3 target = new Vector3(_target.position.x, _target.position.y + Mathf.Sin(angle) * _range, 0);
-                GameObject obj;
-                obj = _leafCutter.SkillShoot(target, startpos, 30f);
-                _itemList.Add(obj);
+                GameObject leaf = _leafCutter.SkillShoot(target, startpos, 30f);
+                _itemList.Add(leaf);
                 currentnum++;
                 // _speed is the sine phase added per leaf in radians, not a movement speed.
                 // Example: 0.05 per leaf gives about 126 leaves per full wave.
@@ -545,8 +544,8 @@ public class Braggart : Boss
         if (CurrentState == State.DEAD || CurrentState == State.CONTINUE) { return; }
         SingletonMonoBehaviour<DamageController>.Instance.Add(damage, transform.position);
         // A result <= 0 means the HP is gone, which leads to DEAD at the bottom.
-        float shiftValue = _status.Damage(damage);
-        if (shiftValue > 0)
+        float remainingHp = _status.Damage(damage);
+        if (remainingHp > 0)
         {
             // The pinch animation is requested once, when HP first drops below the threshold share
             // of max HP.
