@@ -39,7 +39,7 @@ public class DamageController : SingletonMonoBehaviour<DamageController>
         _isDamage = true;
         // The order restarts at zero for each batch, so a later number in a batch is drawn above
         // an earlier one.
-        int orderInLayer = default(int);
+        int orderInLayer = 0;
         while(_damageList.Count > 0)
         {
             var damage = _damagePool.GetInstance();

@@ -152,12 +152,12 @@ public class DamageDisplay : MonoBehaviour {
         {
             // numberList runs from the lowest digit: for "1234", slot 0 gets "4" and slot 3 gets
             // "1".
-            int num = digit - i - 1;
-            string s = score.Substring(num, 1);
+            int charIndex = digit - i - 1;
+            string digitText = score.Substring(charIndex, 1);
             numberList[i].gameObject.SetActive(true);
             // The atlas needs a sprite named after each digit character; there must be enough
             // slots for every digit.
-            numberList[i].sprite = atlas.GetSprite(s);
+            numberList[i].sprite = atlas.GetSprite(digitText);
         }
     }
 
