@@ -234,12 +234,12 @@ public class Demon : Boss
 
 	private void CommandCloud()
 	{
-		KeyValuePair<GameObject, Lightning> value = this._lightningPool.GetInstance();
+		KeyValuePair<GameObject, Lightning> cloud = this._lightningPool.GetInstance();
 		Vector3 miko = SingletonMonoBehaviour<Miko>.Instance.transform.position;
 		// The cloud aims at the player's x but stays at the cloud row's height.
 		miko.y = this._CloudPoints[1].position.y;
-		value.Value.Initialize(this._CloudPoints[0].position, this._CloudPoints[1].position, miko);
-		this._lightning = value.Value;
+		cloud.Value.Initialize(this._CloudPoints[0].position, this._CloudPoints[1].position, miko);
+		this._lightning = cloud.Value;
 	}
 
 	private void CommandEnemy()
@@ -399,7 +399,7 @@ public class Demon : Boss
 		if (this.CurrentState == Boss.State.CHARGE)
 		{
 			// Damage is halved while charging; e.g. 7 becomes 3 after truncation.
-			damage = (int)((float)damage * 0.5f);
+			damage = (int)(damage * 0.5f);
 		}
 		SingletonMonoBehaviour<DamageController>.Instance.Add(damage, base.transform.position);
 		float life = this._status.Damage(damage);
