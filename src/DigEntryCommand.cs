@@ -29,7 +29,7 @@ public class DigEntryCommand : ICommanad
         _enemyRenderer.color = new Color(1, 1, 1, 1);
         _lifeFramRenderer.color = new Color(1, 1, 1, 1);
         _lifeRenderer.material.SetColor("_Color", new Color(1, 1, 1, 1));
-        _currentTime = default(float);
+        _currentTime = 0;
         _isDig = false;
         // The flag is raised in OnKill, which runs when the tween finishes or when it is killed
         // early, so a killed tween also starts the wait.

@@ -19,7 +19,7 @@ public class FlashEntry : EnemyCommandBace
         // Sprite and HP indicator start fully opaque at once, unlike the gradual fade-in entry.
         _enemy.SetSpriteColor(Color.white);
         _hpIndicaet.SetColor(Color.white);
-        _currentTime = default(float);
+        _currentTime = 0;
     }
 
     /// <summary>

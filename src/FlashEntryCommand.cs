@@ -28,7 +28,7 @@ public class FlashEntryCommand : ICommanad
         _enemyRenderer.color = new Color(1, 1, 1, 1);
         _lifeFramRenderer.color = new Color(1, 1, 1, 1);
         _lifeRenderer.material.SetColor("_Color", new Color(1, 1, 1, 1));
-        _currentTime = default(float);
+        _currentTime = 0;
     }
 
     public void Update()
