@@ -168,7 +168,7 @@ public class Enemy : MonoBehaviour
     {
         EnemyState enemyState = _enemyState.GetCurrentState();
 
-        int hp = 0;
+        int damage = 0;
 
         // _isShot blocks any further hits after a turtle shell is struck once in PREDEAD.
         if (_isDead || _isShot) return;
@@ -207,7 +207,7 @@ public class Enemy : MonoBehaviour
             }
             else
             {
-                hp = arrow.attack;
+                damage = arrow.attack;
                 movable.KnockBack(other.transform.position, -1);
             }
         }
@@ -239,16 +239,16 @@ public class Enemy : MonoBehaviour
         {
             // Tiger damage is the Miko's basic attack times EffectRate, truncated. For example, 10
             // × 1.5 gives 15.
-            hp = (int)(SingletonMonoBehaviour<Miko>.Instance.basicAttack
+            damage = (int)(SingletonMonoBehaviour<Miko>.Instance.basicAttack
                     * SingletonMonoBehaviour<Shikigami>.Instance.ShikigamiInfo.EffectRate);
             movable.KnockBack(Vector2.zero, 0f);
         }
 
-        // Damage is applied once, at the end, only when a branch set hp above zero.
-        if (hp > 0)
+        // Damage is applied once, at the end, only when a branch set damage above zero.
+        if (damage > 0)
         {
             SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("SE_enemy_hit");
-            TakeDamage(hp);
+            TakeDamage(damage);
         }
     }
 
@@ -309,9 +309,9 @@ public class Enemy : MonoBehaviour
             _animator.Play("Idle", 1);
 
             // 煙エフェクト生成
-            GameObject cloneGameObject = Resources.Load<GameObject>(SMOKEPATH);
-            GameObject.Instantiate(cloneGameObject, transform.position, Quaternion.identity);
-            cloneGameObject = null;
+            GameObject smokePrefab = Resources.Load<GameObject>(SMOKEPATH);
+            GameObject.Instantiate(smokePrefab, transform.position, Quaternion.identity);
+            smokePrefab = null;
         }
         // EnemyId -1 takes the animator off its per-enemy animation.
         _animator.SetInteger("EnemyId", -1);
@@ -350,9 +350,9 @@ public class Enemy : MonoBehaviour
         if (_status.enemyType == EnemyStatus.EnemyType.TURTLE)
         {
             // 煙エフェクト生成
-            GameObject resources = Resources.Load<GameObject>(SMOKEPATH);
-            GameObject.Instantiate(resources, transform.position, Quaternion.identity);
-            resources = null;
+            GameObject smokePrefab = Resources.Load<GameObject>(SMOKEPATH);
+            GameObject.Instantiate(smokePrefab, transform.position, Quaternion.identity);
+            smokePrefab = null;
         }
         // IDs of 12 and above have the rare effect, which Initialize starts; it is stopped here.
         if (enemyId >= 12)
