@@ -93,6 +93,6 @@ public class EnemyStatus : MonoBehaviour
     {
         _hp = _hpIndeicate.Damage(_hp, damage);
         // Returns remaining HP as a fraction of the base HP. It can be negative on overkill.
-        return (float)_hp / (float)_hpIndeicate.BestisHp;
+        return (float)_hp / _hpIndeicate.BestisHp;
     }
 }

@@ -14,7 +14,7 @@ public class ExplosionDeadCommand : ICommanad
     private CircleCollider2D _collider2D;
     private float _duration;
     private bool _isExplosion;
-    public ExplosionDeadCommand(Transform transform, SpriteRenderer enemy, SpriteRenderer life, SpriteRenderer fram, CircleCollider2D circle, float duration, bool flag)
+    public ExplosionDeadCommand(Transform transform, SpriteRenderer enemy, SpriteRenderer life, SpriteRenderer fram, CircleCollider2D circle, float duration, bool isExplosion)
     {
         _transfrom = transform;
         _enemyRenderer = enemy;
@@ -22,7 +22,7 @@ public class ExplosionDeadCommand : ICommanad
         _lifeFramRenderer = fram;
         _collider2D = circle;
         _duration = duration;
-        _isExplosion = flag;
+        _isExplosion = isExplosion;
     }
 
     public void Entry()
@@ -31,9 +31,9 @@ public class ExplosionDeadCommand : ICommanad
         _collider2D.enabled = false;
         if (_isExplosion)
         {
-            GameObject Drum = Resources.Load<GameObject>("Prefabs/Explosion");
+            GameObject explosion = Resources.Load<GameObject>("Prefabs/Explosion");
             // In the explosion branch the sprites are not faded here.
-            Object.Instantiate(Drum, _transfrom.position, Quaternion.identity);
+            Object.Instantiate(explosion, _transfrom.position, Quaternion.identity);
         }
         else
         {
