@@ -105,9 +105,9 @@ public class FlinchCollision : MonoBehaviour
     }
 
     #region Static Method
-    public static void SetActive(bool flag)
+    public static void SetActive(bool isActive)
     {
-        if (flag)
+        if (isActive)
         {
             foreach (var collision in _targets)
             {
