@@ -168,8 +168,8 @@ public class GameController : SingletonMonoBehaviour<GameController>
 
       //広告流れる事にする
       //loadはmodalがやってくれてます
-      GameObject obj = Instantiate(Resources.Load("Prefabs/ModalContinue"), SingletonMonoBehaviour<GameController>.Instance.transform) as GameObject;
-      ModalContinue script = obj.GetComponent<ModalContinue>();
+      GameObject modalObject = Instantiate(Resources.Load("Prefabs/ModalContinue"), SingletonMonoBehaviour<GameController>.Instance.transform) as GameObject;
+      ModalContinue script = modalObject.GetComponent<ModalContinue>();
       script.SetCanvas(this.mainCamera);
       script.SetFaildCallback
       (
@@ -519,7 +519,7 @@ public class GameController : SingletonMonoBehaviour<GameController>
       NovelInfo stageClearNovelInfo = SavableSingletonBase<Master.Novel>.Instance.GetNovelInfoForStageId(info.ID);
       // Story scene 104 queues only a modal follow-up. Scenes 203 and 211 also queue fixed modal
       // scenes, 210 and 107. Every other scene queues only itself as the after-game scene.
-      if(stageClearNovelInfo.NovelID == 104){
+      if(stageClearNovelInfo.NovelID == (int)Master.Novel.NovelID.STORY_1_1){
         // Prefs are written only inside the callback, which runs depending on whether the scene
         // has already been read.
         SingletonMonoBehaviour<GameManager>.Instance.UserNovel.CheckAlreadyReadNovel(stageClearNovelInfo.NovelID, () =>{

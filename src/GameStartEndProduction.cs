@@ -149,7 +149,7 @@ public class GameStartEndProduction : MonoBehaviour
 	public void SetFailed()
 	{
 		// Stage 20 swaps the failed sprite on this instance and never restores it.
-		if (SingletonMonoBehaviour<GameManager>.Instance.StageID == 20)
+		if (SingletonMonoBehaviour<GameManager>.Instance.StageID == StageManager.StageType.ENDLESS)
 		{
 			// エンドレスは「おわり」表示
 			failedImage.sprite = finishSprite;
