@@ -74,12 +74,12 @@ public class ItemBase : MonoBehaviour
 	private IEnumerator DeleteItemCoroutine()
 	{
 		float currenttime = 0f;
-		while (0.5f > currenttime)
+		while (REQUIRED_DELETE_TIME > currenttime)
 		{
 			if (!SingletonMonoBehaviour<GameController>.Instance.IsTimeStop)
 			{
 				currenttime += Time.deltaTime;
-				float enough = currenttime / 0.5f;
+				float enough = currenttime / REQUIRED_DELETE_TIME;
 				this._itemSprite.color = Color.Lerp(Color.white, TALLENEX.Color.ACColor.transparent, enough);
 			}
 			yield return 0;
@@ -180,12 +180,12 @@ public class ItemBase : MonoBehaviour
 		}
 		else if (other.gameObject.CompareTag("Patron"))
 		{
-			Explosion explosion2 = other.gameObject.GetComponent<Explosion>();
+			Explosion explosion = other.gameObject.GetComponent<Explosion>();
 			this._rb2D.velocity = Vector2.zero;
-			Vector2 direction2 = other.transform.position - base.transform.position;
-			float angle2 = Mathf.Atan2(direction2.y, direction2.x);
-			Vector2 velocitydirection2 = new Vector2(Mathf.Cos(angle2), Mathf.Sin(angle2)).normalized;
-			this._rb2D.AddForce(velocitydirection2 * explosion2._velocity, ForceMode2D.Impulse);
+			Vector2 direction = other.transform.position - base.transform.position;
+			float angle = Mathf.Atan2(direction.y, direction.x);
+			Vector2 velocitydirection = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)).normalized;
+			this._rb2D.AddForce(velocitydirection * explosion._velocity, ForceMode2D.Impulse);
 			this._isDelete = true;
 			// StartCoroutine fails on an inactive object, so the fade only starts while the item
 			// is active.
@@ -200,7 +200,7 @@ public class ItemBase : MonoBehaviour
 	{
 		float angle = Mathf.Atan2(target.y - base.transform.position.y, target.x - base.transform.position.x);
 		// Converts radians to degrees; the extra 90 degrees offsets the sprite's rest orientation.
-		Quaternion rotation = Quaternion.Euler(new Vector3(0f, 0f, angle * 57.29578f + 90f));
+		Quaternion rotation = Quaternion.Euler(new Vector3(0f, 0f, angle * Mathf.Rad2Deg + 90f));
 		this._itemSprite.transform.rotation = rotation;
 	}
 
