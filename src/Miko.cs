@@ -286,8 +286,8 @@ public class Miko : SingletonMonoBehaviour<Miko>
         if (time == 0) return;
         // Registers the opposite type: UP (0) maps to DOWN (1) and DOWN maps to UP, so the recast
         // undoes this change.
-        ChangeAttackType type2 = (ChangeAttackType)(((int)type + 1) % 2);
-        RegisterRecastAttackState(type2, time, callback);
+        ChangeAttackType reverseType = (ChangeAttackType)(((int)type + 1) % 2);
+        RegisterRecastAttackState(reverseType, time, callback);
     }
 
     /// <summary>式神演出が入っている場合始める </summary>
@@ -296,13 +296,13 @@ public class Miko : SingletonMonoBehaviour<Miko>
             switch(Shikigami.Instance.ShikigamiInfo.ShikigamiType) {
                 //・一時停止中のエフェクト(パーティクル)を再生再開する
                 //・ShikigamiTypeが1ならキツネエフェクト2ならコイエフェクト3ならトラエフェクト
-                case 1://キツネ
+                case (int)ShikigamiType.SHIKIGAMI_FOX://キツネ
                     if(psShikigamiFoxEffect.isPaused) psShikigamiFoxEffect.Play();
                     break;
-                case 2://コイ
+                case (int)ShikigamiType.SHIKIGAMI_CARP://コイ
                     if(psShikigamiCarpEffect.isPaused) psShikigamiCarpEffect.Play();
                     break;
-                case 3://トラ
+                case (int)ShikigamiType.SHIKIGAMI_TIGER://トラ
                     if(psShikigamiTigerEffect.isPaused) psShikigamiTigerEffect.Play();
                     break;
             }
