@@ -69,20 +69,20 @@ public class LeafCutter : MonoBehaviour
     public GameObject Shoot(Vector3 target, Vector3 own, float speed, float angle, float shiftval = 0)
     {
         //オブジェクトを取得して、親オブジェクトを設定して、発射する
-        var obj = _itemPool.GetInstance();
-        obj.Key.transform.position = own;
+        var item = _itemPool.GetInstance();
+        item.Key.transform.position = own;
         // Only TenguItem supports the rise and hover behaviour; any other pooled item goes back
         // and null is returned.
-        if (obj.Value is TenguItem)
+        if (item.Value is TenguItem)
         {
-            var tmbehaviour = obj.Value as TenguItem;
-            tmbehaviour.Initialize();
-            StartCoroutine(LeafCutterCoroutine(tmbehaviour, target, speed, angle, shiftval));
-            return obj.Key;
+            var leaf = item.Value as TenguItem;
+            leaf.Initialize();
+            StartCoroutine(LeafCutterCoroutine(leaf, target, speed, angle, shiftval));
+            return item.Key;
         }
         else
         {
-            obj.Value.DeleteItem();
+            item.Value.DeleteItem();
             return null;
         }
     }
@@ -95,20 +95,20 @@ public class LeafCutter : MonoBehaviour
     public GameObject SkillShoot(Vector3 target, Vector3 own, float speed)
     {
         //オブジェクトを取得して、親オブジェクトを設定して、発射する
-        var obj = _itemPool.GetInstance();
+        var item = _itemPool.GetInstance();
         // Reset with an active time of 0.1, unlike Shoot.
-        obj.Value.Initialize(0.1f);
+        item.Value.Initialize(0.1f);
         // The position is set before the aim angle is worked out, since the angle is taken from
         // the transform.
-        obj.Key.transform.position = own;
-        obj.Value.LookAt(target);
-        obj.Value.Rd2D.velocity = Vector2.zero;
-        obj.Value.Rd2D.gravityScale = 0;
-        float rad = Mathf.Atan2(target.y - obj.Key.transform.position.y, target.x - obj.Key.transform.position.x);
+        item.Key.transform.position = own;
+        item.Value.LookAt(target);
+        item.Value.Rd2D.velocity = Vector2.zero;
+        item.Value.Rd2D.gravityScale = 0;
+        float rad = Mathf.Atan2(target.y - item.Key.transform.position.y, target.x - item.Key.transform.position.x);
         Vector2 forceVec = new Vector2(Mathf.Cos(rad), Mathf.Sin(rad));
         // Skill leaves fly at _leafSpeed; the speed argument is not used here.
-        obj.Value.Rd2D.AddForce(forceVec * _leafSpeed, ForceMode2D.Impulse);
-        return obj.Key;
+        item.Value.Rd2D.AddForce(forceVec * _leafSpeed, ForceMode2D.Impulse);
+        return item.Key;
     }
 
     /// <summary>

@@ -34,15 +34,15 @@ public class Shooter : MonoBehaviour
         Vector2 shotvec = ConvertVectorToVector2(v0, angle, target, own);
 
         //物体を発射する
-        var objs = _itemPool.GetInstance();
+        var item = _itemPool.GetInstance();
         // Reset before positioning and applying force so a reused pool object starts from its
         // initial state.
-        objs.Value.Initialize();
-        objs.Key.transform.position = own;
+        item.Value.Initialize();
+        item.Key.transform.position = own;
         // Multiplying by mass turns the impulse into a pure velocity change, so shotvec is the
         // launch velocity whatever the body's mass.
-        objs.Value.Rd2D.AddForce(shotvec * objs.Value.Rd2D.mass, ForceMode2D.Impulse);
-        return objs.Key;
+        item.Value.Rd2D.AddForce(shotvec * item.Value.Rd2D.mass, ForceMode2D.Impulse);
+        return item.Key;
     }
 
     /// <summary>

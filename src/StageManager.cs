@@ -341,10 +341,10 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
     /// </summary>
     public void ReStartGameTime()
     {
-        List<Enemy> objs = _enemyPool.GetActiveClassList();
-        for (int i = 0; i < objs.Count; i++)
+        List<Enemy> enemies = _enemyPool.GetActiveClassList();
+        for (int i = 0; i < enemies.Count; i++)
         {
-            objs[i].ReStartGameTime();
+            enemies[i].ReStartGameTime();
         }
 
         // ボスも
@@ -363,10 +363,10 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
     /// <param name="isContinue">Is continue.</param>
     public void StopGameTime(bool isContinue)
     {
-        List<Enemy> objs = _enemyPool.GetActiveClassList();
-        for (int i = 0; i < objs.Count; i++)
+        List<Enemy> enemies = _enemyPool.GetActiveClassList();
+        for (int i = 0; i < enemies.Count; i++)
         {
-            objs[i].StopGameTime(isContinue);
+            enemies[i].StopGameTime(isContinue);
         }
 
         // ボスも

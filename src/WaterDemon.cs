@@ -53,8 +53,8 @@ public class WaterDemon : Boss
 		while (shootnum > currentnum)
 		{
 			// Each throw uses a random range between the configured min and max.
-			GameObject obj = this._shooter.Shoot(this._target.position, this._attackPoint.position, UnityEngine.Random.Range(this._minShootRange, this._maxShootRange));
-			this._itemList.Add(obj);
+			GameObject item = this._shooter.Shoot(this._target.position, this._attackPoint.position, UnityEngine.Random.Range(this._minShootRange, this._maxShootRange));
+			this._itemList.Add(item);
 			currentnum++;
 			// Volleys are spaced by AttackInterval in real seconds and ignore time-stop.
 			yield return new WaitForSeconds(this._bossInfo.AttackInterval);
@@ -69,8 +69,8 @@ public class WaterDemon : Boss
 	{
 		for (int i = 0; i < shootnum; i++)
 		{
-			GameObject obj = this._shooter.Shoot(this._target.position, this._attackPoint.position, UnityEngine.Random.Range(this._minShootRange, this._maxShootRange));
-			this._itemList.Add(obj);
+			GameObject item = this._shooter.Shoot(this._target.position, this._attackPoint.position, UnityEngine.Random.Range(this._minShootRange, this._maxShootRange));
+			this._itemList.Add(item);
 		}
 		yield break;
 	}

@@ -52,15 +52,15 @@ public class WaveController : MonoBehaviour
 
 				// Boss pools are indexed by enemy id minus the table's lowest boss enemy id, so
 				// their order must follow the ids.
-				var obj = _bossPools[bossInfo.EnemyID - Master.Boss.Instance.GetBossTableMinEnemyId()].GetInstance();
-				obj.Key.transform.SetParent(gameObject.transform);
+				var bossObj = _bossPools[bossInfo.EnemyID - Master.Boss.Instance.GetBossTableMinEnemyId()].GetInstance();
+				bossObj.Key.transform.SetParent(gameObject.transform);
 				Vector2 pos = Vector2.zero;
 				pos.x = enemyInfo.PositionX;
 				pos.y = enemyInfo.PositionY;
-				obj.Key.transform.localPosition = pos;
+				bossObj.Key.transform.localPosition = pos;
 
-				_currentWaveEnemys.Add(obj.Key);
-				obj.Value.Initialize(bossInfo, changedEnemy, _bossPools[bossInfo.EnemyID - Master.Boss.Instance.GetBossTableMinEnemyId()].transform);
+				_currentWaveEnemys.Add(bossObj.Key);
+				bossObj.Value.Initialize(bossInfo, changedEnemy, _bossPools[bossInfo.EnemyID - Master.Boss.Instance.GetBossTableMinEnemyId()].transform);
 
 				continue;
 			}
@@ -83,7 +83,7 @@ public class WaveController : MonoBehaviour
 			_currentWaveEnemys.Add (enemyObj.Key);
 
 			//敵機にデータを転送し稼働開始
-			enemyObj.Value.Initialize(changedEnemy, (int)((enemyInfo.Speed * difficultyinfo.SpeedRate)), enemyInfo.AttackSpeed, transform, true);
+			enemyObj.Value.Initialize(changedEnemy, (int)(enemyInfo.Speed * difficultyinfo.SpeedRate), enemyInfo.AttackSpeed, transform, true);
 			enemyObj.Key.transform.localPosition = posi;
 		}
 
