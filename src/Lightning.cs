@@ -33,7 +33,7 @@ public class Lightning : MonoBehaviour
     Vector3 _middlePosition;
     Vector3 _endPosition;
 
-    int _number;
+    int _currentLife;
 
 
     float _currentTime;
@@ -129,7 +129,7 @@ public class Lightning : MonoBehaviour
 
         //変数初期化
         _currentTime = 0;
-        _number = _lifeNumber;
+        _currentLife = _lifeNumber;
         _isInvalidation = false;
 
         //ライフを初期化
@@ -178,11 +178,11 @@ public class Lightning : MonoBehaviour
     /// <returns>当たった場合は、破壊するかどうか trueは削除</returns>
     public bool Damage()
     {
-        _hpIndicate.Damage(_number, 1);
+        _hpIndicate.Damage(_currentLife, 1);
 
         // Pre-decrement compares the value after the hit; with _lifeNumber 3 it returns true
         // on the fourth hit, once hits exceed the life.
-        return 0 > --_number;
+        return 0 > --_currentLife;
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ public sealed class ShellDead : EnemyCommandBace
     /// <summary>経過時間</summary>
     private float _currentTime;
     private float _currentShotTime;
-    private bool _isDead;
+    private bool _isShell;
     private bool _isShoted;
 
     /// <summary>
@@ -43,13 +43,13 @@ public sealed class ShellDead : EnemyCommandBace
     public override void Initialize()
     {
         // 待機状態のノックバックしない
-        _isDead = _enemy.IsShell;
+        _isShell = _enemy.IsShell;
         // Clearing the velocity keeps an earlier hit from sliding the shell while it waits.
         _rb2D.velocity = Vector2.zero;
         _currentTime = default(float);
         _currentShotTime = default(float);
         _isShoted = false;
-        if (_isDead)
+        if (_isShell)
         {
             // 待機状態は位置と回転を固定
             _rb2D.constraints = RigidbodyConstraints2D.FreezeAll;
@@ -62,7 +62,7 @@ public sealed class ShellDead : EnemyCommandBace
     public override void Renewal()
     {
         // 待機状態以上
-        if (_isDead)
+        if (_isShell)
         {
             // 倒された
             if (_enemy.IsShot)
