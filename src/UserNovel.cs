@@ -16,9 +16,9 @@ public class UserNovel
         }
     }
 
-    public bool CheckAlreadyReadNovel(Master.Novel.NovelID novelType)
+    public bool CheckAlreadyReadNovel(Master.Novel.NovelID novelId)
     {
-        return CheckAlreadyReadNovel((int)novelType);
+        return CheckAlreadyReadNovel((int)novelId);
     }
 
     /// <summary>

@@ -26,9 +26,9 @@ namespace TALLENEX.Novel
       controller.Initialize(novelId, callback);
     }
 
-    public static void Tutorial(Master.Novel.NovelID novelType, Action callback = null)
+    public static void Tutorial(Master.Novel.NovelID novelId, Action callback = null)
     {
-      Tutorial((int)novelType, callback);
+      Tutorial((int)novelId, callback);
     }
 
     public static void Story(int novelId, Action callback = null)
@@ -38,9 +38,9 @@ namespace TALLENEX.Novel
       controller.Initialize(novelId, callback);
     }
 
-    public static void Story(Master.Novel.NovelID novelType, Action callback = null)
+    public static void Story(Master.Novel.NovelID novelId, Action callback = null)
     {
-      Story((int)novelType, callback);
+      Story((int)novelId, callback);
     }
 
     public static void Common(Master.Novel.NovelID novelId, Master.Novel.NovelType novelType, Action callback = null)
@@ -60,11 +60,11 @@ namespace TALLENEX.Novel
     public static void Common(int novelId, int novelType, Action callback = null)
     {
       //1:チュートリアル 2:ストーリー
-      if (novelType == 1)
+      if (novelType == (int)Master.Novel.NovelType.TUTORIAL)
       {
         Tutorial(novelId, callback);
       }
-      else if (novelType == 2)
+      else if (novelType == (int)Master.Novel.NovelType.STORY)
       {
         Story(novelId, callback);      
       }
@@ -113,7 +113,7 @@ namespace TALLENEX.Novel
     public static void LoadStoryByGallery(int novelId, int novelType, Action callback = null)
     {
       //1:チュートリアル 2:ストーリー
-      if (novelType == 2)
+      if (novelType == (int)Master.Novel.NovelType.STORY)
       {
         var controller = (UnityEngine.Object.Instantiate(Resources.Load(string.Format(FORMAT, PATH_STORY))) as GameObject).GetComponent<StoryController>();
         // SetGallery must come before Initialize, because Initialize starts the opening sequence
