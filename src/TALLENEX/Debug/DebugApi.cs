@@ -84,7 +84,7 @@ namespace TALLENEX.Debug
                             // never called.
                             if (cb != null) cb();
                         },
-                        (Action, args) =>
+                        (action, args) =>
                         {
                             UnityEngine.Debug.LogError("失敗しました。");
                             return false;
@@ -111,7 +111,7 @@ namespace TALLENEX.Debug
                         {
                             if (cb != null) cb();
                         },
-                        (Action, args) =>
+                        (action, args) =>
                         {
                             UnityEngine.Debug.LogError("失敗しました。");
                             return false;
