@@ -3,7 +3,7 @@ namespace TALLENEX
     namespace Constants
     {
         /// <summary>
-        /// AC.ApiUrl クラスは、UnittyWebRequestのリクエストURLで使用する定数を格納する。
+        /// AC.ApiUrl クラスは、UnityWebRequestのリクエストURLで使用する定数を格納する。
         /// </summary>
         public class ApiUrl
         {
