@@ -14,8 +14,7 @@ namespace Ranking
         {
             // Reads the static instance rather than this object. First throws when no entry has
             // the id.
-            var info = instance._rankingList.First( x => x.UserID == id );
-            return info;
+            return instance._rankingList.First( x => x.UserID == id );
         }
 
         public List<RankingInfo> GetRankingList
