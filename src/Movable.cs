@@ -40,7 +40,7 @@ public class Movable : MonoBehaviour
         Vector2 direction = GetDirection(target, speed);
         // Only the horizontal part of the push is kept; the impulse size is therefore speed times
         // the cosine of the angle, not the full speed.
-        direction.y = default(float);
+        direction.y = 0;
         _rd2D.AddForce(direction, ForceMode2D.Impulse);
     }
 

@@ -15,7 +15,7 @@ public class NormalEntry : EnemyCommandBace
     /// </summary>
     public override void Initialize()
     {
-        _currentTime = default(float);
+        _currentTime = 0;
     }
 
     public override void Renewal()

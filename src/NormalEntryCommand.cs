@@ -23,7 +23,7 @@ public class NormalEntryCommand : ICommanad
 
     public void Entry()
     {
-        _currentTime = default(float);
+        _currentTime = 0;
     }
 
     public void Update()

@@ -46,8 +46,8 @@ public sealed class ShellDead : EnemyCommandBace
         _isShell = _enemy.IsShell;
         // Clearing the velocity keeps an earlier hit from sliding the shell while it waits.
         _rb2D.velocity = Vector2.zero;
-        _currentTime = default(float);
-        _currentShotTime = default(float);
+        _currentTime = 0;
+        _currentShotTime = 0;
         _isShoted = false;
         if (_isShell)
         {
