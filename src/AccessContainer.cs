@@ -94,7 +94,7 @@ public class AccessContainer
                 // エラーコールバック呼び出し
                 if (container.errorCallBack != null)
                 {
-                    container.errorCallBack((System.Object)response, container.args);
+                    container.errorCallBack(response, container.args);
                 }
             }
             else {
@@ -158,7 +158,7 @@ public class AccessContainer
         {
             // A true result from the error callback means the caller handled it, and nothing is
             // logged.
-            if (container.errorCallBack((System.Object)response, container.args))
+            if (container.errorCallBack(response, container.args))
             {
                 return;
             }
