@@ -438,7 +438,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
 				{
 					foreach (AudioClip song in assets)
 					{
-						dic.Add(song.name, (AudioClip)song);
+						dic.Add(song.name, song);
 					}
 					if (loadCheck == true)
 					{
