@@ -36,8 +36,8 @@ public class AchievementPage : PageBase
             int disparity = table.Count - button.Count;
             for (int i = 0; i < disparity; i++)
             {
-                var temp = Instantiate(achievePrefab, content.gameObject.transform);
-                button.Add(temp);
+                var newButton = Instantiate(achievePrefab, content.gameObject.transform);
+                button.Add(newButton);
             }
         }
 
@@ -64,9 +64,9 @@ public class AchievementPage : PageBase
 
         foreach (var data in list)
         {
-            int temp = data.AchievementID - 1;
+            int idx = data.AchievementID - 1;
 
-            button[temp].SetButton(temp);
+            button[idx].SetButton(idx);
         }
 
         compRate.SetRate(
@@ -78,8 +78,8 @@ public class AchievementPage : PageBase
     public override void SetModal(int id)
     {
         var modal = Resources.Load("Prefabs/ModalAchievement");
-        GameObject obj = Instantiate(modal, controller.gameObject.transform) as GameObject;
-        ModalAchievement modalAchieve = obj.GetComponent<ModalAchievement>();
+        GameObject modalObj = Instantiate(modal, controller.gameObject.transform) as GameObject;
+        ModalAchievement modalAchieve = modalObj.GetComponent<ModalAchievement>();
 
         modalAchieve.SetAchieveName(button[id].GetButtonName());
         // The button index is converted back to the 1-based master ID.

@@ -42,9 +42,9 @@ public class BowPage : PageBase
 
         foreach (var data in list)
         {
-            int temp = data.BowID - 1;
+            int idx = data.BowID - 1;
 
-            button[temp].SetButton(temp);
+            button[idx].SetButton(idx);
         }
 
         compRate.SetRate(
@@ -56,8 +56,8 @@ public class BowPage : PageBase
     public override void SetModal(int id)
     {
         var modal = Resources.Load("Prefabs/ModalCustomBow");
-        GameObject obj = Instantiate(modal, controller.gameObject.transform) as GameObject;
-        ModalCustomBow modalBow = obj.GetComponent<ModalCustomBow>();
+        GameObject modalObj = Instantiate(modal, controller.gameObject.transform) as GameObject;
+        ModalCustomBow modalBow = modalObj.GetComponent<ModalCustomBow>();
 
         modalBow.SetTitle(button[id].GetButtonName());
         modalBow.SetFraverText(Master.Bow.Instance.GetBow(id + 1).Profile);
