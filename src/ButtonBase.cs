@@ -68,7 +68,6 @@ public class ButtonBase : MonoBehaviour
 
     private string VerticalWrite(string str)
     {
-        string name;
         StringBuilder sr = new StringBuilder();
         // 'ー' becomes 'I' so a long-vowel mark reads as a vertical bar; GetButtonName reverses
         // this.
@@ -83,8 +82,7 @@ public class ButtonBase : MonoBehaviour
                 sr.Append("\n");
             }
         }
-        name = sr.ToString();
-        return name;
+        return sr.ToString();
     }
 
     public bool GetIsRelease()

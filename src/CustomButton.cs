@@ -18,9 +18,9 @@ public class CustomButton : ButtonBase
         set { isShowAds = value; }
     }
 
-    public void SetEquipImage(bool flag)
+    public void SetEquipImage(bool isEquip)
     {
-        equipMark.gameObject.SetActive(flag);
+        equipMark.gameObject.SetActive(isEquip);
     }
 
     public Sprite GetSprite()
