@@ -148,12 +148,12 @@ public class CustomPlayerController : SingletonMonoBehaviour<CustomPlayerControl
         // A dress_type of 1 means the normal bow-shrine-maiden outfit, and any other value means
         // the school uniform. The button text names the outfit the player would switch to, not the
         // current one.
-        bool isEndless = GameManager.Instance.UserData.dress_type == 1;
+        bool isMikoDress = GameManager.Instance.UserData.dress_type == (int)CustomDressType.MIKO;
 
         // 弓巫女衣装・学生服チェンジ
-        ChangeMikoDress(isEndless);
+        ChangeMikoDress(isMikoDress);
 
-        txtChangeButton.text = isEndless ? MIKO_DRESS_INFO_NOMAL : MIKO_DRESS_INFO_ENDLESS;
+        txtChangeButton.text = isMikoDress ? MIKO_DRESS_INFO_NOMAL : MIKO_DRESS_INFO_ENDLESS;
 
         // The outfit button appears only once endless mode is open, so before that the outfit set
         // from dress_type cannot be changed here.
@@ -303,13 +303,13 @@ public class CustomPlayerController : SingletonMonoBehaviour<CustomPlayerControl
     }
 
     // 中央の巫女の描画を切り替える
-    // flag : Onなら表示するように戻す、Offなら表示しないようにする
-    private void ChangeDisplayMiko(bool flag) {
-        animator.gameObject.SetActive(flag);
-        objMikoButton.SetActive(flag);
+    // isDisplay : Onなら表示するように戻す、Offなら表示しないようにする
+    private void ChangeDisplayMiko(bool isDisplay) {
+        animator.gameObject.SetActive(isDisplay);
+        objMikoButton.SetActive(isDisplay);
 
         if (GameManager.Instance.UserStage.CheckOpenningStage(StageManager.StageType.ENDLESS)) {
-            btnChangeMikoDress.gameObject.SetActive(flag);
+            btnChangeMikoDress.gameObject.SetActive(isDisplay);
         }
     }
 
@@ -351,12 +351,12 @@ public class CustomPlayerController : SingletonMonoBehaviour<CustomPlayerControl
             psChangeDressEffect.Play();
             imgChangeDress.transform.DOLocalRotate(new Vector3(0, 0, -360), 0.2f, RotateMode.FastBeyond360);
             //切り替わるデザインを踏まえて反転
-            bool isEndless = GameManager.Instance.UserData.dress_type == 1;
+            bool isMikoDress = GameManager.Instance.UserData.dress_type == (int)CustomDressType.MIKO;
             // Flips dress_type between 1 and 2. The text uses the old value, so it names the
             // outfit that is now not in use.
-            GameManager.Instance.UserData.dress_type = (isEndless ? 2 : 1);
-            ChangeMikoDress(!isEndless);
-            txtChangeButton.text = isEndless ? MIKO_DRESS_INFO_ENDLESS : MIKO_DRESS_INFO_NOMAL;
+            GameManager.Instance.UserData.dress_type = (isMikoDress ? (int)CustomDressType.SCHOOL_UNIFORM : (int)CustomDressType.MIKO);
+            ChangeMikoDress(!isMikoDress);
+            txtChangeButton.text = isMikoDress ? MIKO_DRESS_INFO_ENDLESS : MIKO_DRESS_INFO_NOMAL;
             //切り替え時のアニメーション再生&IDLEに戻す
             animator.Play(TALLENEX.Miko.MikoMotion.dicMotionData[TALLENEX.Miko.MikoMotion.MotionType.GAME_END].animationName);
             animator.SetTrigger(TALLENEX.Miko.MikoMotion.dicMotionData[TALLENEX.Miko.MikoMotion.MotionType.IDLE].animationName);
