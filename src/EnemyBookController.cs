@@ -171,17 +171,17 @@ public class EnemyBookController : MonoBehaviour
         }
         isPush = true;
 
-        GameObject obj = Instantiate(Resources.Load("Prefabs/ModalEnemyBook"), gameObject.transform) as GameObject;
-        ModalEnemyBook comp = obj.GetComponent<ModalEnemyBook>();
+        GameObject modalObj = Instantiate(Resources.Load("Prefabs/ModalEnemyBook"), gameObject.transform) as GameObject;
+        ModalEnemyBook modalEnemyBook = modalObj.GetComponent<ModalEnemyBook>();
 
-        comp.SetCanvas(mainCamera);
-        comp.SetName(button[id].GetButtonName());
+        modalEnemyBook.SetCanvas(mainCamera);
+        modalEnemyBook.SetName(button[id].GetButtonName());
         // id is the button index, so adding 1 gives back the EnemyID.
-        comp.SetFraverText(Master.Enemy.Instance.GetEnemy(id + 1).Profile);
-        comp.SetKillNumText(SingletonMonoBehaviour<GameManager>.Instance.UserEnemyDictionary.GetUserEnemyDictionaryInfo(id + 1).PopTimes);
-        comp.SetImage(button[id].GetSprite());
-        comp.CheckRarity(button[id].Rarity);
-        comp.InitModal();
+        modalEnemyBook.SetFraverText(Master.Enemy.Instance.GetEnemy(id + 1).Profile);
+        modalEnemyBook.SetKillNumText(SingletonMonoBehaviour<GameManager>.Instance.UserEnemyDictionary.GetUserEnemyDictionaryInfo(id + 1).PopTimes);
+        modalEnemyBook.SetImage(button[id].GetSprite());
+        modalEnemyBook.CheckRarity(button[id].Rarity);
+        modalEnemyBook.InitModal();
         // Cleared as soon as the modal is built, so the guard only stops re-entry during this
         // call.
         isPush = false;

@@ -199,8 +199,8 @@ public class MenuEnemy : MonoBehaviour
                 // difference means a rank-up.
                 if (beforeRank != SingletonMonoBehaviour<GameManager>.Instance.UserData.lv)
                 {
-                    var obj = Instantiate(Resources.Load("Prefabs/ModalReward")) as GameObject;
-                    var modal = obj.GetComponent<ModalReward>();
+                    var modalObj = Instantiate(Resources.Load("Prefabs/ModalReward")) as GameObject;
+                    var modal = modalObj.GetComponent<ModalReward>();
                     modal.SetIsNotReward();
                     modal.SetCamera(Camera.main);
                     modal.SetModalTitle("昇段");

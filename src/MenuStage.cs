@@ -92,8 +92,8 @@ public class MenuStage : MonoBehaviour
     {
         SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("SE_ui_tap");
 
-        var obj = Instantiate(Resources.Load("Prefabs/ModalStage"), controller.gameObject.transform) as GameObject;
-        var modal = obj.GetComponent<ModalStage>();
+        var modalObj = Instantiate(Resources.Load("Prefabs/ModalStage"), controller.gameObject.transform) as GameObject;
+        var modal = modalObj.GetComponent<ModalStage>();
         modal.SetStageText(buttonId, button[buttonId].StageName);
         modal.SetReleaseDifficulty();
         modal.SetBackImage(buttonId);
@@ -108,8 +108,8 @@ public class MenuStage : MonoBehaviour
     {
         SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("SE_ui_tap");
 
-        var obj = Instantiate(Resources.Load("Prefabs/ModalEndless"), controller.gameObject.transform) as GameObject;
-        var modal = obj.GetComponent<ModalEndless>();
+        var modalObj = Instantiate(Resources.Load("Prefabs/ModalEndless"), controller.gameObject.transform) as GameObject;
+        var modal = modalObj.GetComponent<ModalEndless>();
         modal.SetCanvas(mainCamera);
         modal.InitModal();
     }
