@@ -233,7 +233,7 @@ public class GameUIController : MonoBehaviour
 		isRequestApi = true;
 		// Stage 20 is the endless stage. It uses its own result modal and always reports as
 		// cleared.
-		if (SingletonMonoBehaviour<GameManager>.Instance.StageID != 20)
+		if (SingletonMonoBehaviour<GameManager>.Instance.StageID != StageManager.StageType.ENDLESS)
 		{
 			// The level, exp and power are read before GameEnd, so the modal receives the values
 			// from before the result is applied.
