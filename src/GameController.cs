@@ -168,8 +168,8 @@ public class GameController : SingletonMonoBehaviour<GameController>
 
       //広告流れる事にする
       //loadはmodalがやってくれてます
-      GameObject modalObject = Instantiate(Resources.Load("Prefabs/ModalContinue"), SingletonMonoBehaviour<GameController>.Instance.transform) as GameObject;
-      ModalContinue script = modalObject.GetComponent<ModalContinue>();
+      GameObject modalObj = Instantiate(Resources.Load("Prefabs/ModalContinue"), SingletonMonoBehaviour<GameController>.Instance.transform) as GameObject;
+      ModalContinue script = modalObj.GetComponent<ModalContinue>();
       script.SetCanvas(this.mainCamera);
       script.SetFaildCallback
       (
