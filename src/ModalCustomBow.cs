@@ -76,13 +76,12 @@ public class ModalCustomBow : ModalBase
 	/// <summary>
 	/// Disabling darkens the image; enabling does not restore its color.
 	/// </summary>
-	public void SetButtonInteractable(bool b)
+	public void SetButtonInteractable(bool interactable)
 	{
-		cangeButton.interactable = b;
-		if (!b)
+		cangeButton.interactable = interactable;
+		if (!interactable)
 		{
-			Color color = new Color(0f, 0f, 0f, 0.8f);
-			detailsImage.color = color;
+			detailsImage.color = new Color(0f, 0f, 0f, 0.8f);
 		}
 	}
 

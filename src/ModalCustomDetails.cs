@@ -67,13 +67,12 @@ public class ModalCustomDetails : ModalBase
 	/// <summary>
 	/// Disabling darkens the image to 80% alpha black, and enabling later does not undo that.
 	/// </summary>
-	public void SetButtonInteractable(bool b)
+	public void SetButtonInteractable(bool interactable)
 	{
-		cangeButton.interactable = b;
-		if (!b)
+		cangeButton.interactable = interactable;
+		if (!interactable)
 		{
-			Color color = new Color(0f, 0f, 0f, 0.8f);
-			detailsImage.color = color;
+			detailsImage.color = new Color(0f, 0f, 0f, 0.8f);
 		}
 	}
 }
