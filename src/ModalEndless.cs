@@ -66,7 +66,7 @@ public class ModalEndless : ModalBase
 				SingletonMonoBehaviour<GameManager>.Instance.LoadScene(SceneName.LOAD_GAME);
 				// The stage ID is set just after the scene load is asked for, in the same
 				// callback.
-				SingletonMonoBehaviour<GameManager>.Instance.SetStageID(20);
+				SingletonMonoBehaviour<GameManager>.Instance.SetStageID(StageManager.StageType.ENDLESS);
 			});
 		}
 	}
@@ -76,25 +76,25 @@ public class ModalEndless : ModalBase
 		rankIn = false;
 		if (SingletonMonoBehaviour<GameManager>.Instance.RankingData != null && SingletonMonoBehaviour<GameManager>.Instance.RankingData.GetRankingList.Count != 0)
 		{
-			int num = 0;
+			int index = 0;
 			Debug.Log(SingletonMonoBehaviour<GameManager>.Instance.RankingData.GetRankingList.Count);
 			foreach (Ranking.RankingInfo item in SingletonMonoBehaviour<GameManager>.Instance.RankingData.GetRankingList)
 			{
 				// Ranks come from list order, starting at 1.
-				data[num].SetRank((num + 1).ToString());
-				data[num].SetLevel(item.Lv);
-				data[num].SetUserName(item.Name);
-				data[num].SetAchievement(item.AchievementName);
-				data[num].SetScore(item.Score);
-				data[num].gameObject.SetActive(true);
+				data[index].SetRank((index + 1).ToString());
+				data[index].SetLevel(item.Lv);
+				data[index].SetUserName(item.Name);
+				data[index].SetAchievement(item.AchievementName);
+				data[index].SetScore(item.Score);
+				data[index].gameObject.SetActive(true);
 				if (item.UserID == SingletonMonoBehaviour<GameManager>.Instance.UserData.user_id)
 				{
-					userData.SetRank((num + 1).ToString());
+					userData.SetRank((index + 1).ToString());
 					userData.SetScore(item.Score);
-					data[num].SetMyMark();
+					data[index].SetMyMark();
 					rankIn = true;
 				}
-				num++;
+				index++;
 			}
 		}
 		if (!rankIn)
