@@ -205,9 +205,9 @@ public class ModalEndlessResult : ModalBase
     /// <summary>
     /// 表示しているスコアの表示用
     /// </summary>
-    void ScoreDisplay(ScoreController obj, int score)
+    void ScoreDisplay(ScoreController scoreController, int score)
     {
-        obj.SetScore(score);
+        scoreController.SetScore(score);
     }
 
     /// <summary>

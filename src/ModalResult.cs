@@ -294,7 +294,7 @@ public class ModalResult : ModalBase
             exp += beforeExp;
 
             //レベルアップ数分ループ
-            for (int num = 0; num < levelUpCnt; num++)
+            for (int i = 0; i < levelUpCnt; i++)
             {
                 //現在のレベルが最大レベルの場合
                 if (currentLevel == Master.PlayerLv.Instance.GetMaxRank())
@@ -359,10 +359,10 @@ public class ModalResult : ModalBase
             this.time += Time.unscaledDeltaTime;
 
             // Lerp clamps t, so overshooting the last frame lands exactly on the target.
-            float num = time / levelGaugeTime;
+            float progress = time / levelGaugeTime;
 
             //経験値バーの上昇
-            levelGauge.fillAmount = Mathf.Lerp(this.currentExpRate, this.valuelevelGauge, num);
+            levelGauge.fillAmount = Mathf.Lerp(this.currentExpRate, this.valuelevelGauge, progress);
 
             if (time > levelGaugeTime)
             {
@@ -482,11 +482,11 @@ public class ModalResult : ModalBase
     /// <summary>
     /// 現在のレベルを表示
     /// </summary>
-    /// <param name="num"></param>
-    public void SetLevel(int num)
+    /// <param name="level"></param>
+    public void SetLevel(int level)
     {
         //int型から漢数字変換
-        string str = TALLENEX.Kanji.ChineseNumeral.toKanjiNumeral(num);
+        string str = TALLENEX.Kanji.ChineseNumeral.toKanjiNumeral(level);
 
         currentLevelText.text = str + "段";
     }
@@ -537,12 +537,11 @@ public class ModalResult : ModalBase
     /// <summary>
     /// スコア表示
     /// </summary>
-    /// <param name="obj"></param>
+    /// <param name="scoreController"></param>
     /// <param name="score"></param>
-    private void ScoreDisplay(ScoreController obj, int score)
+    private void ScoreDisplay(ScoreController scoreController, int score)
     {
-        ScoreController controller = obj;
-        controller.SetScore(score, false);
+        scoreController.SetScore(score, false);
     }
 
     /// <summary>
