@@ -40,8 +40,8 @@ public class ModalGalley : ModalBase
         // The list only grows to fit; extra existing buttons are not removed or hidden.
         if (novelInfoList.Count > galleryContentList.Count)
         {
-            var num = novelInfoList.Count - galleryContentList.Count;
-            for (var i = 0; i < num; i++)
+            var missingCount = novelInfoList.Count - galleryContentList.Count;
+            for (var i = 0; i < missingCount; i++)
             {
                 // Clones are parented next to the template so they share its layout group.
                 var content = Instantiate(objGalleryContent, objGalleryContent.transform.parent);
