@@ -39,10 +39,10 @@ public class ModalScrollSentence : ModalBase
         bodyText.text = text;
     }
 
-    public void Init(int num)
+    public void Init(int index)
     {
-        // num must be a valid index into titleStr.
-        titleText.text = titleStr[num];
+        // index must be a valid index into titleStr.
+        titleText.text = titleStr[index];
 
         InitModal();
     }

@@ -72,19 +72,19 @@ public class ModalStage : ModalBase
 
         // 難易度のボタンを表示する
         // ここ解放数チェックで使われている　Master.Stage.Stage　でなく　Master.UserStage.StageInfo を基にすること
-        for (int num = 0; num < list.Count; num++)
+        for (int i = 0; i < list.Count; i++)
         {
             //もし難易度が紅夜（５）だったなら
-            if (list[num].Difficulty == 5)
+            if (list[i].Difficulty == 5)
             {
-                difficultyButton[num].SetImage();
+                difficultyButton[i].SetImage();
             }
-            difficultyButton[num].gameObject.SetActive(true);
+            difficultyButton[i].gameObject.SetActive(true);
 
             //もしクリアしていたならクリアフラグをセット
-            if (ACPrefs.GetBool(PrefsType.STAGE_CLEAR, false, list[num].ID))
+            if (ACPrefs.GetBool(PrefsType.STAGE_CLEAR, false, list[i].ID))
             {
-                difficultyButton[num].SetClearFlag();
+                difficultyButton[i].SetClearFlag();
             }
         }
     }
