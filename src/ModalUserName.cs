@@ -10,8 +10,8 @@ public class ModalUserName : ModalBase
     [SerializeField] private Text errorMessage = null;
     [SerializeField] private InputField inputField = null;
 
-    private string str;
-    private Text text;
+    private string userName;
+    private Text userNameText;
 
     private bool isPush = false;
 
@@ -25,21 +25,21 @@ public class ModalUserName : ModalBase
 
         isPush = true;
 
-        str = inputField.text;
+        userName = inputField.text;
 
         string beforeName = GameManager.Instance.UserData.name;
         // The name is set before the call, presumably so the save API sends it, and it is rolled
         // back on error.
-        GameManager.Instance.UserData.name = str;
+        GameManager.Instance.UserData.name = userName;
         Api.CallCustomSaveApi(() =>
         {
             // An empty entry shows the previous name on the label, but UserData keeps the empty
             // name.
-            if (str == string.Empty)
+            if (userName == string.Empty)
             {
-                str = beforeName;
+                userName = beforeName;
             }
-            text.text = str;
+            userNameText.text = userName;
             errorMessage.gameObject.SetActive(false);
             inputField.text = string.Empty;
             Decision();
@@ -61,6 +61,6 @@ public class ModalUserName : ModalBase
 
     public void SetTextObject(Text text)
     {
-        this.text = text;
+        this.userNameText = text;
     }
 }
