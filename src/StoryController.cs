@@ -188,7 +188,7 @@ public class StoryController : NovelBase
   private void CheckNextText(int currentPage)
   {
     //26行目の入力フォーム
-    if (currentPage == 26 && novelInfo.NovelID == 200 && !isGallery)
+    if (currentPage == 26 && novelInfo.NovelID == (int)Master.Novel.NovelID.SYSTEM_STORY_MIKO_WORLD && !isGallery)
     {
       // The name form appears only on page 26 of novel 200 and never in the gallery.
       SetNextMessageUserNameInput(currentPage);

@@ -60,7 +60,7 @@ public class StoryUserNameInput : MonoBehaviour
     SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("SE_decision_button");
     // Empty input falls back to ゆかり, while whitespace is kept as typed. The name is set locally
     // before the save and stays set if the save fails.
-    SingletonMonoBehaviour<GameManager>.Instance.UserData.name = (ifUserName.text == string.Empty ? "ゆかり" : ifUserName.text);
+    SingletonMonoBehaviour<GameManager>.Instance.UserData.name = (ifUserName.text == string.Empty ? USER_DEFAULT_NAME : ifUserName.text);
 
     Api.CallCustomSaveApi(() =>
     {
