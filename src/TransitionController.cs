@@ -97,8 +97,8 @@ public class TransitionController : MonoBehaviour
         {
             if ( SingletonMonoBehaviour<AudioManager>.Instance.IsError )
             {
-                var obj = Resources.Load<GameObject>("Prefabs/ModalNetworkError");
-                var error = Instantiate(obj, Vector3.zero, Quaternion.identity);
+                var prefab = Resources.Load<GameObject>("Prefabs/ModalNetworkError");
+                var error = Instantiate(prefab, Vector3.zero, Quaternion.identity);
                 error.GetComponent<ModalNetworkError>().InitModal( SingletonMonoBehaviour<AudioManager>.Instance.ErrorCode, "通信エラーが発生しました。\nタイトルに戻ります。" );
 
                 SingletonMonoBehaviour<GameManager>.Instance.ReFalseFade();

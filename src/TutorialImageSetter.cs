@@ -93,9 +93,9 @@ public class TutorialImageSetter : MonoBehaviour
       if (!isAlready)
       {
         // The clone is added to the template's parent as a new image.
-        var obj = ((UnityEngine.Object.Instantiate(objTutoImage, objTutoImage.transform.parent)) as GameObject);
-        var image = obj.GetComponent<Image>();
-        obj.SetActive(true);
+        var imageObject = ((UnityEngine.Object.Instantiate(objTutoImage, objTutoImage.transform.parent)) as GameObject);
+        var image = imageObject.GetComponent<Image>();
+        imageObject.SetActive(true);
         // The sprite path ends with the id, e.g. id 3 loads tuto_3.
         image.sprite = Resources.Load<Sprite>(TUTORIAL_TEXTURE_PATH + tutorialInfoList[i].TutoImgID);
         // num is the slot count before adding, so slots are numbered 0, 1, 2 in creation order.
