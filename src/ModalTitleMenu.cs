@@ -6,7 +6,7 @@ public class ModalTitleMenu : ModalBase
     public void OnPushAgreement()
     {
         // The agreement modal is created as a child of this menu.
-        GameObject modal = Instantiate(Resources.Load("Prefabs/ModalAgreement"), gameObject.transform) as GameObject;
-        modal.GetComponent<ModalBase>().InitModal();
+        GameObject modalObj = Instantiate(Resources.Load("Prefabs/ModalAgreement"), gameObject.transform) as GameObject;
+        modalObj.GetComponent<ModalBase>().InitModal();
     }
 }
