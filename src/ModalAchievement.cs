@@ -131,7 +131,7 @@ public class ModalAchievement : ModalBase
 	{
 		// The fade callback is attached to the joined text fade, so the button is hidden after the
 		// 0.2 second fade rather than straight away.
-		DOTween.Sequence().Append(ShortcutExtensions46.DOFade(buttonImage, 0f, 0.2f)).Join(ShortcutExtensions46.DOFade(buttonText, 0f, 0.2f)
+		DOTween.Sequence().Append(buttonImage.DOFade(0f, 0.2f)).Join(buttonText.DOFade(0f, 0.2f)
 			.OnComplete(delegate
 			{
 				button.gameObject.SetActive(false);

@@ -38,7 +38,7 @@ public class ModalBase : MonoBehaviour
 		// The panel starts at zero scale so the 0.25 second tween grows it to full size.
 		panel.transform.localScale = new Vector3(0f, 0f, 1f);
 		// initCB runs once the background fade, joined with the scale, has finished.
-		DOTween.Sequence().Append(ShortcutExtensions.DOScale(panel.transform, new Vector3(1f, 1f, 1f), durationTime).SetEase(Ease.Linear)).Join(ShortcutExtensions46.DOColor(bg, new Color(0f, 0f, 0f, 0.5f), durationTime)
+		DOTween.Sequence().Append(panel.transform.DOScale(new Vector3(1f, 1f, 1f), durationTime).SetEase(Ease.Linear)).Join(bg.DOColor(new Color(0f, 0f, 0f, 0.5f), durationTime)
 			.OnComplete(delegate
 			{
 				if (initCB != null)
@@ -63,7 +63,7 @@ public class ModalBase : MonoBehaviour
 	public virtual void DestroyModal()
 	{
 		// destroyCB runs before the object is destroyed, once the closing animation has ended.
-		DOTween.Sequence().Append(ShortcutExtensions.DOScale(panel.transform, new Vector3(0f, 0f, 1f), durationTime).SetEase(Ease.Linear)).Join(ShortcutExtensions46.DOColor(bg, new Color(0f, 0f, 0f, 0f), durationTime)
+		DOTween.Sequence().Append(panel.transform.DOScale(new Vector3(0f, 0f, 1f), durationTime).SetEase(Ease.Linear)).Join(bg.DOColor(new Color(0f, 0f, 0f, 0f), durationTime)
 			.OnComplete(delegate
 			{
 				if (destroyCB != null)

@@ -147,7 +147,7 @@ public class ModalCustomBow : ModalBase
 	private void ButtonOff()
 	{
 		// The button is hidden after the 0.2 second fade of its text ends.
-		DOTween.Sequence().Append(ShortcutExtensions46.DOFade(buttonImage, 0f, 0.2f)).Join(ShortcutExtensions46.DOFade(buttonText, 0f, 0.2f)
+		DOTween.Sequence().Append(buttonImage.DOFade(0f, 0.2f)).Join(buttonText.DOFade(0f, 0.2f)
 			.OnComplete(delegate
 			{
 				cangeButton.gameObject.SetActive(false);

@@ -120,11 +120,11 @@ public class ModalEndless : ModalBase
 	{
 		// The old page fades out over 0.3 seconds, the pages are swapped, then the new one fades
 		// in over 0.3 seconds.
-		DOTween.Sequence().Append(ShortcutExtensions46.DOFade(pageCanvas[currentPageId], 0f, 0.3f).OnStepComplete(delegate
+		DOTween.Sequence().Append(pageCanvas[currentPageId].DOFade(0f, 0.3f).OnStepComplete(delegate
 		{
 			pageCanvas[currentPageId].gameObject.SetActive(false);
 			pageCanvas[pageId].gameObject.SetActive(true);
-		})).Append(ShortcutExtensions46.DOFade(pageCanvas[pageId], 1f, 0.3f).OnStepComplete(delegate
+		})).Append(pageCanvas[pageId].DOFade(1f, 0.3f).OnStepComplete(delegate
 		{
 			// currentPageId changes only after the fade-in, so the fade-out closure still sees the
 			// old page.
