@@ -141,7 +141,7 @@ public class ComponentPool<T> : MonoBehaviour where T : Component
         if ( pooledObjectList.Count < maxCount )
         {
             // 新しく作る
-            var obj = Instantiate( prefabObject, parent ) as GameObject;
+            var obj = Instantiate( prefabObject, parent );
             obj.gameObject.SetActive( true );
 
             //アタッチされていなければアタッチする
