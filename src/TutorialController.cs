@@ -65,7 +65,7 @@ public class TutorialController : NovelBase
     for (int i = 0; i < tutorialInfoList.Count; i++)
     {
       int page = i;
-      var button = ((UnityEngine.Object.Instantiate(pointButton.gameObject, pointButton.transform.parent)) as GameObject).GetComponent<Button>();
+      var button = UnityEngine.Object.Instantiate(pointButton.gameObject, pointButton.transform.parent).GetComponent<Button>();
       button.gameObject.SetActive(true);
       button.SetAction(() =>{ OnPointButtonDown(page); });
 

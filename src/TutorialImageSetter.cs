@@ -93,7 +93,7 @@ public class TutorialImageSetter : MonoBehaviour
       if (!isAlready)
       {
         // The clone is added to the template's parent as a new image.
-        var imageObject = ((UnityEngine.Object.Instantiate(objTutoImage, objTutoImage.transform.parent)) as GameObject);
+        var imageObject = UnityEngine.Object.Instantiate(objTutoImage, objTutoImage.transform.parent);
         var image = imageObject.GetComponent<Image>();
         imageObject.SetActive(true);
         // The sprite path ends with the id, e.g. id 3 loads tuto_3.
