@@ -52,15 +52,15 @@ public class Demon : Boss
 
 	private void Awake()
 	{
-		base.StateAdd(Boss.State.IDLE, new Action(this.StartIdle), null, null);
-		base.StateAdd(Boss.State.ENTRY, null, null, new Action(this.ExitEntry));
-		base.StateAdd(Boss.State.WAIT, new Action(this.StartWait), new Action(this.UpdateWait), null);
-		base.StateAdd(Boss.State.CHARGE, new Action(this.StartCharge), new Action(this.UpdateCharge), new Action(this.ExitCharge));
-		base.StateAdd(Boss.State.ATTACK, new Action(this.StartAttack), null, null);
-		base.StateAdd(Boss.State.RUSH, new Action(this.StartRush), new Action(this.UpdateRush), new Action(this.ExitRush));
+		base.StateAdd(Boss.State.IDLE, this.StartIdle, null, null);
+		base.StateAdd(Boss.State.ENTRY, null, null, this.ExitEntry);
+		base.StateAdd(Boss.State.WAIT, this.StartWait, this.UpdateWait, null);
+		base.StateAdd(Boss.State.CHARGE, this.StartCharge, this.UpdateCharge, this.ExitCharge);
+		base.StateAdd(Boss.State.ATTACK, this.StartAttack, null, null);
+		base.StateAdd(Boss.State.RUSH, this.StartRush, this.UpdateRush, this.ExitRush);
 		base.StateAdd(Boss.State.DAMAGE, null, null, null);
-		base.StateAdd(Boss.State.FLINCH, new Action(this.StartFlinch), new Action(this.UpdateFlich), new Action(this.ExitFlich));
-		base.StateAdd(Boss.State.DEAD, new Action(this.StartDead), null, null);
+		base.StateAdd(Boss.State.FLINCH, this.StartFlinch, this.UpdateFlich, this.ExitFlich);
+		base.StateAdd(Boss.State.DEAD, this.StartDead, null, null);
 	}
 
 	/// <summary>
@@ -129,7 +129,7 @@ public class Demon : Boss
 			if (this._lightning == null)
 			{
 				this._currentIdleCount = 0;
-				this._attackCommand._action = new Action(this.CommandCloud);
+				this._attackCommand._action = this.CommandCloud;
 				this._attackCommand._animationPath = this.ANIMATION_CREATE_CLOUD;
 				base.RequestChangeState(Boss.State.ATTACK);
 				return;
@@ -141,19 +141,19 @@ public class Demon : Boss
 			{
 				Debug.LogError(this._currentIdleCount);
 				this._currentIdleCount = 0;
-				this._attackCommand._action = new Action(this.CommandCloud);
+				this._attackCommand._action = this.CommandCloud;
 				this._attackCommand._animationPath = this.ANIMATION_CREATE_CLOUD;
 			}
 			else if (this._ayakashiNumber > this._currentAyakashiNumber)
 			{
 				this._currentAyakashiNumber++;
-				this._attackCommand._action = new Action(this.CommandEnemy);
+				this._attackCommand._action = this.CommandEnemy;
 				this._attackCommand._animationPath = this.ANIMATION_CREATE_ENEMY;
 			}
 			else
 			{
 				this._currentAyakashiNumber = 0;
-				this._attackCommand._action = new Action(this.CommandElectrical);
+				this._attackCommand._action = this.CommandElectrical;
 				this._attackCommand._animationPath = this.ANIMATION_CREATE_ELECTRICAL;
 			}
 			base.RequestChangeState(Boss.State.ATTACK);

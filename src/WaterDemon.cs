@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using UnityEngine;
 
@@ -17,15 +16,15 @@ public class WaterDemon : Boss
 
 	private void Awake()
 	{
-		base.StateAdd(Boss.State.IDLE, new Action(this.StartIdle), null, null);
-		base.StateAdd(Boss.State.ENTRY, null, null, new Action(this.ExitEntry));
-		base.StateAdd(Boss.State.WAIT, null, new Action(this.UpdateWait), null);
-		base.StateAdd(Boss.State.CHARGE, new Action(this.StartCharge), new Action(this.UpdateCharge), new Action(this.ExitCharge));
-		base.StateAdd(Boss.State.ATTACK, new Action(this.StartAttack), null, null);
-		base.StateAdd(Boss.State.SKILL, new Action(this.StartSkill), null, new Action(this.ExitSkill));
-		base.StateAdd(Boss.State.DAMAGE, new Action(this.StartDamage), null, null);
-		base.StateAdd(Boss.State.FLINCH, new Action(this.StartFlinch), null, new Action(this.ExitFlinch));
-		base.StateAdd(Boss.State.DEAD, new Action(this.StartDead), null, null);
+		base.StateAdd(Boss.State.IDLE, this.StartIdle, null, null);
+		base.StateAdd(Boss.State.ENTRY, null, null, this.ExitEntry);
+		base.StateAdd(Boss.State.WAIT, null, this.UpdateWait, null);
+		base.StateAdd(Boss.State.CHARGE, this.StartCharge, this.UpdateCharge, this.ExitCharge);
+		base.StateAdd(Boss.State.ATTACK, this.StartAttack, null, null);
+		base.StateAdd(Boss.State.SKILL, this.StartSkill, null, this.ExitSkill);
+		base.StateAdd(Boss.State.DAMAGE, this.StartDamage, null, null);
+		base.StateAdd(Boss.State.FLINCH, this.StartFlinch, null, this.ExitFlinch);
+		base.StateAdd(Boss.State.DEAD, this.StartDead, null, null);
 	}
 
 	/// <summary>
