@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using MiniJSON;
+using TALLENEX.Constants;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -11,7 +12,7 @@ public class Api : MonoBehaviour
     /// </summary>
     public static void CallAuthLoginUserApi(Action successCB = null)
     {
-        var container = createConnectContainer("auth/login");
+        var container = createConnectContainer(ApiUrl.AUTH_LOGIN);
 
         // A missing or empty stored UUID means a first launch, so a fresh random one is generated
         // and sent in its place.
@@ -22,7 +23,7 @@ public class Api : MonoBehaviour
             uuid = ConnectContainer.CreateToken();
             isFarst = true;
         }
-        container.argParams.Add("uuid", uuid);
+        container.argParams.Add(ColumnName.UUID, uuid);
 
         //接続通信処理
         GameManager.Instance.AccessRequest(
@@ -31,51 +32,51 @@ public class Api : MonoBehaviour
                 var convertToDictionary = act as Dictionary<string, object>;
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("auth_token")) {
-                    GameManager.Instance.AuthToken = (string)convertToDictionary["auth_token"];
+                if (convertToDictionary.ContainsKey(ColumnName.AUTH_TOKEN)) {
+                    GameManager.Instance.AuthToken = (string)convertToDictionary[ColumnName.AUTH_TOKEN];
                 }
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("user_data")) {
-                    var format = Json.Serialize(convertToDictionary["user_data"] as Dictionary<string, object>);
+                if (convertToDictionary.ContainsKey(ColumnName.USER_DATA)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_DATA] as Dictionary<string, object>);
                     GameManager.Instance.UserData = JsonUtility.FromJson<UserData>(format);
                 }
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("user_stage")) {
-                    var format = Json.Serialize(convertToDictionary["user_stage"] as Dictionary<string, object>);
+                if (convertToDictionary.ContainsKey(ColumnName.USER_STAGE)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_STAGE] as Dictionary<string, object>);
                     GameManager.Instance.UserStage = JsonUtility.FromJson<UserStage>(format);
                 }
 
-                if (convertToDictionary.ContainsKey("user_reward"))
+                if (convertToDictionary.ContainsKey(ColumnName.USER_REWARD))
                 {
-                    var format = Json.Serialize(convertToDictionary["user_reward"] as Dictionary<string, object>);
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_REWARD] as Dictionary<string, object>);
                     GameManager.Instance.UserReward = JsonUtility.FromJson<UserReward>(format);
                 }
 
-                if (convertToDictionary.ContainsKey("user_novel"))
+                if (convertToDictionary.ContainsKey(ColumnName.USER_NOVEL))
                 {
-                    var format = Json.Serialize(convertToDictionary["user_novel"] as Dictionary<string, object>);
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_NOVEL] as Dictionary<string, object>);
                     GameManager.Instance.UserNovel = JsonUtility.FromJson<UserNovel>(format);
                 }
 
-                if (convertToDictionary.ContainsKey("user_dictionary"))
+                if (convertToDictionary.ContainsKey(ColumnName.USER_ENEMY_DICTIONARY))
                 {
-                    var format = Json.Serialize(convertToDictionary["user_dictionary"] as Dictionary<string, object>);
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_ENEMY_DICTIONARY] as Dictionary<string, object>);
                     GameManager.Instance.UserEnemyDictionary = JsonUtility.FromJson<UserEnemyDictionary>(format);
                 }
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("resource_version")) {
+                if (convertToDictionary.ContainsKey(ColumnName.RESOURCE_VERSION)) {
                     // The version is saved before CallMasterApi runs, because setDefaultParamater
                     // sends the stored versions with every request.
-                    var format = Json.Serialize(convertToDictionary["resource_version"]);
+                    var format = Json.Serialize(convertToDictionary[ColumnName.RESOURCE_VERSION]);
                     Master.ResourceVersion.LoadFromJSON(format);
                     Master.ResourceVersion.Instance.Save();
                 }
 
                 //リソースが更新されている
-                if (convertToDictionary.ContainsKey("is_resource_update") && Convert.ToBoolean(convertToDictionary["is_resource_update"])) {
+                if (convertToDictionary.ContainsKey(ColumnName.IS_RESOURCE_UPDATE) && Convert.ToBoolean(convertToDictionary[ColumnName.IS_RESOURCE_UPDATE])) {
                     // Cached text resources are removed so they are fetched again; a missing
                     // folder is not an error because deleteFolder just returns false.
                     deleteFolder("Text");
@@ -91,12 +92,12 @@ public class Api : MonoBehaviour
                 }
 
                 //マスター情報更新アップデートのAPIを叩いてくれる
-                if (convertToDictionary.ContainsKey("is_master_update") && Convert.ToBoolean(convertToDictionary["is_master_update"])) {
+                if (convertToDictionary.ContainsKey(ColumnName.IS_MASTER_UPDATE) && Convert.ToBoolean(convertToDictionary[ColumnName.IS_MASTER_UPDATE])) {
                     // Master tables are refreshed before successCB runs, so the caller sees
                     // updated master data; the resource_version saved above is already current
                     // when this request is built.
                     CallMasterApi(
-                        "all", () => {
+                        TableName.MASTER_ALL, () => {
                             if (successCB != null) {
                                 successCB();
                             }
@@ -121,120 +122,120 @@ public class Api : MonoBehaviour
     /// </summary>
     /// <param name="tableName"></param>
     /// <param name="successCB"></param>
-    public static void CallMasterApi(string tableName = "all", Action successCB = null)
+    public static void CallMasterApi(string tableName = TableName.MASTER_ALL, Action successCB = null)
     {
         // tableName "all" asks for every master table; each table below is loaded and saved only
         // if its key is present, so a partial response leaves the other tables unchanged.
-        var container = createConnectContainer("master");
-        container.argParams.Add("master_name", tableName);
+        var container = createConnectContainer(ApiUrl.MASTER_DOWNLOAD);
+        container.argParams.Add(ColumnName.MASTER_NAME, tableName);
 
         GameManager.Instance.AccessRequest(
             container, (act, arg) => {
                 var convertToDictionary = act as Dictionary<string, object>;
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("Achievement"))
+                if (convertToDictionary.ContainsKey(TableName.MASTER_ACHIEVEMENT))
                 {
-                    var format = Json.Serialize(convertToDictionary["Achievement"]);
+                    var format = Json.Serialize(convertToDictionary[TableName.MASTER_ACHIEVEMENT]);
                     Master.Achievement.LoadFromJSON(format);
                     Master.Achievement.Instance.Save();
                 }
 
-                if (convertToDictionary.ContainsKey("Bow"))
+                if (convertToDictionary.ContainsKey(TableName.MASTER_BOW))
                 {
-                    var format = Json.Serialize(convertToDictionary["Bow"]);
+                    var format = Json.Serialize(convertToDictionary[TableName.MASTER_BOW]);
                     Master.Bow.LoadFromJSON(format);
                     Master.Bow.Instance.Save();
                 }
 
-                if (convertToDictionary.ContainsKey("Wave"))
+                if (convertToDictionary.ContainsKey(TableName.MASTER_WAVE))
                 {
-                    var format = Json.Serialize(convertToDictionary["Wave"]);
+                    var format = Json.Serialize(convertToDictionary[TableName.MASTER_WAVE]);
                     Master.Wave.LoadFromJSON(format);
                     Master.Wave.Instance.Save();
                 }
 
-                if (convertToDictionary.ContainsKey("Enemy"))
+                if (convertToDictionary.ContainsKey(TableName.MASTER_ENEMY))
                 {
-                    var format = Json.Serialize(convertToDictionary["Enemy"]);
+                    var format = Json.Serialize(convertToDictionary[TableName.MASTER_ENEMY]);
                     Master.Enemy.LoadFromJSON(format);
                     Master.Enemy.Instance.Save();
                 }
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("Stage")) {
-                    var format = Json.Serialize(convertToDictionary["Stage"]);
+                if (convertToDictionary.ContainsKey(TableName.MASTER_STAGE)) {
+                    var format = Json.Serialize(convertToDictionary[TableName.MASTER_STAGE]);
                     Master.Stage.LoadFromJSON(format);
                     Master.Stage.Instance.Save();
                 }
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("Shikigami")) {
-                    var format = Json.Serialize(convertToDictionary["Shikigami"]);
+                if (convertToDictionary.ContainsKey(TableName.MASTER_SHIKIGAMI)) {
+                    var format = Json.Serialize(convertToDictionary[TableName.MASTER_SHIKIGAMI]);
                     Master.Shikigami.LoadFromJSON(format);
                     Master.Shikigami.Instance.Save();
                 }
 
-                if (convertToDictionary.ContainsKey("Wave_Enemy"))
+                if (convertToDictionary.ContainsKey(TableName.MASTER_WAVE_ENEMY))
                 {
-                    var format = Json.Serialize(convertToDictionary["Wave_Enemy"]);
+                    var format = Json.Serialize(convertToDictionary[TableName.MASTER_WAVE_ENEMY]);
                     Master.WaveEnemy.LoadFromJSON(format);
                     Master.WaveEnemy.Instance.Save();
                 }
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("Player_Lv")) {
-                    var format = Json.Serialize(convertToDictionary["Player_Lv"]);
+                if (convertToDictionary.ContainsKey(TableName.MASTER_PLAYER_LV)) {
+                    var format = Json.Serialize(convertToDictionary[TableName.MASTER_PLAYER_LV]);
                     Master.PlayerLv.LoadFromJSON(format);
                     Master.PlayerLv.Instance.Save();
                 }
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("Boss"))
+                if (convertToDictionary.ContainsKey(TableName.MASTER_BOSS))
                 {
-                    var format = Json.Serialize(convertToDictionary["Boss"]);
+                    var format = Json.Serialize(convertToDictionary[TableName.MASTER_BOSS]);
                     Master.Boss.LoadFromJSON(format);
                     Master.Boss.Instance.Save();
                 }
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("Endless_Stage")) {
-                    var format = Json.Serialize(convertToDictionary["Endless_Stage"]);
+                if (convertToDictionary.ContainsKey(TableName.MASTER_ENDLESS)) {
+                    var format = Json.Serialize(convertToDictionary[TableName.MASTER_ENDLESS]);
                     Master.EndlessStage.LoadFromJSON(format);
                     Master.EndlessStage.Instance.Save();
                 }
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("Wave_Difficulty")) {
-                    var format = Json.Serialize(convertToDictionary["Wave_Difficulty"]);
+                if (convertToDictionary.ContainsKey(TableName.MASTER_WAVE_DIFFICULTY)) {
+                    var format = Json.Serialize(convertToDictionary[TableName.MASTER_WAVE_DIFFICULTY]);
                     Master.WaveDifficulty.LoadFromJSON(format);
                     Master.WaveDifficulty.Instance.Save();
                 }
 
-                if (convertToDictionary.ContainsKey("Novel"))
+                if (convertToDictionary.ContainsKey(TableName.MASETR_NOVEL))
                 {
-                    var format = Json.Serialize(convertToDictionary["Novel"]);
+                    var format = Json.Serialize(convertToDictionary[TableName.MASETR_NOVEL]);
                     Master.Novel.LoadFromJSON(format);
                     Master.Novel.Instance.Save();
                 }
 
-                if (convertToDictionary.ContainsKey("Tutorial"))
+                if (convertToDictionary.ContainsKey(TableName.MASTER_TUTORIAL))
                 {
-                    var format = Json.Serialize(convertToDictionary["Tutorial"]);
+                    var format = Json.Serialize(convertToDictionary[TableName.MASTER_TUTORIAL]);
                     Master.Tutorial.LoadFromJSON(format);
                     Master.Tutorial.Instance.Save();
                 }
 
-                if (convertToDictionary.ContainsKey("Story"))
+                if (convertToDictionary.ContainsKey(TableName.MASTER_STORY))
                 {
-                    var format = Json.Serialize(convertToDictionary["Story"]);
+                    var format = Json.Serialize(convertToDictionary[TableName.MASTER_STORY]);
                     Master.Story.LoadFromJSON(format);
                     Master.Story.Instance.Save();
                 }
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("master_version")) {
-                    var format = Json.Serialize(convertToDictionary["master_version"]);
+                if (convertToDictionary.ContainsKey(ColumnName.MASTER_VERSION)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.MASTER_VERSION]);
                     Master.MasterVersion.LoadFromJSON(format);
                     Master.MasterVersion.Instance.Save();
                 }
@@ -252,7 +253,7 @@ public class Api : MonoBehaviour
     /// </summary>
     public static void CallGameStartApi(Action successCB = null)
     {
-        var container = createConnectContainer("game/start");
+        var container = createConnectContainer(ApiUrl.GAME_START);
 
         //接続通信処理
         GameManager.Instance.AccessRequest(
@@ -262,15 +263,15 @@ public class Api : MonoBehaviour
 
                 // The game token is sent back by CallGameEndApi to tie the result to this start;
                 // without it the end request carries a stale or empty token.
-                if (convertToDictionary.ContainsKey("game_token")) {
-                    GameManager.Instance.GameToken = (string)convertToDictionary["game_token"];
+                if (convertToDictionary.ContainsKey(ColumnName.GAME_TOKEN)) {
+                    GameManager.Instance.GameToken = (string)convertToDictionary[ColumnName.GAME_TOKEN];
                 } else {
                     Debug.LogError("game_token not found");
                 }
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("user_data")) {
-                    var format = Json.Serialize(convertToDictionary["user_data"] as Dictionary<string, object>);
+                if (convertToDictionary.ContainsKey(ColumnName.USER_DATA)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_DATA] as Dictionary<string, object>);
                     GameManager.Instance.UserData = JsonUtility.FromJson<UserData>(format);
                 } else {
                     Debug.LogError("user_data not found");
@@ -300,7 +301,7 @@ public class Api : MonoBehaviour
     /// </summary>
     public static void CallCustomGetApi(System.Action successCB = null)
     {
-        var container = createConnectContainer("custom/get");
+        var container = createConnectContainer(ApiUrl.CUSTOM_GET);
 
         //接続通信処理
         GameManager.Instance.AccessRequest(
@@ -308,8 +309,8 @@ public class Api : MonoBehaviour
                 var convertToDictionary = act as Dictionary<string, object>;
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("user_achievement")) {
-                    var format = Json.Serialize(convertToDictionary["user_achievement"] as Dictionary<string, object>);
+                if (convertToDictionary.ContainsKey(ColumnName.USER_ACHIEVEMENT)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_ACHIEVEMENT] as Dictionary<string, object>);
                     GameManager.Instance.UserAchievement = JsonUtility.FromJson<UserAchievement>(format);
                 } else {
                     // The logged key name differs from the key checked; the missing key here is
@@ -317,16 +318,16 @@ public class Api : MonoBehaviour
                     Debug.LogError("user_data not found");
                 }
 
-                if (convertToDictionary.ContainsKey("user_bow")) {
-                    var format = Json.Serialize(convertToDictionary["user_bow"] as Dictionary<string, object>);
+                if (convertToDictionary.ContainsKey(ColumnName.USER_BOW)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_BOW] as Dictionary<string, object>);
                     GameManager.Instance.UserBow = JsonUtility.FromJson<UserBow>(format);
                 }
                 else {
                     Debug.LogError("user_bow not found");
                 }
 
-                if (convertToDictionary.ContainsKey("user_shikigami")) {
-                    var format = Json.Serialize(convertToDictionary["user_shikigami"] as Dictionary<string, object>);
+                if (convertToDictionary.ContainsKey(ColumnName.USER_SHIKIGAMI)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_SHIKIGAMI] as Dictionary<string, object>);
                     GameManager.Instance.UserShikigami = JsonUtility.FromJson<UserShikigami>(format);
                 } else {
                     Debug.LogError("user_shikigami not found");
@@ -355,14 +356,14 @@ public class Api : MonoBehaviour
     /// <param name="successCB"></param>
     public static void CallCustomSaveApi(Action successCB = null , Action<string> faildCB = null)
     {
-        var container = createConnectContainer("custom/save");
+        var container = createConnectContainer(ApiUrl.CUSTOM_SAVE);
         // The values sent are whatever the caller has already placed in UserData; the server reply
         // below then overwrites UserData.
-        container.argParams.Add("user_name", GameManager.Instance.UserData.name);
-        container.argParams.Add("user_achievement", GameManager.Instance.UserData.achievement_id);
-        container.argParams.Add("user_shikigami", GameManager.Instance.UserData.shikigami_id);
-        container.argParams.Add("user_bow", GameManager.Instance.UserData.bow_id);
-        container.argParams.Add("user_dress_type", GameManager.Instance.UserData.dress_type);
+        container.argParams.Add(ColumnName.USER_NAME, GameManager.Instance.UserData.name);
+        container.argParams.Add(ColumnName.USER_ACHIEVEMENT, GameManager.Instance.UserData.achievement_id);
+        container.argParams.Add(ColumnName.USER_SHIKIGAMI, GameManager.Instance.UserData.shikigami_id);
+        container.argParams.Add(ColumnName.USER_BOW, GameManager.Instance.UserData.bow_id);
+        container.argParams.Add(ColumnName.USER_DRESS_TYPE, GameManager.Instance.UserData.dress_type);
 
         //接続通信処理
         GameManager.Instance.AccessRequest(
@@ -370,23 +371,23 @@ public class Api : MonoBehaviour
                 var convertToDictionary = act as Dictionary<string, object>;
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("user_data")) {
-                    var format = Json.Serialize(convertToDictionary["user_data"] as Dictionary<string, object>);
+                if (convertToDictionary.ContainsKey(ColumnName.USER_DATA)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_DATA] as Dictionary<string, object>);
                     GameManager.Instance.UserData = JsonUtility.FromJson<UserData>(format);
                 } else {
                     Debug.LogError("user_data not found");
                 }
 
-                if (convertToDictionary.ContainsKey("user_reward")) {
-                    var format = Json.Serialize(convertToDictionary["user_reward"] as Dictionary<string, object>);
+                if (convertToDictionary.ContainsKey(ColumnName.USER_REWARD)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_REWARD] as Dictionary<string, object>);
                     GameManager.Instance.UserReward = JsonUtility.FromJson<UserReward>(format);
                 }
 
                 // ng_message is checked after user_data and user_reward have been stored, so a
                 // rejected save still replaces local data with the server's copy before faildCB
                 // runs, and no update check or successCB follows.
-                if (convertToDictionary.ContainsKey("ng_message")) {
-                    var message = convertToDictionary["ng_message"] as string;
+                if (convertToDictionary.ContainsKey(ColumnName.NG_MESSAGE)) {
+                    var message = convertToDictionary[ColumnName.NG_MESSAGE] as string;
                     Debug.LogError(message);
                     if(faildCB != null) {
                         faildCB(message);
@@ -418,15 +419,15 @@ public class Api : MonoBehaviour
     /// </summary>
     /// <param name="successCB"></param>
     public static void CallEnemyDictionaryGetApi(Action successCB = null) {
-        var container = createConnectContainer("dictionary/get");
+        var container = createConnectContainer(ApiUrl.ENEMY_DICTIONARY);
 
         //接続通信処理
         GameManager.Instance.AccessRequest(
             container, (act, args) => {
                 var convertToDictionary = act as Dictionary<string, object>;
 
-                if (convertToDictionary.ContainsKey("user_dictionary")) {
-                    var format = Json.Serialize(convertToDictionary["user_dictionary"] as Dictionary<string, object>);
+                if (convertToDictionary.ContainsKey(ColumnName.USER_ENEMY_DICTIONARY)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_ENEMY_DICTIONARY] as Dictionary<string, object>);
                     // Json.Serialize yields the text "null" when user_dictionary is not an object,
                     // which happens before the player has any enemies; the previous dictionary is
                     // then kept.
@@ -461,21 +462,21 @@ public class Api : MonoBehaviour
     /// </summary>
     public static void CallGameEndApi(bool isClear, GameScore gameScore, System.Action successCB = null)
     {
-        var container = createConnectContainer("game/end");
+        var container = createConnectContainer(ApiUrl.GAME_END);
 
         // The token from CallGameStartApi links this result to the started match.
-        container.argParams.Add("game_token", GameManager.Instance.GameToken);
-        container.argParams.Add("bow_attack_times", gameScore.ArrowAttackCount);
-        container.argParams.Add("bow_hit_times", gameScore.ArrowHitCount);
-        container.argParams.Add("fan_attack_times", gameScore.OgiUseCount);
-        container.argParams.Add("shikigami_attack_times", gameScore.ShikigamiUseCount);
-        container.argParams.Add("stage_id", gameScore.StageId);
-        container.argParams.Add("enemy_ids", gameScore.EnemyDethCount);
-        container.argParams.Add("is_success", isClear);
+        container.argParams.Add(ColumnName.GAME_TOKEN, GameManager.Instance.GameToken);
+        container.argParams.Add(ColumnName.BOW_ATTACK_TIMES, gameScore.ArrowAttackCount);
+        container.argParams.Add(ColumnName.BOW_HIT_TIMES, gameScore.ArrowHitCount);
+        container.argParams.Add(ColumnName.FAN_ATTACK_TIMES, gameScore.OgiUseCount);
+        container.argParams.Add(ColumnName.SHIKIGAMI_ATTACK_TIMES, gameScore.ShikigamiUseCount);
+        container.argParams.Add(ColumnName.STAGE_ID, gameScore.StageId);
+        container.argParams.Add(ColumnName.ENEMY_IDS, gameScore.EnemyDethCount);
+        container.argParams.Add(ColumnName.IS_SUCCESS, isClear);
         // Miko.Instance and GameController.Instance must exist when this is called, so it only
         // works from inside a match scene.
-        container.argParams.Add("user_life", Miko.Instance.hp);
-        container.argParams.Add("is_continue", GameController.Instance.ShowAds);
+        container.argParams.Add(ColumnName.USER_LIFE, Miko.Instance.hp);
+        container.argParams.Add(ColumnName.IS_CONTINUE, GameController.Instance.ShowAds);
 
         //接続通信処理
         GameManager.Instance.AccessRequest(
@@ -483,29 +484,29 @@ public class Api : MonoBehaviour
                 var convertToDictionary = act as Dictionary<string, object>;
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("user_data")) {
-                    var format = Json.Serialize(convertToDictionary["user_data"] as Dictionary<string, object>);
+                if (convertToDictionary.ContainsKey(ColumnName.USER_DATA)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_DATA] as Dictionary<string, object>);
                     GameManager.Instance.UserData = JsonUtility.FromJson<UserData>(format);
                 } else {
                     Debug.LogError("user_data not found");
                 }
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("user_reward")) {
-                    var format = Json.Serialize(convertToDictionary["user_reward"] as Dictionary<string, object>);
+                if (convertToDictionary.ContainsKey(ColumnName.USER_REWARD)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_REWARD] as Dictionary<string, object>);
                     GameManager.Instance.UserReward = JsonUtility.FromJson<UserReward>(format);
                 }
 
-                if (convertToDictionary.ContainsKey("result_data")) {
-                    var format = Json.Serialize(convertToDictionary["result_data"]);
+                if (convertToDictionary.ContainsKey(ColumnName.RESULT_DATA)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.RESULT_DATA]);
                     // result_data is not cast to a dictionary, so whatever JSON the server sends
                     // is parsed straight into GameScore for the result screen.
                     GameController.Instance.gameUIController.ResultData = JsonUtility.FromJson<GameScore>(format);
                 }
 
-                if (convertToDictionary.ContainsKey("user_stage"))
+                if (convertToDictionary.ContainsKey(ColumnName.USER_STAGE))
                 {
-                    var format = Json.Serialize(convertToDictionary["user_stage"] as Dictionary<string, object>);
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_STAGE] as Dictionary<string, object>);
                     GameManager.Instance.UserStage = JsonUtility.FromJson<UserStage>(format);
                 }
 
@@ -525,12 +526,12 @@ public class Api : MonoBehaviour
     /// </summary>
     public static void CallRankingGetApi(int rankingBottom, int rankingTop ,System.Action successCB = null)
     {
-        var container = createConnectContainer("ranking/get");
+        var container = createConnectContainer(ApiUrl.RANKING_GET);
 
         // The two bounds are passed in reverse order to their parameter order; the server keys
         // decide which is which.
-        container.argParams.Add("ranking_top", rankingTop);
-        container.argParams.Add("ranking_bottom", rankingBottom);
+        container.argParams.Add(ColumnName.RANKING_TOP, rankingTop);
+        container.argParams.Add(ColumnName.RANKING_BOTTOM, rankingBottom);
 
         //接続通信処理
         GameManager.Instance.AccessRequest(
@@ -539,8 +540,8 @@ public class Api : MonoBehaviour
                 var convertToDictionary = act as Dictionary<string, object>;
 
                 //取得したAPIをインスタンスに格納する処理
-                if (convertToDictionary.ContainsKey("ranking_data")) {
-                    var format = Json.Serialize(convertToDictionary["ranking_data"] as Dictionary<string, object>);
+                if (convertToDictionary.ContainsKey(ColumnName.RANKING_DATA)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.RANKING_DATA] as Dictionary<string, object>);
                     GameManager.Instance.RankingData = JsonUtility.FromJson<Ranking.Ranking>(format);
                 } else {
                     Debug.LogError("rankingData not found");
@@ -568,7 +569,7 @@ public class Api : MonoBehaviour
     /// </summary>
     public static void CallRewardReceiveApi(System.Action successCB = null)
     {
-        var container = createConnectContainer("reward/receive");
+        var container = createConnectContainer(ApiUrl.REWARD_RECEIVE);
 
         //接続通信処理
         GameManager.Instance.AccessRequest(container
@@ -600,7 +601,7 @@ public class Api : MonoBehaviour
     /// </summary>
     public static void CallAdApi(System.Action successCB = null)
     {
-        var container = createConnectContainer("ad");
+        var container = createConnectContainer(ApiUrl.AD);
 
         //接続通信処理
         GameManager.Instance.AccessRequest(container, (act, args) => {
@@ -608,8 +609,8 @@ public class Api : MonoBehaviour
 
             // The extra null and empty checks cover a user_reward that is present but empty, which
             // would otherwise overwrite the stored reward with an empty one.
-            if (convertToDictionary.ContainsKey("user_reward") && convertToDictionary["user_reward"] != null && !string.IsNullOrEmpty(convertToDictionary["user_reward"].ToString())) {
-                var format = Json.Serialize(convertToDictionary["user_reward"] as Dictionary<string, object>);
+            if (convertToDictionary.ContainsKey(ColumnName.USER_REWARD) && convertToDictionary[ColumnName.USER_REWARD] != null && !string.IsNullOrEmpty(convertToDictionary[ColumnName.USER_REWARD].ToString())) {
+                var format = Json.Serialize(convertToDictionary[ColumnName.USER_REWARD] as Dictionary<string, object>);
                 GameManager.Instance.UserReward = JsonUtility.FromJson<UserReward>(format);
             }
 
@@ -640,17 +641,17 @@ public class Api : MonoBehaviour
 
     public static void CallNovelReadEndApi(int novelId, Action successCB = null)
     {
-        var container = createConnectContainer("novel/read/end");
+        var container = createConnectContainer(ApiUrl.NOVEL_READ_END);
 
-        container.argParams.Add("novel_id", novelId);
+        container.argParams.Add(ColumnName.NOVEL_ID, novelId);
         //接続通信処理
         GameManager.Instance.AccessRequest(
             container, (act, args) => {
                 //認証情報レスポンスを格納
                 var convertToDictionary = act as Dictionary<string, object>;
 
-                if (convertToDictionary.ContainsKey("user_novel")) {
-                    var format = Json.Serialize(convertToDictionary["user_novel"] as Dictionary<string, object>);
+                if (convertToDictionary.ContainsKey(ColumnName.USER_NOVEL)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_NOVEL] as Dictionary<string, object>);
                     GameManager.Instance.UserNovel = JsonUtility.FromJson<UserNovel>(format);
                 }
 
@@ -675,7 +676,7 @@ public class Api : MonoBehaviour
 
     public static void CallAddExperience(Action<int, int> scb = null)
     {
-        var container = createConnectContainer("menu/exp");
+        var container = createConnectContainer(ApiUrl.ADD_EXPERIENCE);
 
         //接続通信処理
         GameManager.Instance.AccessRequest(
@@ -689,8 +690,8 @@ public class Api : MonoBehaviour
                 var beforeExp = GameManager.Instance.UserData.total_exp;
                 var currentLv = GameManager.Instance.UserData.lv;
 
-                if (convertToDictionary.ContainsKey("user_data")) {
-                    var format = Json.Serialize(convertToDictionary["user_data"] as Dictionary<string, object>);
+                if (convertToDictionary.ContainsKey(ColumnName.USER_DATA)) {
+                    var format = Json.Serialize(convertToDictionary[ColumnName.USER_DATA] as Dictionary<string, object>);
                     GameManager.Instance.UserData = JsonUtility.FromJson<UserData>(format);
                 }
 
@@ -732,13 +733,13 @@ public class Api : MonoBehaviour
     {
         // Every request carries the stored master and resource versions so the server can report
         // is_master_update or is_resource_update.
-        container.argParams.Add("master_version", Master.MasterVersion.Instance.AllVersion);
-        container.argParams.Add("resource_version", Master.ResourceVersion.Instance.AllVersion);
+        container.argParams.Add(ColumnName.MASTER_VERSION, Master.MasterVersion.Instance.AllVersion);
+        container.argParams.Add(ColumnName.RESOURCE_VERSION, Master.ResourceVersion.Instance.AllVersion);
 
         // AuthToken is dereferenced with ToString, so it must be non-null here; before login it
         // has to hold an empty string for the first auth request to be built.
         if (!string.IsNullOrEmpty(GameManager.Instance.AuthToken.ToString())) {
-            container.argParams.Add("auth_token", GameManager.Instance.AuthToken);
+            container.argParams.Add(ColumnName.AUTH_TOKEN, GameManager.Instance.AuthToken);
         }
 
         return container;
@@ -753,12 +754,12 @@ public class Api : MonoBehaviour
         // Either flag alone is enough; a missing key counts as no update.
         var result = false;
         //マスターが更新されている
-        if (action.ContainsKey("is_master_update") && Convert.ToBoolean(action["is_master_update"])) {
+        if (action.ContainsKey(ColumnName.IS_MASTER_UPDATE) && Convert.ToBoolean(action[ColumnName.IS_MASTER_UPDATE])) {
             //マスターが更新されています。
             result = true;
         }
         //リソースが更新されている
-        if (action.ContainsKey("is_resource_update") && Convert.ToBoolean(action["is_resource_update"])) {
+        if (action.ContainsKey(ColumnName.IS_RESOURCE_UPDATE) && Convert.ToBoolean(action[ColumnName.IS_RESOURCE_UPDATE])) {
             //リソースが更新されています。
             result = true;
         }

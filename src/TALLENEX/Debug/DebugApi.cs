@@ -1,3 +1,4 @@
+using TALLENEX.Constants;
 using UnityEngine;
 
 namespace TALLENEX.Debug
@@ -68,7 +69,7 @@ namespace TALLENEX.Debug
         public static void CallDebugSetUserRankApi(bool isMax, int rank = 0, System.Action cb = null)
         {
             var connect_container = new ConnectContainer(DebugApiUrl.DEBUG_SET_USER_LV);
-            connect_container.argParams.Add("auth_token", SingletonMonoBehaviour<GameManager>.Instance.AuthToken);
+            connect_container.argParams.Add(ColumnName.AUTH_TOKEN, SingletonMonoBehaviour<GameManager>.Instance.AuthToken);
 
             // rank is only added when isMax is false, so the default 0 is never sent with a max
             // request.
@@ -99,7 +100,7 @@ namespace TALLENEX.Debug
         public static void CallDebugGetCommonApi(string apiUrl, string columnName, bool isAll, int id, System.Action cb)
         {
             var connect_container = new ConnectContainer(apiUrl);
-            connect_container.argParams.Add("auth_token", SingletonMonoBehaviour<GameManager>.Instance.AuthToken);
+            connect_container.argParams.Add(ColumnName.AUTH_TOKEN, SingletonMonoBehaviour<GameManager>.Instance.AuthToken);
 
             if (!isAll) connect_container.argParams.Add(columnName, id);
 
